@@ -1,0 +1,8 @@
+namespace BrateTix
+{
+    public enum BackupErrorCode
+    {
+        // Custom error codes
+        ShadowCopyRequired = 512
+    }
+}

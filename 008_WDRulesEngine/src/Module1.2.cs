@@ -1,0 +1,929 @@
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    internal static unsafe long* ceo(ATL.hb* h, __POSITION** pos)
+    {
+        // pos must point at a valid node. After the last node it becomes null, which ends the
+        // walk.
+        ATL.hb.CNode* ptr = (ATL.hb.CNode*)*pos;
+        *pos = (__POSITION*)ptr->pNext;
+        return &ptr->element;
+    }
+
+    internal static unsafe void* ceq(ATL.gq.CNode* h, uint p)
+    {
+        cfe((ATL.gq.CPair*)h);
+        // Bit 0 of p asks for the node's memory to be released as well; the pointer is returned
+        // either way.
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* cer(ATL.gw.CNode* h, uint p)
+    {
+        cff((ATL.gw.CPair*)h);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* ces(ATL.gy.CNode* h, uint p)
+    {
+        cfg((ATL.gy.CPair*)h);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* cet(ATL.gz.CNode* h, uint p)
+    {
+        // No pair cleanup here, since the node holds only a plain pointer.
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* ceu(ATL.gs.CNode* h, uint p)
+    {
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* cev(ATL.gt.CNode* h, uint p)
+    {
+        cfh((ATL.gt.CPair*)h);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* cew(ATL.gr.CNode* h, uint p)
+    {
+        bww(&h->data);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void* cex(ATL.gv.CNode* h, uint p)
+    {
+        cfi((ATL.gv.CPair*)h);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void cez(ATL.gq.CNode* h)
+    {
+        cfe((ATL.gq.CPair*)h);
+    }
+
+    internal static unsafe void cfa(ATL.gw.CNode* h)
+    {
+        cff((ATL.gw.CPair*)h);
+    }
+
+    internal static unsafe void cfb(ATL.gy.CNode* h)
+    {
+        cfg((ATL.gy.CPair*)h);
+    }
+
+    internal static unsafe void cfc(ATL.gt.CNode* h)
+    {
+        cfh((ATL.gt.CPair*)h);
+    }
+
+    internal static unsafe void cfd(ATL.gv.CNode* h)
+    {
+        cfi((ATL.gv.CPair*)h);
+    }
+
+    internal static unsafe uint cfj(char* str)
+    {
+        uint sum;
+        char* p;
+        char ch;
+        sum = 0;
+        p = str;
+        // A null string is reported as 0x80004005 through brt rather than hashed.
+        if (str == null)
+        {
+            brt(unchecked((int)0x80004005));
+        }
+        ch = *str;
+        if (ch != 0)
+        {
+            do
+            {
+                // Case-insensitive multiply-by-33 hash. For "ab" the sum is 65, then 65*33 + 66 =
+                // 2211. The uint sum wraps on overflow, and an empty string hashes to 0.
+                sum = towupper(ch) + sum * 33;
+                p++;
+                ch = *p;
+            } while (ch != 0);
+        }
+        return sum;
+    }
+
+    internal static unsafe void cfk(ATL.be* pDest, ATL.be* pSrc, uint nElements)
+    {
+        uint n;
+        // Each element is 4 bytes, and the same byte count serves as both destination size and
+        // copy length, so pDest must hold nElements elements. A count above 0x3FFFFFFF wraps the
+        // product.
+        n = nElements * 4;
+        // memmove_s errno results map to HRESULTs. 80 (STRUNCATE) counts as success, 12 (ENOMEM)
+        // becomes 0x8007000E, 22 and 34 (EINVAL, ERANGE) become 0x80070057, and anything else
+        // becomes 0x80004005.
+        switch (memmove_s(pDest, n, pSrc, n))
+        {
+            case 0:
+            case 80:
+                break;
+            case 12:
+                brt(unchecked((int)0x8007000E));
+                break;
+            case 22:
+            case 34:
+                brt(unchecked((int)0x80070057));
+                break;
+            default:
+                brt(unchecked((int)0x80004005));
+                break;
+        }
+    }
+
+    internal static unsafe uint cfl(ATL.gq.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe uint cfm(ATL.gw.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe uint cfn(ATL.gy.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe ATL.gz.CNode* cfo(ATL.gz.CNode* h, void* element)
+    {
+        h->data = element;
+        return h;
+    }
+
+    internal static unsafe void cfp(ATL.gz.CNode* h)
+    {
+    }
+
+    internal static unsafe ATL.gs.CNode* cfq(ATL.gs.CNode* h, BackupRule** element)
+    {
+        h->data = *element;
+        return h;
+    }
+
+    internal static unsafe void cfr(ATL.gs.CNode* h)
+    {
+    }
+
+    internal static unsafe uint cfs(ATL.gt.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe ATL.gr.CNode* cft(ATL.gr.CNode* h, BackupRule* element)
+    {
+        bsw(&h->data, element);
+        return h;
+    }
+
+    internal static unsafe void cfu(ATL.gr.CNode* h)
+    {
+        bww(&h->data);
+    }
+
+    internal static unsafe uint cfv(ATL.gv.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe uint cfw(ATL.gx.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe ATL.hb.CNode* cfx(ATL.hb.CNode* h, long element)
+    {
+        h->element = element;
+        return h;
+    }
+
+    internal static unsafe void cga(ATL.gq* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        // Both points truncate toward zero; 17 bins at a high threshold of 2.0 give 34.
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        // A low point under 17 is forced to 0, which turns off shrinking for small tables. With 17
+        // bins and a low threshold of 0.25, the raw value 4 becomes 0.
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void cgd(ATL.gw* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void cgg(ATL.gy* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void cgh(ATL.gz* h)
+    {
+        int node;
+        ATL.gz.CNode* node3;
+        uint m_nBlockSize;
+        if (h->m_pFreeList == null)
+        {
+            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 12);
+            if (_new == null)
+            {
+                brt(unchecked((int)0x8007000E));
+            }
+            m_nBlockSize = h->m_nBlockSize;
+            // Nodes are 12 bytes and start 4 bytes into the block, so the last node sits at
+            // blockSize*12 - 8. With a block size of 10 that is offset 112, which is 4 + 9*12.
+            node3 = (ATL.gz.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
+            // Walks from the highest node down, pushing each one onto the free list. The
+            // lowest-addressed node ends up at the head and is handed out first.
+            for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
+            {
+                node3->pNext = h->m_pFreeList;
+                h->m_pFreeList = node3;
+                node3 = (ATL.gz.CNode*)(((byte*)node3) - 12);
+            }
+        }
+    }
+
+    internal static unsafe void cgi(ATL.gs* h)
+    {
+        int node;
+        ATL.gs.CNode* node3;
+        uint m_nBlockSize;
+        if (h->m_pFreeList == null)
+        {
+            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 12);
+            if (_new == null)
+            {
+                brt(unchecked((int)0x8007000E));
+            }
+            m_nBlockSize = h->m_nBlockSize;
+            node3 = (ATL.gs.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
+            for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
+            {
+                node3->pNext = h->m_pFreeList;
+                h->m_pFreeList = node3;
+                node3 = (ATL.gs.CNode*)(((byte*)node3) - 12);
+            }
+        }
+    }
+
+    internal static unsafe void cgl(ATL.gt* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void cgm(ATL.gr* h)
+    {
+        int node;
+        ATL.gr.CNode* node3;
+        uint m_nBlockSize;
+        if (h->m_pFreeList == null)
+        {
+            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 56);
+            if (_new == null)
+            {
+                brt(unchecked((int)0x8007000E));
+            }
+            m_nBlockSize = h->m_nBlockSize;
+            // Same layout with 56-byte nodes: the last node starts at blockSize*56 - 52, which is
+            // 4 + (blockSize-1)*56.
+            node3 = (ATL.gr.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 56) - 52));
+            for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
+            {
+                node3->pNext = (ATL.gr.CNode*)h->m_pFreeList;
+                h->m_pFreeList = node3;
+                node3 = (ATL.gr.CNode*)(((byte*)node3) - 56);
+            }
+        }
+    }
+
+    internal static unsafe void cgp(ATL.gv* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void cgt(ATL.hb* h)
+    {
+        int node;
+        ATL.hb.CNode* node3;
+        uint m_nBlockSize;
+        if (h->m_pFreeList == null)
+        {
+            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 16);
+            if (_new == null)
+            {
+                brt(unchecked((int)0x8007000E));
+            }
+            m_nBlockSize = h->m_nBlockSize;
+            // Same layout with 16-byte nodes: blockSize*16 - 12 equals 4 + (blockSize-1)*16.
+            node3 = (ATL.hb.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 16) - 12));
+            for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
+            {
+                node3->pNext = (ATL.hb.CNode*)h->m_pFreeList;
+                h->m_pFreeList = node3;
+                node3 = (ATL.hb.CNode*)(((byte*)node3) - 16);
+            }
+        }
+    }
+
+    internal static unsafe void cgu(ATL.hb* h, ATL.hb.CNode* pNode)
+    {
+        pNode->pNext = (ATL.hb.CNode*)h->m_pFreeList;
+        h->m_pFreeList = pNode;
+        // The node has already been pushed onto the free list, so it is not touched again once cem
+        // runs for an empty list.
+        h->m_nCount = h->m_nCount - 1;
+        if (h->m_nCount == 0)
+        {
+            cem(h);
+        }
+    }
+
+    internal static unsafe void* cgv(ATL.hb.CNode* h, uint p)
+    {
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void chc(ATL.hb.CNode* h)
+    {
+    }
+
+    internal static unsafe ATL.gx* chk(ATL.gx* h, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    {
+        uint optimalSize;
+        float optimalSize2;
+        h->m_ppBins = null;
+        h->m_nElements = 0;
+        // m_ppBins starts null; only the counters and threshold points are set here.
+        h->m_nBins = nBins;
+        h->m_nLockCount = 0;
+        h->m_nBlockSize = nBlockSize;
+        h->m_pBlocks = null;
+        h->m_pFreeList = null;
+        h->m_fOptimalLoad = fOptimalLoad;
+        h->m_fLoThreshold = fLoThreshold;
+        h->m_fHiThreshold = fHiThreshold;
+        optimalSize2 = (float)(double)nBins;
+        h->m_dwHiPoint = (uint)((double)optimalSize2 * (double)fHiThreshold);
+        optimalSize = (uint)((double)optimalSize2 * (double)fLoThreshold);
+        h->m_dwLoPoint = optimalSize;
+        if (optimalSize < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+        return h;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool chn(ATL.gx* h)
+    {
+        // Any nonzero lock count reads as locked.
+        int num = (h->m_nLockCount == 0) ? 0 : 1;
+        return (byte)num != 0;
+    }
+
+    internal static unsafe void chp(ATL.gx* h)
+    {
+        uint prime;
+        float optimalSize;
+        optimalSize = (float)(double)h->m_nBins;
+        h->m_dwHiPoint = (uint)((double)h->m_fHiThreshold * (double)optimalSize);
+        prime = (uint)((double)h->m_fLoThreshold * (double)optimalSize);
+        h->m_dwLoPoint = prime;
+        if (prime < 17)
+        {
+            h->m_dwLoPoint = 0;
+        }
+    }
+
+    internal static unsafe void chq(ATL.gx* h)
+    {
+        h->m_nLockCount = h->m_nLockCount - 1;
+    }
+
+    internal static unsafe void chr(ATL.gx* h)
+    {
+        h->m_nLockCount = h->m_nLockCount + 1;
+    }
+
+    internal static unsafe void chs(ATL.gx* h, float fOptimalLoad, float fLoThreshold, float fHiThreshold, [MarshalAs(UnmanagedType.U1)] bool bRehashNow)
+    {
+        uint dwHiPoint;
+        uint dwLoPoint;
+        uint dwloPoint = 0;
+        uint nElements;
+        float bins;
+        h->m_fOptimalLoad = fOptimalLoad;
+        h->m_fLoThreshold = fLoThreshold;
+        h->m_fHiThreshold = fHiThreshold;
+        bins = (float)(double)h->m_nBins;
+        dwHiPoint = (uint)((double)bins * (double)fHiThreshold);
+        h->m_dwHiPoint = dwHiPoint;
+        dwLoPoint = (uint)((double)bins * (double)fLoThreshold);
+        h->m_dwLoPoint = dwLoPoint;
+        if (dwLoPoint < 17)
+        {
+            h->m_dwLoPoint = dwloPoint;
+        }
+        if (bRehashNow)
+        {
+            nElements = (uint)h->m_nElements;
+            // Compares against m_dwLoPoint rather than the raw value, so a low point zeroed above
+            // never triggers a shrink.
+            if (nElements > dwHiPoint || nElements < (uint)h->m_dwLoPoint)
+            {
+                chm(h, cho(h, nElements));
+            }
+        }
+    }
+
+    internal static unsafe void cht(ATL.gx* h, ATL.gx.CNode* pNode)
+    {
+        uint nElements;
+        if (pNode == null)
+        {
+            brt(unchecked((int)0x80004005));
+        }
+        // The pair is destroyed before its node goes back on the free list, so the free list only
+        // ever holds destroyed nodes.
+        chd((ATL.gx.CPair*)pNode);
+        pNode->pNext = h->m_pFreeList;
+        h->m_pFreeList = pNode;
+        h->m_nElements = h->m_nElements - 1;
+        nElements = (uint)h->m_nElements;
+        // The shrink is skipped while m_nLockCount is nonzero, so a locked table keeps its bin
+        // count.
+        if (nElements < (uint)h->m_dwLoPoint)
+        {
+            int num = (h->m_nLockCount == 0) ? 0 : 1;
+            if ((byte)num == 0)
+            {
+                chm(h, cho(h, nElements));
+            }
+        }
+        // Once the last element is gone, every block is released. The rehash check above runs
+        // first, while elements may still be counted.
+        if (h->m_nElements == 0)
+        {
+            chu(h);
+        }
+    }
+
+    internal static unsafe void chu(ATL.gx* h)
+    {
+        ATL.CAtlPlex* pBlocks;
+        ATL.CAtlPlex* next;
+        // The free list must be cleared first, because every node on it lives inside a block
+        // released below.
+        h->m_pFreeList = null;
+        pBlocks = h->m_pBlocks;
+        if (pBlocks != null)
+        {
+            do
+            {
+                next = pBlocks->next;
+                free(pBlocks);
+                pBlocks = next;
+            } while (next != null);
+            h->m_pBlocks = null;
+        }
+    }
+
+    internal static unsafe void* chv(ATL.gx.CNode* h, uint p)
+    {
+        chd((ATL.gx.CPair*)h);
+        if ((p & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    internal static unsafe void chw(ATL.gx.CNode* h)
+    {
+        chd((ATL.gx.CPair*)h);
+    }
+
+    internal static unsafe void chx(void* _S1, uint _S1max, void* _S2, uint _N)
+    {
+        // Same errno-to-HRESULT mapping as cfk, but with a separate destination size and copy
+        // length.
+        switch (memmove_s(_S1, _S1max, _S2, _N))
+        {
+            case 0:
+            case 80:
+                break;
+            case 12:
+                brt(unchecked((int)0x8007000E));
+                break;
+            case 22:
+            case 34:
+                brt(unchecked((int)0x80070057));
+                break;
+            default:
+                brt(unchecked((int)0x80004005));
+                break;
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U2)]
+    internal static char chy([MarshalAs(UnmanagedType.U2)] char x)
+    {
+        return (char)towupper(x);
+    }
+
+    internal static void chz()
+    {
+        afv = LIBID_TorvaRa;
+    }
+
+    internal static unsafe void cih(ATL.hm* h)
+    {
+        ciw((ATL.hn*)h);
+    }
+
+    internal static unsafe int cim(CTorvaRa* h, int nShowCmd)
+    {
+        int inserted;
+        inserted = ciu((ATL.hm*)h, nShowCmd);
+        // cil runs only after ciu succeeds; a failure code is passed back unchanged.
+        if (inserted >= 0)
+        {
+            cil(h);
+        }
+        return inserted;
+    }
+
+    internal static void SetUnhandledExceptionDelegate()
+    {
+        AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ExceptionHandler);
+    }
+
+    internal static unsafe int ModifyPrivilege(char* szPrivilege, int fEnable)
+    {
+        return ServiceHelper.ModifyPrivilege(szPrivilege, fEnable);
+    }
+
+    internal static unsafe int civ(ATL.hm* h)
+    {
+        int num;
+        if (h->m_bDelayShutdown != 0)
+        {
+            // With delayed shutdown only the module lock count drops, and CoReleaseServerProcess
+            // is not called.
+            num = InterlockedDecrement(&h->m_nLockCnt);
+            return num;
+        }
+        return ciy((ATL.hn*)h);
+    }
+
+    internal static unsafe int cix(ATL.hn* h)
+    {
+        return (int)CoAddRefServerProcess();
+    }
+
+    internal static unsafe int ciy(ATL.hn* h)
+    {
+        int num;
+        num = (int)CoReleaseServerProcess();
+        // Zero means the last server reference is gone. With delayed shutdown, m_bActivity is set
+        // and the thread waiting on the event is woken. Otherwise WM_QUIT (18) goes straight to
+        // the main thread.
+        if (num == 0)
+        {
+            if (h->m_bDelayShutdown != 0)
+            {
+                h->m_bActivity = 1;
+                SetEvent(h->m_hEventShutdown);
+            }
+            else
+            {
+                PostThreadMessageW(h->m_dwMainThreadID, 18, 0, 0);
+            }
+        }
+        return num;
+    }
+
+    internal static unsafe void cjd(ATL.ho* h)
+    {
+        clw((ATL.CAtlModule*)h);
+    }
+
+    internal static unsafe void cjh(ATL.hm* h, uint dwState)
+    {
+        h->m_status.dwCurrentState = dwState;
+        SetServiceStatus(h->m_hServiceStatus, &h->m_status);
+    }
+
+    internal static unsafe int cjm(ATL.hm* h, int nShowCmd)
+    {
+        int inserted;
+        inserted = ciu(h, nShowCmd);
+        if (inserted >= 0)
+        {
+            cil((CTorvaRa*)h);
+        }
+        // Only S_OK from ciu starts cjt. A positive success such as S_FALSE goes straight to cin,
+        // and a failure returns before cin.
+        if (inserted == 0)
+        {
+            cjt((ATL.hn*)h);
+        }
+        else if (inserted < 0)
+        {
+            return inserted;
+        }
+        return cin((CTorvaRa*)h);
+    }
+
+    internal static unsafe int cjn(ATL.hm* h)
+    {
+        SC_HANDLE__* hSCManager;
+        SC_HANDLE__* hService;
+        int result;
+        result = 0;
+        // 983103 is SC_MANAGER_ALL_ACCESS and access 1 is SERVICE_QUERY_CONFIG. The result is 1
+        // only when the service can be opened, and both handles are always closed.
+        hSCManager = OpenSCManagerW(null, null, 983103);
+        if (hSCManager != null)
+        {
+            hService = OpenServiceW(hSCManager, &h->m_szServiceName, 1);
+            if (hService != null)
+            {
+                result = 1;
+                CloseServiceHandle(hService);
+            }
+            CloseServiceHandle(hSCManager);
+        }
+        return result;
+    }
+
+    internal static unsafe void cjo(uint dwArgc, char** lpszArgv)
+    {
+        cjr((ATL.hm*)agc, dwArgc, lpszArgv);
+    }
+
+    internal static unsafe uint cjp(void* pv)
+    {
+        ATL.hn* ptr = (ATL.hn*)pv;
+        // Waits with INFINITE. The event handle is closed before WM_QUIT is posted, so it must not
+        // be used after this returns.
+        WaitForSingleObject(ptr->m_hEventShutdown, unchecked((uint)(-1)));
+        CloseHandle(ptr->m_hEventShutdown);
+        PostThreadMessageW(ptr->m_dwMainThreadID, 18, 0, 0);
+        return 0;
+    }
+
+    internal static unsafe void cjs(ATL.hn* h)
+    {
+        WaitForSingleObject(h->m_hEventShutdown, unchecked((uint)(-1)));
+        CloseHandle(h->m_hEventShutdown);
+        PostThreadMessageW(h->m_dwMainThreadID, 18, 0, 0);
+    }
+
+    internal static unsafe int cjv()
+    {
+        // Flag 0 is COINIT_MULTITHREADED.
+        return CoInitializeEx(null, 0);
+    }
+
+    internal static void cjw()
+    {
+        CoUninitialize();
+    }
+
+    internal static unsafe void cjy(ATL.hm* h)
+    {
+        // 3 is SERVICE_STOP_PENDING. It is reported before WM_QUIT is posted to the service
+        // thread.
+        h->m_status.dwCurrentState = 3;
+        SetServiceStatus(h->m_hServiceStatus, &h->m_status);
+        PostThreadMessageW(h->m_dwThreadID, 18, 0, 0);
+    }
+
+    internal static unsafe void cjz(ATL.hm* h)
+    {
+    }
+
+    internal static unsafe void cka(ATL.hm* h)
+    {
+    }
+
+    internal static unsafe void ckb(ATL.hm* h)
+    {
+    }
+
+    internal static unsafe void ckc(ATL.hm* h)
+    {
+    }
+
+    internal static unsafe int ckf(ATL.CAtlModule* h)
+    {
+        return h->m_nLockCnt;
+    }
+
+    internal static unsafe int DispatchMessage(tagMSG* lpMsg)
+    {
+        return DispatchMessageW(lpMsg);
+    }
+
+    internal static unsafe int GetMessage(tagMSG* lpMsg, HWND__* hWnd, uint wMsgFilterMin, uint wMsgFilterMax)
+    {
+        return GetMessageW(lpMsg, hWnd, wMsgFilterMin, wMsgFilterMax);
+    }
+
+    internal static unsafe int cki(ATL._ATL_OBJMAP_ENTRY30* h)
+    {
+        uint dw;
+        dw = h->dw;
+        // A zero cookie means the class object was never registered, so there is nothing to revoke
+        // and S_OK is returned.
+        if (dw == 0)
+        {
+            return 0;
+        }
+        return CoRevokeClassObject(dw);
+    }
+
+    internal static unsafe int ckl(ATL._ATL_COM_MODULE70* pComModule, uint dwClsContext, uint dwFlags)
+    {
+        int hr;
+        if (pComModule == null)
+        {
+            return unchecked((int)0x80070057);
+        }
+        ATL._ATL_OBJMAP_ENTRY30** i;
+        // Starts at S_FALSE, so an empty map returns 1. The loop stops at the first failure and
+        // skips null entries.
+        hr = 1;
+        for (i = pComModule->m_pObjMapSaved; i < pComModule->m_pObjMapEnd && hr >= 0; i += 1)
+        {
+            ATL._ATL_OBJMAP_ENTRY30* entry;
+            entry = *i;
+            if (entry != null)
+            {
+                hr = ckk(entry, dwClsContext, dwFlags);
+            }
+        }
+        return hr;
+    }
+
+    internal static unsafe int MessageBox(HWND__* hWnd, char* lpText, char* lpCaption, uint uType)
+    {
+        return MessageBoxW(hWnd, lpText, lpCaption, uType);
+    }
+
+    internal static unsafe void cko(ATL._ATL_MODULE70* h)
+    {
+    }
+
+    internal static unsafe void ckp(ATL.CAtlModule* h)
+    {
+        clw(h);
+    }
+
+    internal static unsafe int cks(ATL.CAtlComModule* h, int bRegTypeLib, _GUID* pCLSID)
+    {
+        return ckr((ATL._ATL_COM_MODULE70*)h, bRegTypeLib, pCLSID);
+    }
+
+    internal static unsafe int IsEqualGUID(_GUID* rguid1, _GUID* rguid2)
+    {
+        byte* lhs = (byte*)rguid1;
+        byte* rhs = (byte*)rguid2;
+        // Compares all 16 bytes one by one and returns 1 or 0 like a Win32 BOOL.
+        for (uint num = 0; num < 16; num++)
+        {
+            if (lhs[num] != rhs[num])
+            {
+                return 0;
+            }
+        }
+        return 1;
+    }
+
+    internal static unsafe ATL.hv* ckt(ATL.hv* h)
+    {
+        h->m_pUnk = null;
+        return h;
+    }
+
+    internal static unsafe ATL.hw* cku(ATL.hw* h)
+    {
+        h->m_p = null;
+        return h;
+    }
+
+    internal static unsafe ICatRegister** ckx(ATL.hv* h)
+    {
+        return (ICatRegister**)h;
+    }
+
+    internal static unsafe ATL.hx* cky(ATL.hv* h)
+    {
+        return h->m_pUnk;
+    }
+
+    internal static unsafe char* OLE2T_EX(char* lp, uint __unnamed001)
+    {
+        return lp;
+    }
+
+    internal static unsafe ATL.CRegKey* bsd(ATL.CRegKey* h, HKEY__* hKey)
+    {
+        h->m_hKey = hKey;
+        h->m_pKeyNames = null;
+        h->m_nFlags = 0;
+        return h;
+    }
+}
