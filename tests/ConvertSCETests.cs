@@ -113,7 +113,7 @@ namespace Tests
 
                 List<string> roots = Query(db, "SELECT DirectoryName FROM Directories WHERE Parent_Directory_ID = -1");
                 Assert.Single(roots);
-                Assert.Matches(@"^\\\\\?\\Volume\{[0-9a-f-]+\}\\", roots[0]);
+                Assert.Matches("^" + S + S + @"\?" + S + @"Volume\{[0-9a-f-]+\}" + S + "$", roots[0]);
                 Assert.Single(Query(db, "SELECT Rule_ID FROM Rules"));
             }
         }

@@ -43,7 +43,7 @@ internal class Category : ICategory, IXmlSerializable
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
       // Adds a separator only when the directory name lacks one, so the configured file name is
       // joined cleanly.
-      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) path.Append(Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) path.Append(System.IO.Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings[appKey]);
 
       EventLogger.Singleton.LogInformation("Category::SaveXML", path.ToString());
@@ -81,7 +81,7 @@ internal class Category : ICategory, IXmlSerializable
     {
       FileInfo fileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) path.Append(Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) path.Append(System.IO.Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings[appKey]);
 
       EventLogger.Singleton.LogInformation("Category::LoadXML", path.ToString());

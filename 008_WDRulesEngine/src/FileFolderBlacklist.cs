@@ -59,8 +59,8 @@ public partial class FileFolderBlacklist : IXmlSerializable
       FileInfo fileInfo = 
           new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) 
-        path.Append(Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) 
+        path.Append(System.IO.Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings["Blacklist"]);
 
       EventLogger.Singleton.LogInformation(
@@ -96,8 +96,8 @@ public partial class FileFolderBlacklist : IXmlSerializable
     {
       FileInfo fileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) 
-        path.Append(Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) 
+        path.Append(System.IO.Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings["Blacklist"]);
 
       EventLogger.Singleton.LogInformation(

@@ -102,14 +102,14 @@ UINT GetDriveType(const char *rootPathName)
 }
 
 /* The volume name is made from the device of the mount, so every mount point of one device
- * gives one name, in the Windows form \\?\Volume{GUID}\. */
+ * gives one name, in the Windows form \\?\Volume{GUID}\ written with this platform's separator. */
 BOOL GetVolumeNameForVolumeMountPoint(const char *volumeMountPoint, char *volumeName, UINT bufferLength)
 {
     char mp[PATH_MAX], fs[256], name[64];
     unsigned maj, min;
     if (!find_mount(volumeMountPoint, mp, sizeof(mp), fs, sizeof(fs), &maj, &min))
         return 0;
-    snprintf(name, sizeof(name), "\\\\?\\Volume{%08x-%04x-0000-0000-000000000000}\\", maj, min);
+    snprintf(name, sizeof(name), "//?/Volume{%08x-%04x-0000-0000-000000000000}/", maj, min);
     if (strlen(name) >= bufferLength)
         return 0;
     strcpy(volumeName, name);
