@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 using System.Text;
+using BrateTix;
 using MIVIRIO;
 using WDUtilities;
 
