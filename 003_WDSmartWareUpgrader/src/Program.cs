@@ -241,6 +241,8 @@ namespace WD_SmartWare_Upgrader
                 shExecInfo.fMask = 0x00800000;
                 ShellExecuteEx(ref shExecInfo);
             }
+            // The installer's result (1602 when cancelled) is the process's exit code.
+            Environment.ExitCode = (int)Msi.ExitCode;
         }
     }
 }

@@ -7,11 +7,13 @@
  * Bound to the DLL names with Mono's dllmap in each program's or library's config.
  * Strings are the ANSI (UTF-8) forms unless a function says otherwise.
  */
+#define _GNU_SOURCE
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <limits.h>
 #include <sys/stat.h>
+#include <dlfcn.h>
 
 typedef int BOOL;
 typedef unsigned int UINT;
@@ -114,4 +116,489 @@ BOOL GetVolumeNameForVolumeMountPoint(const char *volumeMountPoint, char *volume
         return 0;
     strcpy(volumeName, name);
     return 1;
+}
+
+/* ---- kernel32: UI languages ------------------------------------------------------------ */
+
+typedef BOOL (*UILANGUAGE_ENUMPROC)(const char *language, void *lParam);
+
+/* Calls back once with this machine's UI language (from LC_ALL, LC_MESSAGES or LANG, as
+ * "en-US"), en-US when none is set. */
+BOOL EnumUILanguages(UILANGUAGE_ENUMPROC proc, unsigned flags, void *lParam)
+{
+    const char *vars[] = { "LC_ALL", "LC_MESSAGES", "LANG" };
+    char language[64] = "en-US";
+    size_t i, n;
+    (void)flags;
+    for (i = 0; i < sizeof(vars) / sizeof(vars[0]); i++) {
+        const char *v = getenv(vars[i]);
+        if (v && *v && strncmp(v, "C.", 2) && strcmp(v, "C") && strcmp(v, "POSIX")) {
+            snprintf(language, sizeof(language), "%s", v);
+            break;
+        }
+    }
+    n = strcspn(language, ".@");
+    language[n] = 0;
+    for (i = 0; i < n; i++)
+        if (language[i] == '_')
+            language[i] = '-';
+    if (proc)
+        proc(language, lParam);
+    return 1;
+}
+
+/* ---- gdi32: handed on to libgdiplus, which Mono's System.Drawing already loaded ---------
+ * Under Mono a Graphics' HDC is its GpGraphics and Bitmap.GetHbitmap gives a GpBitmap, so a
+ * memory DC only remembers the bitmap selected into it, and BitBlt draws that bitmap. */
+
+typedef struct { void *selected; } DC;
+
+static void *gdiplus(const char *name)
+{
+    static void *lib;
+    if (!lib)
+        lib = dlopen("libgdiplus.so.0", RTLD_LAZY | RTLD_NOLOAD);
+    if (!lib)
+        lib = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    return lib ? dlsym(lib, name) : NULL;
+}
+
+void *CreateCompatibleDC(void *hdc)
+{
+    (void)hdc;
+    return calloc(1, sizeof(DC));
+}
+
+void *SelectObject(void *hdc, void *object)
+{
+    DC *dc = (DC *)hdc;
+    void *previous;
+    if (!dc)
+        return NULL;
+    previous = dc->selected;
+    dc->selected = object;
+    return previous;
+}
+
+/* Copies (SRCCOPY) the source DC's bitmap at its own size; other raster operations are not known.
+ * libgdiplus keeps a Graphics busy while its HDC is out, so it is released for the drawing and
+ * taken again, as the caller still holds it. */
+BOOL BitBlt(void *hdc, int x, int y, int cx, int cy, void *hdcSrc, int x1, int y1, unsigned rop)
+{
+    typedef int (*DrawImageRectRectI)(void *, void *, int, int, int, int, int, int, int, int, int, void *, void *, void *);
+    typedef int (*GetDC)(void *, void **);
+    typedef int (*ReleaseDC)(void *, void *);
+    DrawImageRectRectI draw = (DrawImageRectRectI)gdiplus("GdipDrawImageRectRectI");
+    GetDC getDC = (GetDC)gdiplus("GdipGetDC");
+    ReleaseDC releaseDC = (ReleaseDC)gdiplus("GdipReleaseDC");
+    DC *src = (DC *)hdcSrc;
+    void *again = NULL;
+    int status;
+    if (!draw || !getDC || !releaseDC || !hdc || !src || !src->selected || rop != 0x00CC0020)
+        return 0;
+    releaseDC(hdc, hdc);
+    status = draw(hdc, src->selected, x, y, cx, cy, x1, y1, cx, cy, 2 /* UnitPixel */, NULL, NULL, NULL);
+    getDC(hdc, &again);
+    return 0 == status;
+}
+
+BOOL DeleteObject(void *object)
+{
+    typedef int (*DisposeImage)(void *);
+    DisposeImage dispose = (DisposeImage)gdiplus("GdipDisposeImage");
+    return object && dispose && 0 == dispose(object);
+}
+
+BOOL DeleteDC(void *hdc)
+{
+    free(hdc);
+    return hdc != NULL;
+}
+
+/* ---- advapi32: the administrators are the real user id 0 -------------------------------- */
+
+#include <unistd.h>
+
+typedef struct { unsigned char authority[6]; unsigned char count; int sub[8]; } SID;
+
+BOOL AllocateAndInitializeSid(const unsigned char *authority, unsigned char count, int s0, int s1, int s2,
+                              int s3, int s4, int s5, int s6, int s7, SID **sid)
+{
+    SID *p = (SID *)calloc(1, sizeof(SID));
+    int subs[8] = { s0, s1, s2, s3, s4, s5, s6, s7 };
+    if (!p || count > 8)
+        return 0;
+    memcpy(p->authority, authority, 6);
+    p->count = count;
+    memcpy(p->sub, subs, sizeof(subs));
+    *sid = p;
+    return 1;
+}
+
+/* Only the token of this process (NULL) is known: it is a member of BUILTIN\Administrators
+ * (S-1-5-32-544) exactly when the real user id is 0. */
+BOOL CheckTokenMembership(void *token, const SID *sid, BOOL *isMember)
+{
+    static const unsigned char nt[6] = { 0, 0, 0, 0, 0, 5 };
+    if (token || !sid || !isMember)
+        return 0;
+    *isMember = !memcmp(sid->authority, nt, 6) && sid->count == 2 && sid->sub[0] == 32 && sid->sub[1] == 544
+                && getuid() == 0;
+    return 1;
+}
+
+void *FreeSid(SID *sid)
+{
+    free(sid);
+    return NULL;
+}
+
+/* The native registry: a plain stand-in that has no keys (Mono's managed registry is separate). */
+#define ERROR_FILE_NOT_FOUND 2
+#define ERROR_INVALID_HANDLE 6
+#define ERROR_NO_MORE_ITEMS 259
+
+int RegOpenKeyEx(void *key, const char *subKey, int options, int sam, void **result)
+{
+    (void)key; (void)subKey; (void)options; (void)sam;
+    if (result)
+        *result = NULL;
+    return ERROR_FILE_NOT_FOUND;
+}
+
+int RegQueryInfoKey(void *key, void *cls, unsigned *clsLen, void *reserved, unsigned *subKeys, unsigned *maxSubKey,
+                    unsigned *maxClass, unsigned *values, unsigned *maxValueName, unsigned *maxValue,
+                    unsigned *securityDescriptor, void *lastWrite)
+{
+    unsigned *outs[] = { subKeys, maxSubKey, maxClass, values, maxValueName, maxValue, securityDescriptor };
+    size_t i;
+    (void)key; (void)cls; (void)clsLen; (void)reserved; (void)lastWrite;
+    for (i = 0; i < sizeof(outs) / sizeof(outs[0]); i++)
+        if (outs[i])
+            *outs[i] = 0;
+    return ERROR_INVALID_HANDLE;
+}
+
+int RegEnumKeyEx(void *key, unsigned index, void *name, unsigned *nameLen, void *reserved, void *cls, void *clsLen,
+                 long long *lastWrite)
+{
+    (void)key; (void)index; (void)name; (void)nameLen; (void)reserved; (void)cls; (void)clsLen;
+    if (lastWrite)
+        *lastWrite = 0;
+    return ERROR_NO_MORE_ITEMS;
+}
+
+int RegQueryValueExW(void *key, const void *name, void *reserved, unsigned *type, void *data, unsigned *dataLen)
+{
+    (void)key; (void)name; (void)reserved; (void)data; (void)dataLen;
+    if (type)
+        *type = 0;
+    return ERROR_FILE_NOT_FOUND;
+}
+
+int RegCloseKey(void *key)
+{
+    (void)key;
+    return 0;
+}
+
+/* ---- shell32: the elevation prompt (the OS's own UI) declines -------------------------- */
+
+BOOL ShellExecuteEx(void *info)
+{
+    (void)info;
+    return 0;
+}
+
+/* ---- msi: a package is a SQLite file holding the MSI tables (Property, ...) ------------- */
+
+#include <dlfcn.h>
+#include <sqlite3.h>
+
+typedef unsigned short WCHAR;
+
+#define ERROR_MORE_DATA 234
+#define ERROR_OPEN_FAILED 110
+#define ERROR_BAD_QUERY_SYNTAX 1615
+#define ERROR_FUNCTION_FAILED 1627
+#define ERROR_INSTALL_PACKAGE_OPEN_FAILED 1619
+#define ERROR_INSTALL_PACKAGE_INVALID 1620
+
+enum { H_DATABASE = 1, H_VIEW, H_RECORD };
+
+typedef struct { int kind; sqlite3 *db; sqlite3_stmt *stmt; int count; WCHAR **fields; } MSIHANDLE_DATA;
+
+static size_t wlen(const WCHAR *s)
+{
+    size_t n = 0;
+    while (s && s[n])
+        n++;
+    return n;
+}
+
+/* UTF-16 to UTF-8, into a new buffer. */
+static char *utf8(const WCHAR *s)
+{
+    size_t n = wlen(s), i, o = 0;
+    char *out = (char *)malloc(n * 3 + 1);
+    if (!out)
+        return NULL;
+    for (i = 0; i < n; i++) {
+        unsigned c = s[i];
+        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n) {
+            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+        }
+        if (c < 0x80) {
+            out[o++] = (char)c;
+        } else if (c < 0x800) {
+            out[o++] = (char)(0xC0 | (c >> 6));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        } else if (c < 0x10000) {
+            out[o++] = (char)(0xE0 | (c >> 12));
+            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        } else {
+            out[o++] = (char)(0xF0 | (c >> 18));
+            out[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
+            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    out[o] = 0;
+    return out;
+}
+
+static WCHAR *wdup(const void *s, size_t bytes)
+{
+    WCHAR *out = (WCHAR *)malloc(bytes + sizeof(WCHAR));
+    if (out) {
+        memcpy(out, s, bytes);
+        out[bytes / sizeof(WCHAR)] = 0;
+    }
+    return out;
+}
+
+/* Opens an existing SQLite file read-only, or gives NULL. */
+static sqlite3 *open_package(const char *path)
+{
+    sqlite3 *db = NULL;
+    if (!path || sqlite3_open_v2(path, &db, SQLITE_OPEN_READONLY, NULL) != SQLITE_OK
+        || sqlite3_exec(db, "SELECT 1 FROM sqlite_master", NULL, NULL, NULL) != SQLITE_OK) {
+        sqlite3_close(db);
+        return NULL;
+    }
+    return db;
+}
+
+unsigned MsiOpenDatabase(const WCHAR *path, void *persist, MSIHANDLE_DATA **handle)
+{
+    char *p = utf8(path);
+    sqlite3 *db = open_package(p);
+    (void)persist;
+    free(p);
+    *handle = NULL;
+    if (!db)
+        return ERROR_OPEN_FAILED;
+    *handle = (MSIHANDLE_DATA *)calloc(1, sizeof(MSIHANDLE_DATA));
+    (*handle)->kind = H_DATABASE;
+    (*handle)->db = db;
+    return 0;
+}
+
+int MsiDatabaseOpenView(MSIHANDLE_DATA *database, const WCHAR *query, MSIHANDLE_DATA **view)
+{
+    sqlite3_stmt *stmt = NULL;
+    *view = NULL;
+    if (!database || database->kind != H_DATABASE)
+        return ERROR_INVALID_HANDLE;
+    if (sqlite3_prepare16_v2(database->db, query, -1, &stmt, NULL) != SQLITE_OK)
+        return ERROR_BAD_QUERY_SYNTAX;
+    *view = (MSIHANDLE_DATA *)calloc(1, sizeof(MSIHANDLE_DATA));
+    (*view)->kind = H_VIEW;
+    (*view)->stmt = stmt;
+    return 0;
+}
+
+int MsiViewExecute(MSIHANDLE_DATA *view, void *record)
+{
+    (void)record;
+    if (!view || view->kind != H_VIEW)
+        return ERROR_INVALID_HANDLE;
+    sqlite3_reset(view->stmt);
+    return 0;
+}
+
+unsigned MsiViewFetch(MSIHANDLE_DATA *view, MSIHANDLE_DATA **record)
+{
+    int rc, i;
+    *record = NULL;
+    if (!view || view->kind != H_VIEW)
+        return ERROR_INVALID_HANDLE;
+    rc = sqlite3_step(view->stmt);
+    if (rc == SQLITE_DONE)
+        return ERROR_NO_MORE_ITEMS;
+    if (rc != SQLITE_ROW)
+        return ERROR_FUNCTION_FAILED;
+    *record = (MSIHANDLE_DATA *)calloc(1, sizeof(MSIHANDLE_DATA));
+    (*record)->kind = H_RECORD;
+    (*record)->count = sqlite3_column_count(view->stmt);
+    (*record)->fields = (WCHAR **)calloc((size_t)(*record)->count + 1, sizeof(WCHAR *));
+    for (i = 0; i < (*record)->count; i++) {
+        const void *text = sqlite3_column_text16(view->stmt, i);
+        (*record)->fields[i] = wdup(text ? text : (const void *)"", text ? (size_t)sqlite3_column_bytes16(view->stmt, i) : 0);
+    }
+    return 0;
+}
+
+/* Field 1 is the first column; the length is in characters, without the terminator. */
+int MsiRecordGetString(MSIHANDLE_DATA *record, int field, WCHAR *buffer, int *length)
+{
+    const WCHAR *value;
+    size_t n;
+    if (!record || record->kind != H_RECORD || !length)
+        return ERROR_INVALID_HANDLE;
+    value = (field >= 1 && field <= record->count) ? record->fields[field - 1] : NULL;
+    n = wlen(value);
+    if (!buffer || (size_t)*length <= n) {
+        *length = (int)n;
+        return ERROR_MORE_DATA;
+    }
+    if (n)
+        memcpy(buffer, value, n * sizeof(WCHAR));
+    buffer[n] = 0;
+    *length = (int)n;
+    return 0;
+}
+
+unsigned MsiCloseHandle(MSIHANDLE_DATA *handle)
+{
+    int i;
+    if (!handle)
+        return ERROR_INVALID_HANDLE;
+    if (handle->kind == H_DATABASE)
+        sqlite3_close(handle->db);
+    else if (handle->kind == H_VIEW)
+        sqlite3_finalize(handle->stmt);
+    else if (handle->kind == H_RECORD) {
+        for (i = 0; i < handle->count; i++)
+            free(handle->fields[i]);
+        free(handle->fields);
+    }
+    free(handle);
+    return 0;
+}
+
+static int uiLevel = 1; /* INSTALLUILEVEL_DEFAULT */
+
+int MsiSetInternalUI(int level, void **window)
+{
+    int previous = uiLevel;
+    (void)window;
+    uiLevel = level;
+    return previous;
+}
+
+/* What is installed lives in one SQLite file beside this library: installed-products.db,
+ * table Installed (ProductCode, UpgradeCode, ProductVersion). */
+static sqlite3 *open_state(void)
+{
+    Dl_info info;
+    char path[PATH_MAX];
+    char *slash;
+    sqlite3 *db = NULL;
+    if (!dladdr((void *)open_state, &info) || !info.dli_fname)
+        return NULL;
+    snprintf(path, sizeof(path), "%s", info.dli_fname);
+    slash = strrchr(path, '/');
+    snprintf(slash ? slash + 1 : path, sizeof(path) - (size_t)(slash ? slash + 1 - path : 0), "installed-products.db");
+    if (sqlite3_open(path, &db) != SQLITE_OK
+        || sqlite3_exec(db, "CREATE TABLE IF NOT EXISTS Installed (ProductCode TEXT PRIMARY KEY, UpgradeCode TEXT, ProductVersion TEXT)",
+                        NULL, NULL, NULL) != SQLITE_OK) {
+        sqlite3_close(db);
+        return NULL;
+    }
+    return db;
+}
+
+static char *package_property(sqlite3 *db, const char *name)
+{
+    sqlite3_stmt *stmt = NULL;
+    char *value = NULL;
+    if (sqlite3_prepare_v2(db, "SELECT Value FROM Property WHERE Property = ?", -1, &stmt, NULL) == SQLITE_OK) {
+        sqlite3_bind_text(stmt, 1, name, -1, SQLITE_STATIC);
+        if (sqlite3_step(stmt) == SQLITE_ROW && sqlite3_column_text(stmt, 0))
+            value = strdup((const char *)sqlite3_column_text(stmt, 0));
+    }
+    sqlite3_finalize(stmt);
+    return value;
+}
+
+/* Installs a package: records its ProductCode, UpgradeCode and ProductVersion as installed,
+ * in place of what was installed under the same UpgradeCode or ProductCode. */
+unsigned MsiInstallProduct(const WCHAR *package, const WCHAR *commandLine)
+{
+    char *path = utf8(package);
+    sqlite3 *db = open_package(path);
+    sqlite3 *state;
+    sqlite3_stmt *stmt = NULL;
+    char *productCode, *upgradeCode, *version;
+    unsigned rc = 0;
+    (void)commandLine;
+    free(path);
+    if (!db)
+        return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+    productCode = package_property(db, "ProductCode");
+    upgradeCode = package_property(db, "UpgradeCode");
+    version = package_property(db, "ProductVersion");
+    sqlite3_close(db);
+    if (!productCode) {
+        rc = ERROR_INSTALL_PACKAGE_INVALID;
+    } else if (!(state = open_state())) {
+        rc = ERROR_FUNCTION_FAILED;
+    } else {
+        if (sqlite3_prepare_v2(state, "DELETE FROM Installed WHERE UpgradeCode = ?1 OR ProductCode = ?2", -1, &stmt, NULL) == SQLITE_OK) {
+            sqlite3_bind_text(stmt, 1, upgradeCode ? upgradeCode : "", -1, SQLITE_STATIC);
+            sqlite3_bind_text(stmt, 2, productCode, -1, SQLITE_STATIC);
+            sqlite3_step(stmt);
+        }
+        sqlite3_finalize(stmt);
+        if (sqlite3_prepare_v2(state, "INSERT INTO Installed (ProductCode, UpgradeCode, ProductVersion) VALUES (?1, ?2, ?3)", -1, &stmt, NULL) != SQLITE_OK)
+            rc = ERROR_FUNCTION_FAILED;
+        else {
+            sqlite3_bind_text(stmt, 1, productCode, -1, SQLITE_STATIC);
+            sqlite3_bind_text(stmt, 2, upgradeCode, -1, SQLITE_STATIC);
+            sqlite3_bind_text(stmt, 3, version, -1, SQLITE_STATIC);
+            if (sqlite3_step(stmt) != SQLITE_DONE)
+                rc = ERROR_FUNCTION_FAILED;
+        }
+        sqlite3_finalize(stmt);
+        sqlite3_close(state);
+    }
+    free(productCode);
+    free(upgradeCode);
+    free(version);
+    return rc;
+}
+
+/* ---- SmartWarePatch.dll: the product's own helper --------------------------------------- */
+
+/* Patching the cached installer: nothing is cached here, so it succeeds. */
+BOOL Patch(void)
+{
+    return 1;
+}
+
+/* The installed version (UTF-16, freed by the caller's marshaller), empty when nothing is
+ * installed. */
+WCHAR *SmartWareVersion(void)
+{
+    sqlite3 *state = open_state();
+    sqlite3_stmt *stmt = NULL;
+    WCHAR *version = NULL;
+    if (state && sqlite3_prepare_v2(state, "SELECT ProductVersion FROM Installed WHERE ProductVersion IS NOT NULL LIMIT 1", -1, &stmt, NULL) == SQLITE_OK
+        && sqlite3_step(stmt) == SQLITE_ROW)
+        version = wdup(sqlite3_column_text16(stmt, 0), (size_t)sqlite3_column_bytes16(stmt, 0));
+    sqlite3_finalize(stmt);
+    sqlite3_close(state);
+    return version ? version : wdup("", 0);
 }

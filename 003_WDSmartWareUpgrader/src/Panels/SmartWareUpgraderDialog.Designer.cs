@@ -8,7 +8,6 @@ using WD_SmartWare_Upgrader.Utilities;
 using WD_SmartWare_Upgrader.Properties;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using WD_SmartWare_Upgrader.RevoWareUpgrader.Dialogs;
 
 namespace WD_SmartWare_Upgrader.Panels
 {
@@ -47,7 +46,7 @@ namespace WD_SmartWare_Upgrader.Panels
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SmartWareDialog));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SmartWareUpgraderDialog));
             this.layerPanel = new System.Windows.Forms.Panel();
             this.CaptionButtons = new WD_SmartWare_Upgrader.Controls.AppControlButtons();
             this.Title = new WD_SmartWare_Upgrader.Controls.NotificationLabel();
