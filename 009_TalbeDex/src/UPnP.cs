@@ -68,6 +68,18 @@ namespace TalbeDex
 
         public static string[] DiscoverDeviceTypes{ get; set; }
 
+        /// <summary>
+        /// Where the search goes: app setting SsdpSearchAddress, by default the broadcast address.
+        /// </summary>
+        static IPAddress SearchAddress
+        {
+            get
+            {
+                string address = System.Configuration.ConfigurationManager.AppSettings["SsdpSearchAddress"];
+                return String.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address);
+            }
+        }
+
         ///<summary> Called when a delayed discovery of a match is made, GUI/CROSSTHREAD SAFE </summary>
         public delegate void CombineDelegate(Device device);
         public static void OnCombine(Device device)
@@ -325,7 +337,7 @@ namespace TalbeDex
 
                 send_buffer = Encoding.ASCII.GetBytes(discovery_request);
 
-                IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, 1900);
+                IPEndPoint ep = new IPEndPoint(SearchAddress, 1900);
 
                 sock.SendTo(send_buffer, ep);
                 sock.SendTo(send_buffer, ep);

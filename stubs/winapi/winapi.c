@@ -602,3 +602,37 @@ WCHAR *SmartWareVersion(void)
     sqlite3_close(state);
     return version ? version : wdup("", 0);
 }
+
+/* ---- netapi32: a plain stand-in, share connections command other machines -------------- */
+
+/* Connecting to a share (level 2, credentials in the USE_INFO_2) is accepted. */
+unsigned NetUseAdd(const WCHAR *server, unsigned level, void *buffer, unsigned *parmError)
+{
+    (void)server; (void)buffer;
+    if (parmError)
+        *parmError = 0;
+    return level == 2 ? 0 : 124 /* ERROR_INVALID_LEVEL */;
+}
+
+unsigned NetUseDel(const WCHAR *server, const WCHAR *useName, unsigned force)
+{
+    (void)server; (void)useName; (void)force;
+    return 0;
+}
+
+/* No server is reached: no shares are listed. */
+unsigned NetShareEnum(const WCHAR *server, unsigned level, void **buffer, unsigned maxLength, unsigned *entriesRead,
+                      unsigned *totalEntries, unsigned *resume)
+{
+    (void)server; (void)level; (void)maxLength; (void)resume;
+    *buffer = NULL;
+    *entriesRead = 0;
+    *totalEntries = 0;
+    return 0;
+}
+
+unsigned NetApiBufferFree(void *buffer)
+{
+    free(buffer);
+    return 0;
+}
