@@ -265,6 +265,32 @@ namespace MIVIRIO
         }
 
         /// <summary>
+        /// Where a volume is mounted (its drive letter on Windows), or empty.
+        /// </summary>
+        public static string VolumeDriveLetter(string volume)
+        {
+            return VolumePathName(volume) ?? String.Empty;
+        }
+
+        public static string VolumeLabel(string volume)
+        {
+            string mount = VolumePathName(volume);
+            return (null == mount) ? String.Empty : new DriveInfo(mount).VolumeLabel;
+        }
+
+        public static Int64 TotalCapacity(string volume)
+        {
+            string mount = VolumePathName(volume);
+            return (null == mount) ? 0 : new DriveInfo(mount).TotalSize;
+        }
+
+        public static Int64 FreeCapacity(string volume)
+        {
+            string mount = VolumePathName(volume);
+            return (null == mount) ? 0 : new DriveInfo(mount).AvailableFreeSpace;
+        }
+
+        /// <summary>
         /// Rewrites a path on a local volume to the volume-name form, keeping the whole path after
         /// the volume name as ConvertSCE does; uuid:, UNC and volume-name paths, and paths on other
         /// drive types, come back as given.

@@ -636,3 +636,77 @@ unsigned NetApiBufferFree(void *buffer)
     free(buffer);
     return 0;
 }
+
+/* ---- msi: what is installed, from the state file that MsiInstallProduct writes ---------- */
+
+#define ERROR_UNKNOWN_PRODUCT 1605
+#define ERROR_UNKNOWN_PROPERTY 1608
+
+/* The index-th installed product of an upgrade code: its product code into a buffer of 39
+ * characters. */
+unsigned MsiEnumRelatedProducts(const WCHAR *upgradeCode, int reserved, int index, WCHAR *productCode)
+{
+    sqlite3 *state = open_state();
+    sqlite3_stmt *stmt = NULL;
+    char *code = utf8(upgradeCode);
+    unsigned rc = ERROR_NO_MORE_ITEMS;
+    (void)reserved;
+    if (state && code && sqlite3_prepare_v2(state, "SELECT ProductCode FROM Installed WHERE UpgradeCode = ?1 ORDER BY ProductCode LIMIT 1 OFFSET ?2", -1, &stmt, NULL) == SQLITE_OK) {
+        sqlite3_bind_text(stmt, 1, code, -1, SQLITE_STATIC);
+        sqlite3_bind_int(stmt, 2, index);
+        if (sqlite3_step(stmt) == SQLITE_ROW) {
+            size_t n = (size_t)sqlite3_column_bytes16(stmt, 0) / sizeof(WCHAR);
+            if (n > 38)
+                n = 38;
+            memcpy(productCode, sqlite3_column_text16(stmt, 0), n * sizeof(WCHAR));
+            productCode[n] = 0;
+            rc = 0;
+        }
+    }
+    sqlite3_finalize(stmt);
+    sqlite3_close(state);
+    free(code);
+    return rc;
+}
+
+/* The properties of an installed product that the state file holds: VersionString (its
+ * ProductVersion) and UpgradeCode. */
+int MsiGetProductInfo(const WCHAR *product, const WCHAR *property, WCHAR *value, int *length)
+{
+    sqlite3 *state = open_state();
+    sqlite3_stmt *stmt = NULL;
+    char *code = utf8(product);
+    char *name = utf8(property);
+    const char *column = NULL;
+    char sql[128];
+    int rc = ERROR_UNKNOWN_PRODUCT;
+    if (name && !strcmp(name, "VersionString"))
+        column = "ProductVersion";
+    else if (name && !strcmp(name, "UpgradeCode"))
+        column = "UpgradeCode";
+    snprintf(sql, sizeof(sql), "SELECT %s FROM Installed WHERE ProductCode = ?1", column ? column : "ProductCode");
+    if (state && code && sqlite3_prepare_v2(state, sql, -1, &stmt, NULL) == SQLITE_OK) {
+        sqlite3_bind_text(stmt, 1, code, -1, SQLITE_STATIC);
+        if (sqlite3_step(stmt) == SQLITE_ROW) {
+            const WCHAR *text = (const WCHAR *)sqlite3_column_text16(stmt, 0);
+            size_t n = text ? (size_t)sqlite3_column_bytes16(stmt, 0) / sizeof(WCHAR) : 0;
+            if (!column) {
+                rc = ERROR_UNKNOWN_PROPERTY;
+            } else if (!value || (size_t)*length <= n) {
+                *length = (int)n;
+                rc = ERROR_MORE_DATA;
+            } else {
+                if (n)
+                    memcpy(value, text, n * sizeof(WCHAR));
+                value[n] = 0;
+                *length = (int)n;
+                rc = 0;
+            }
+        }
+    }
+    sqlite3_finalize(stmt);
+    sqlite3_close(state);
+    free(code);
+    free(name);
+    return rc;
+}
