@@ -21,19 +21,6 @@ namespace Tests
             return item;
         }
 
-        private static T InManifest<T>(string path, Func<BackupManifest, T> query)
-        {
-            BackupManifest manifest = BackupManifestManager.Singleton.Lock(path);
-            try
-            {
-                return query(manifest);
-            }
-            finally
-            {
-                BackupManifestManager.Singleton.Unlock(manifest);
-            }
-        }
-
         /// <summary>Waits, at most 20 seconds, until the condition holds.</summary>
         private static bool Eventually(Func<bool> condition)
         {
@@ -72,8 +59,8 @@ namespace Tests
                 File.WriteAllText(Path.Combine(src, "Thumbs.db"), "no");
 
                 Assert.True(Eventually(() => File.Exists(Path.Combine(dst, "before.txt")) && File.Exists(Path.Combine(dst, "sub", "new.doc"))));
-                Assert.True(Eventually(() => InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
-                Assert.True(InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "before.txt"), dst + S)));
+                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
+                Assert.True(ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "before.txt"), dst + S)));
 
                 File.WriteAllText(Path.Combine(src, "before.txt"), "changed");
                 Assert.True(Eventually(() => File.ReadAllText(Path.Combine(dst, "before.txt")) == "changed"));
@@ -93,11 +80,11 @@ namespace Tests
                 string file = Path.Combine(src, "gone.txt");
                 new BackupFileWatch();
                 File.WriteAllText(file, "x");
-                Assert.True(Eventually(() => InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
+                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
 
                 File.Delete(file);
 
-                Assert.True(Eventually(() => !InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
+                Assert.True(Eventually(() => !ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
             }
         }
 
@@ -114,14 +101,14 @@ namespace Tests
                 new BackupFileWatch();
                 File.WriteAllText(file, "x");
 
-                Func<int> hresult = () => InManifest(src, m => m.GetBackupErrorItem(m.GetFileID(file)).hresult);
+                Func<int> hresult = () => ManifestTests.WithManifest(src, m => m.GetBackupErrorItem(m.GetFileID(file)).hresult);
                 Assert.True(Eventually(() => 0 != hresult()));
-                Assert.False(InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S)));
+                Assert.False(ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S)));
 
                 File.Delete(dst);
                 File.WriteAllText(file, "again");
 
-                Assert.True(Eventually(() => InManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S))));
+                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S))));
                 Assert.Equal(0, hresult());
                 Assert.Equal("again", File.ReadAllText(Path.Combine(dst, "data.txt")));
             }

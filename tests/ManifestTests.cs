@@ -34,7 +34,8 @@ namespace Tests
             return item;
         }
 
-        private static T WithManifest<T>(string path, Func<BackupManifest, T> action)
+        /// <summary>Runs a query on the manifest of the volume of a path, locked as its users lock it.</summary>
+        internal static T WithManifest<T>(string path, Func<BackupManifest, T> action)
         {
             BackupManifest manifest = BackupManifestManager.Singleton.Lock(path);
             try
