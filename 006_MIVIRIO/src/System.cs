@@ -34,7 +34,7 @@ namespace MIVIRIO
         /// <summary>
         /// The log sits in the app's data folder (ServiceHelper.SetAccess makes it):
         /// CommonApplicationData, "Contoso Storage", "BrateTix", file "BrateTix.log".
-        /// MaxSize is in megabytes; until it is set the log may grow to 10.
+        /// MaxSize is in megabytes (0: no limit); until it is set the log may grow to 10.
         /// </summary>
         protected EventLogger()
         {
@@ -60,7 +60,7 @@ namespace MIVIRIO
                         _writer = new StreamWriter(_file, true);
                         _writer.AutoFlush = true;
                     }
-                    else if (_writer.BaseStream.Length >= (long)_maxSize * 1024 * 1024)
+                    else if (_maxSize > 0 && _writer.BaseStream.Length >= (long)_maxSize * 1024 * 1024)
                     {
                         closeFile();
                         _writer = new StreamWriter(_file, false);
