@@ -9,10 +9,6 @@ namespace MIVIRIO
     public enum NetworkShareType : uint
     {
         DISK = 0,
-        PRINTQ = 1,
-        DEVICE = 2,
-        IPC = 3,
-        SPECIAL = 0x80000000,
     }
 
     /// <summary>

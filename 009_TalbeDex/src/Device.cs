@@ -6,8 +6,8 @@ using System.Xml.XPath;
 namespace TalbeDex
 {
     /// <summary>
-    /// A UPnP device: what the "device" element of its description says, and its address from
-    /// the description's location. Devices are ordered and equal by USN, the device's own part of
+    /// A UPnP device: its type, UDN and name from the "device" element of its description, and
+    /// its address from the description's location. Devices are ordered and equal by USN, the device's own part of
     /// the unique service name (the UDN, "uuid:..."), case ignored.
     /// </summary>
     public class Device : IComparable<Device>, IEquatable<Device>
@@ -36,12 +36,6 @@ namespace TalbeDex
             Type = Child(deviceNode, "deviceType");
             UDN = Child(deviceNode, "UDN");
             FriendlyName = Child(deviceNode, "friendlyName");
-            Manufacturer = Child(deviceNode, "manufacturer");
-            ModelName = Child(deviceNode, "modelName");
-            ModelNumber = Child(deviceNode, "modelNumber");
-            SerialNumber = Child(deviceNode, "serialNumber");
-            PresentationURL = Child(deviceNode, "presentationURL");
-            Location = locationUrl;
             IP = new Uri(locationUrl).Host;
             USN = UDN;
         }
@@ -69,12 +63,6 @@ namespace TalbeDex
         public string Type { get; set; }
         public string IP { get; set; }
         public string FriendlyName { get; set; }
-        public string Manufacturer { get; private set; }
-        public string ModelName { get; private set; }
-        public string ModelNumber { get; private set; }
-        public string SerialNumber { get; private set; }
-        public string PresentationURL { get; private set; }
-        public string Location { get; private set; }
 
         public int CompareTo(Device other)
         {

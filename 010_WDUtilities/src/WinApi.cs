@@ -44,18 +44,6 @@ namespace WDUtilities
         [Flags]
         public enum VER_SUITE : ushort
         {
-            SMALLBUSINESS = 0x0001,
-            ENTERPRISE = 0x0002,
-            BACKOFFICE = 0x0004,
-            TERMINAL = 0x0010,
-            SMALLBUSINESS_RESTRICTED = 0x0020,
-            EMBEDDEDNT = 0x0040,
-            DATACENTER = 0x0080,
-            SINGLEUSERTS = 0x0100,
-            PERSONAL = 0x0200,
-            BLADE = 0x0400,
-            STORAGE_SERVER = 0x2000,
-            COMPUTE_SERVER = 0x4000,
             WH_SERVER_ONLY = 0x8000,
         }
 
@@ -63,12 +51,7 @@ namespace WDUtilities
 
         public enum ProcessorArchitectureType : ushort
         {
-            INTEL = 0,
-            ARM = 5,
-            IA64 = 6,
             AMD64 = 9,
-            ARM64 = 12,
-            UNKNOWN = 0xFFFF,
         }
 
         public enum SystemMetric
@@ -78,20 +61,13 @@ namespace WDUtilities
 
         public enum ShowCommands
         {
-            SW_HIDE = 0,
             SW_SHOWNORMAL = 1,
-            SW_SHOWMINIMIZED = 2,
-            SW_SHOWMAXIMIZED = 3,
-            SW_SHOW = 5,
         }
 
         [Flags]
         public enum ShellExecuteMaskFlags : uint
         {
-            SEE_MASK_DEFAULT = 0x00000000,
             SEE_MASK_INVOKEIDLIST = 0x0000000C,
-            SEE_MASK_NOCLOSEPROCESS = 0x00000040,
-            SEE_MASK_NOZONECHECKS = 0x00800000,
         }
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]

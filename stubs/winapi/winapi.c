@@ -669,28 +669,21 @@ unsigned MsiEnumRelatedProducts(const WCHAR *upgradeCode, int reserved, int inde
     return rc;
 }
 
-/* The properties of an installed product that the state file holds: VersionString (its
- * ProductVersion) and UpgradeCode. */
+/* VersionString of an installed product: its ProductVersion in the state file. */
 int MsiGetProductInfo(const WCHAR *product, const WCHAR *property, WCHAR *value, int *length)
 {
     sqlite3 *state = open_state();
     sqlite3_stmt *stmt = NULL;
     char *code = utf8(product);
     char *name = utf8(property);
-    const char *column = NULL;
-    char sql[128];
+    int known = name && !strcmp(name, "VersionString");
     int rc = ERROR_UNKNOWN_PRODUCT;
-    if (name && !strcmp(name, "VersionString"))
-        column = "ProductVersion";
-    else if (name && !strcmp(name, "UpgradeCode"))
-        column = "UpgradeCode";
-    snprintf(sql, sizeof(sql), "SELECT %s FROM Installed WHERE ProductCode = ?1", column ? column : "ProductCode");
-    if (state && code && sqlite3_prepare_v2(state, sql, -1, &stmt, NULL) == SQLITE_OK) {
+    if (state && code && sqlite3_prepare_v2(state, "SELECT ProductVersion FROM Installed WHERE ProductCode = ?1", -1, &stmt, NULL) == SQLITE_OK) {
         sqlite3_bind_text(stmt, 1, code, -1, SQLITE_STATIC);
         if (sqlite3_step(stmt) == SQLITE_ROW) {
             const WCHAR *text = (const WCHAR *)sqlite3_column_text16(stmt, 0);
             size_t n = text ? (size_t)sqlite3_column_bytes16(stmt, 0) / sizeof(WCHAR) : 0;
-            if (!column) {
+            if (!known) {
                 rc = ERROR_UNKNOWN_PROPERTY;
             } else if (!value || (size_t)*length <= n) {
                 *length = (int)n;
