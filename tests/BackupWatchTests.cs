@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using System.Data.SQLite;
 using System.IO;
 using System.Threading;
 using BrateTix;
@@ -12,26 +12,18 @@ namespace Tests
     {
         private static readonly char S = Path.DirectorySeparatorChar;
 
-        private static BackupItem Item(string path, string name)
+        /// <summary>A count read from the manifest file of a path's volume through a connection of its own.</summary>
+        private static long OnDisk(string path, string sql)
         {
-            BackupItem item = new BackupItem();
-            item.path = path;
-            item.name = name;
-            item.fullPath = Path.Combine(path, name);
-            return item;
-        }
-
-        /// <summary>Waits, at most 20 seconds, until the condition holds.</summary>
-        private static bool Eventually(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (watch.Elapsed < TimeSpan.FromSeconds(20))
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
+                MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(MIVIRIO.VolumeInfo.PathAsVolume(path))) + ".db3");
+            using (SQLiteConnection c = new SQLiteConnection("Data Source = " + file + "; Read Only = True;"))
             {
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
+                c.Open();
+                SQLiteCommand cmd = c.CreateCommand();
+                cmd.CommandText = sql;
+                return Convert.ToInt64(cmd.ExecuteScalar());
             }
-            return condition();
         }
 
         private static string Setup(TempFolder t, out string dst)
@@ -52,18 +44,29 @@ namespace Tests
                 string src = Setup(t, out dst);
                 File.WriteAllText(Path.Combine(src, "before.txt"), "already there");
 
+                // A folder that arrives with a file in it, as a move or an unzip makes it.
+                string moved = Path.Combine(t.Path, "moved");
+                Directory.CreateDirectory(moved);
+                File.WriteAllText(Path.Combine(moved, "inside.txt"), "inside");
+
                 new BackupFileWatch();
                 Directory.CreateDirectory(Path.Combine(src, "sub"));
                 File.WriteAllText(Path.Combine(src, "sub", "new.doc"), "new");
                 File.WriteAllText(Path.Combine(src, "excluded.skip"), "no");
                 File.WriteAllText(Path.Combine(src, "Thumbs.db"), "no");
+                Directory.CreateDirectory(Path.Combine(src, "empty"));
+                Directory.Move(moved, Path.Combine(src, "moved"));
 
-                Assert.True(Eventually(() => File.Exists(Path.Combine(dst, "before.txt")) && File.Exists(Path.Combine(dst, "sub", "new.doc"))));
-                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
-                Assert.True(ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "before.txt"), dst + S)));
+                Assert.True(Programs.Until(() => File.Exists(Path.Combine(dst, "before.txt")) && File.Exists(Path.Combine(dst, "sub", "new.doc"))));
+                Assert.True(Programs.Until(() => Directory.Exists(Path.Combine(dst, "empty"))));
+                Assert.True(Programs.Until(() => File.Exists(Path.Combine(dst, "moved", "inside.txt"))));
+                Assert.True(Programs.Until(() => Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
+                Assert.True(Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "before.txt"), dst + S)));
+                // Once the controller is idle, what it recorded is on disk.
+                Assert.True(Programs.Until(() => 0 < OnDisk(src, "SELECT COUNT(1) FROM [Files] WHERE [FileName] = 'new.doc'")));
 
                 File.WriteAllText(Path.Combine(src, "before.txt"), "changed");
-                Assert.True(Eventually(() => File.ReadAllText(Path.Combine(dst, "before.txt")) == "changed"));
+                Assert.True(Programs.Until(() => File.ReadAllText(Path.Combine(dst, "before.txt")) == "changed"));
                 Thread.Sleep(500);
                 Assert.False(File.Exists(Path.Combine(dst, "excluded.skip")));
                 Assert.False(File.Exists(Path.Combine(dst, "Thumbs.db")));
@@ -80,11 +83,11 @@ namespace Tests
                 string file = Path.Combine(src, "gone.txt");
                 new BackupFileWatch();
                 File.WriteAllText(file, "x");
-                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
+                Assert.True(Programs.Until(() => Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "gone.txt"), dst + S))));
 
                 File.Delete(file);
 
-                Assert.True(Eventually(() => !ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "gone.txt"), dst + S))));
+                Assert.True(Programs.Until(() => !Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "gone.txt"), dst + S))));
             }
         }
 
@@ -101,14 +104,14 @@ namespace Tests
                 new BackupFileWatch();
                 File.WriteAllText(file, "x");
 
-                Func<int> hresult = () => ManifestTests.WithManifest(src, m => m.GetBackupErrorItem(m.GetFileID(file)).hresult);
-                Assert.True(Eventually(() => 0 != hresult()));
-                Assert.False(ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S)));
+                Func<int> hresult = () => Manifests.With(src, m => m.GetBackupErrorItem(m.GetFileID(file)).hresult);
+                Assert.True(Programs.Until(() => 0 != hresult()));
+                Assert.False(Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "data.txt"), dst + S)));
 
                 File.Delete(dst);
                 File.WriteAllText(file, "again");
 
-                Assert.True(Eventually(() => ManifestTests.WithManifest(src, m => m.IsFileInfoRecordedForDestination(Item(src, "data.txt"), dst + S))));
+                Assert.True(Programs.Until(() => Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "data.txt"), dst + S))));
                 Assert.Equal(0, hresult());
                 Assert.Equal("again", File.ReadAllText(Path.Combine(dst, "data.txt")));
             }

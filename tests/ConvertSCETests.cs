@@ -10,8 +10,17 @@ namespace Tests
     {
         private static readonly char S = Path.DirectorySeparatorChar;
 
+        /// <summary>A row of the old database: its table, then its values.</summary>
+        internal static object[] Row(string table, params object[] values)
+        {
+            object[] row = new object[values.Length + 1];
+            row[0] = table;
+            values.CopyTo(row, 1);
+            return row;
+        }
+
         /// <summary>Makes an old (SQL CE) rules database with the tables and columns ConvertSCE reads.</summary>
-        internal static void MakeOldDatabase(string file, IEnumerable<string> inserts)
+        internal static void MakeOldDatabase(string file, IEnumerable<object[]> rows)
         {
             using (SQLiteConnection c = new SQLiteConnection("Data Source = " + file + ";"))
             {
@@ -21,9 +30,16 @@ namespace Tests
                     + "CREATE TABLE Rules (Rule_ID int, Directory_ID bigint, Destination_ID bigint, Include bit, IncludeSubPaths bit, Enabled bit, IncludeAttributes int, ExcludeAttributes int);"
                     + "CREATE TABLE FileExtensions (Rule_ID int, Extension nvarchar(25), Include bit, IncludeAttributes int, ExcludeAttributes int);";
                 cmd.ExecuteNonQuery();
-                foreach (string sql in inserts)
+                foreach (object[] row in rows)
                 {
-                    cmd.CommandText = sql;
+                    string[] names = new string[row.Length - 1];
+                    cmd.Parameters.Clear();
+                    for (int i = 0; i < names.Length; i++)
+                    {
+                        names[i] = "@p" + i;
+                        cmd.Parameters.AddWithValue(names[i], row[i + 1]);
+                    }
+                    cmd.CommandText = String.Format("INSERT INTO {0} VALUES ({1})", row[0], String.Join(",", names));
                     cmd.ExecuteNonQuery();
                 }
             }
@@ -54,11 +70,6 @@ namespace Tests
             return rows;
         }
 
-        private static string Exe
-        {
-            get { return Path.Combine(Programs.OutputOf("002_ConvertSCE"), "ConvertSCE.exe"); }
-        }
-
         [Fact]
         public void ConvertsRulesDirectoriesAndExtensions()
         {
@@ -68,13 +79,13 @@ namespace Tests
                 string db = t.File("settings.db");
                 MakeOldDatabase(old, new[]
                 {
-                    "INSERT INTO Directories VALUES (1,-1,'uuid:0011" + S + "'),(2,1,'share" + S + "'),(3,2,'docs" + S + "')",
-                    "INSERT INTO Directories VALUES (4,-1,'" + S + S + "?" + S + "UNC" + S + "'),(5,4,'srv" + S + "'),(6,5,'backup" + S + "'),(7,6,'pc" + S + "')",
-                    "INSERT INTO Rules VALUES (10,3,7,1,1,1,0,6),(11,7,3,0,0,0,2,0)",
-                    "INSERT INTO FileExtensions VALUES (10,'*.SDB',1,0,0),(10,'*.doc',1,1,2),(11,'*.txt',0,0,0)",
+                    Row("Directories", 1, -1, "uuid:0011" + S), Row("Directories", 2, 1, "share" + S), Row("Directories", 3, 2, "docs" + S),
+                    Row("Directories", 4, -1, "" + S + S + "?" + S + "UNC" + S), Row("Directories", 5, 4, "srv" + S), Row("Directories", 6, 5, "backup" + S), Row("Directories", 7, 6, "pc" + S),
+                    Row("Rules", 10, 3, 7, 1, 1, 1, 0, 6), Row("Rules", 11, 7, 3, 0, 0, 0, 2, 0),
+                    Row("FileExtensions", 10, "*.SDB", 1, 0, 0), Row("FileExtensions", 10, "*.doc", 1, 1, 2), Row("FileExtensions", 11, "*.txt", 0, 0, 0),
                 });
 
-                Assert.Equal(0, Programs.Run(Exe, "\"" + old + "\" \"" + db + "\""));
+                Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
 
                 Assert.Equal(new[] { old, db }, File.ReadAllLines(old + "conversion.log"));
                 Assert.Equal(new[]
@@ -99,17 +110,18 @@ namespace Tests
                 string old = t.File("sync.eds");
                 string db = t.File("settings.db");
                 string[] parts = t.Path.Split(new[] { S }, StringSplitOptions.RemoveEmptyEntries);
-                List<string> inserts = new List<string> { "INSERT INTO Directories VALUES (1,-1,'" + S + "')" };
+                List<object[]> rows = new List<object[]> { Row("Directories", 1, -1, S.ToString()) };
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    inserts.Add(String.Format("INSERT INTO Directories VALUES ({0},{1},'{2}{3}')", i + 2, i + 1, parts[i], S));
+                    rows.Add(Row("Directories", i + 2, i + 1, parts[i] + S));
                 }
                 int last = parts.Length + 1;
-                inserts.Add(String.Format("INSERT INTO Directories VALUES (100,{0},'a{1}'),(101,{0},'b{1}')", last, S));
-                inserts.Add("INSERT INTO Rules VALUES (1,100,101,1,1,1,0,0)");
-                MakeOldDatabase(old, inserts);
+                rows.Add(Row("Directories", 100, last, "a" + S));
+                rows.Add(Row("Directories", 101, last, "b" + S));
+                rows.Add(Row("Rules", 1, 100, 101, 1, 1, 1, 0, 0));
+                MakeOldDatabase(old, rows);
 
-                Assert.Equal(0, Programs.Run(Exe, "\"" + old + "\" \"" + db + "\""));
+                Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
 
                 List<string> roots = Query(db, "SELECT DirectoryName FROM Directories WHERE Parent_Directory_ID = -1");
                 Assert.Single(roots);
@@ -126,7 +138,7 @@ namespace Tests
                 string old = t.File("missing.eds");
                 string db = t.File("settings.db");
 
-                Assert.Equal(0, Programs.Run(Exe, "\"" + old + "\" \"" + db + "\""));
+                Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
 
                 string[] log = File.ReadAllLines(old + "conversion.log");
                 Assert.Equal(old, log[0]);
@@ -145,11 +157,11 @@ namespace Tests
                 string db = t.File("settings.db");
                 MakeOldDatabase(old, new[]
                 {
-                    "INSERT INTO Directories VALUES (1,-1,'uuid:0011" + S + "'),(2,1,'share" + S + "'),(3,2,'a" + S + "'),(4,2,'b" + S + "')",
-                    "INSERT INTO Rules VALUES (1,3,4,1,1,1,0,0),(2,3,4,1,0,1,0,0)",
+                    Row("Directories", 1, -1, "uuid:0011" + S), Row("Directories", 2, 1, "share" + S), Row("Directories", 3, 2, "a" + S), Row("Directories", 4, 2, "b" + S),
+                    Row("Rules", 1, 3, 4, 1, 1, 1, 0, 0), Row("Rules", 2, 3, 4, 1, 0, 1, 0, 0),
                 });
 
-                Assert.Equal(0, Programs.Run(Exe, "\"" + old + "\" \"" + db + "\""));
+                Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
 
                 string log = File.ReadAllText(old + "conversion.log");
                 Assert.StartsWith(old + Environment.NewLine + db + Environment.NewLine, log);

@@ -22,32 +22,6 @@ namespace Tests
             return source;
         }
 
-        private static BackupItem Item(string path, string name, long bytes, long modified)
-        {
-            BackupItem item = new BackupItem();
-            item.path = path;
-            item.name = name;
-            item.fullPath = MIVIRIO.Path.Combine(path, name);
-            item.bytes = bytes;
-            item.lastWriteTime = modified;
-            item.attributes = (uint)System.IO.FileAttributes.Normal;
-            return item;
-        }
-
-        /// <summary>Runs a query on the manifest of the volume of a path, locked as its users lock it.</summary>
-        internal static T WithManifest<T>(string path, Func<BackupManifest, T> action)
-        {
-            BackupManifest manifest = BackupManifestManager.Singleton.Lock(path);
-            try
-            {
-                return action(manifest);
-            }
-            finally
-            {
-                BackupManifestManager.Singleton.Unlock(manifest);
-            }
-        }
-
         [Fact]
         public void RecordsABackupAndItsStatistics()
         {
@@ -56,18 +30,18 @@ namespace Tests
                 string destination;
                 string source = Setup(t, out destination);
                 string destRoot = MIVIRIO.Path.GetPathRoot(destination);
-                WithManifest(source, m =>
+                Manifests.With(source, m =>
                 {
-                    BackupItem doc = Item(source, "report.doc", 100, 1234);
+                    BackupItem doc = Manifests.Item(source, "report.doc", 100, 1234);
                     Assert.False(m.IsFileInfoRecordedForDestination(doc, destination));
                     m.SetFileInfoForDestination(doc, destination);
-                    m.SetFileInfoForDestination(Item(source, "song.mp3", 50, 99), destination);
+                    m.SetFileInfoForDestination(Manifests.Item(source, "song.mp3", 50, 99), destination);
                     // A second run of the same file updates its rows instead of adding more.
-                    m.SetFileInfoForDestination(Item(source, "report.doc", 300, 5678), destination);
+                    m.SetFileInfoForDestination(Manifests.Item(source, "report.doc", 300, 5678), destination);
 
                     Assert.True(m.IsFileInfoRecordedForDestination(doc, destination));
                     Assert.Equal(5678, m.GetFileModifiedDateTimeForDestination(doc, destination, 1));
-                    Assert.Equal(7, m.GetFileModifiedDateTimeForDestination(Item(source, "new.txt", 1, 7), destination, 7));
+                    Assert.Equal(7, m.GetFileModifiedDateTimeForDestination(Manifests.Item(source, "new.txt", 1, 7), destination, 7));
 
                     List<string> names = new List<string>();
                     using (IDataReader reader = m.GetLastBackedUpFiles(destination))
@@ -106,9 +80,9 @@ namespace Tests
                 string destination;
                 string source = Setup(t, out destination);
                 string destRoot = MIVIRIO.Path.GetPathRoot(destination);
-                WithManifest(source, m =>
+                Manifests.With(source, m =>
                 {
-                    BackupItem item = Item(source, "locked.xls", 10, 1);
+                    BackupItem item = Manifests.Item(source, "locked.xls", 10, 1);
                     m.SetFileErrorForDestination(item, destination, new UnauthorizedAccessException());
                     long fileID = m.GetFileID(item.fullPath);
                     BackupErrorItem error = m.GetBackupErrorItem(fileID);
@@ -152,10 +126,11 @@ namespace Tests
                 string destination;
                 string source = Setup(t, out destination);
                 string sub = Path.Combine(source, "sub");
-                WithManifest(source, m =>
+                string destRoot = MIVIRIO.Path.GetPathRoot(destination);
+                Manifests.With(source, m =>
                 {
-                    m.SetFileInfoForDestination(Item(sub, "a.txt", 1, 1), destination);
-                    m.SetFileInfoForDestination(Item(sub, "b.txt", 1, 1), destination);
+                    m.SetFileInfoForDestination(Manifests.Item(sub, "a.txt", 1, 1), destination);
+                    m.SetFileInfoForDestination(Manifests.Item(sub, "b.txt", 1, 1), destination);
 
                     long id = m.GetDirectoryID(sub);
                     Assert.NotEqual(-1, id);
@@ -166,9 +141,12 @@ namespace Tests
 
                     m.DeleteFile(Path.Combine(sub, "a.txt"));
                     Assert.Equal(new[] { "b.txt" }, m.GetDirectoryFiles(sub));
+                    // The deleted file's backup and statistics rows go with it.
+                    Assert.Equal(1, m.GetBackupCounts(destRoot).Files);
+                    Assert.Equal(1, m.GetStatistics(String.Empty, destRoot, null).FileFolderCount.Files);
 
                     m.DeleteFileInfoForDestination(destination);
-                    Assert.False(m.IsFileInfoRecordedForDestination(Item(sub, "b.txt", 1, 1), destination));
+                    Assert.False(m.IsFileInfoRecordedForDestination(Manifests.Item(sub, "b.txt", 1, 1), destination));
 
                     m.DeleteDirectory(source);
                     Assert.Equal(-1, m.GetDirectoryID(sub));

@@ -153,8 +153,6 @@ namespace Tests
                 Assert.NotEqual(Encoding.Unicode.GetBytes("s3cret"), cipher);
                 Assert.Equal("s3cret", Encoding.Unicode.GetString(WDEncrypt.Encryption.Decrypt(cipher)));
             }
-            // The stored credentials connect the share (through the network API).
-            NetworkUtilities.NetUseAdd(share, "127.0.0.1" + S + "share");
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Tests
         /// <summary>Writes the rules into an old database, runs ConvertSCE on it and puts the result where RulesDatabase points.</summary>
         public static void Write(TempFolder t, params OldRule[] rules)
         {
-            List<string> sql = new List<string>();
+            List<object[]> rows = new List<object[]>();
             Dictionary<string, int> ids = new Dictionary<string, int>();
             Func<string, int> directory = p =>
             {
@@ -58,7 +58,7 @@ namespace Tests
                     {
                         id = ids.Count + 1;
                         ids[key] = id;
-                        sql.Add(String.Format("INSERT INTO Directories VALUES ({0},{1},'{2}')", id, parent, segment.Replace("'", "''")));
+                        rows.Add(ConvertSCETests.Row("Directories", id, parent, segment));
                     }
                     parent = id;
                 }
@@ -67,17 +67,17 @@ namespace Tests
             for (int i = 0; i < rules.Length; i++)
             {
                 OldRule r = rules[i];
-                sql.Add(String.Format("INSERT INTO Rules VALUES ({0},{1},{2},{3},{4},1,{5},{6})", i + 1, directory(r.Source), directory(r.Destination),
-                    r.Include ? 1 : 0, r.IncludeSubPaths ? 1 : 0, r.IncludeAttributes, r.ExcludeAttributes));
+                rows.Add(ConvertSCETests.Row("Rules", i + 1, directory(r.Source), directory(r.Destination),
+                    r.Include ? 1 : 0, r.IncludeSubPaths ? 1 : 0, 1, r.IncludeAttributes, r.ExcludeAttributes));
                 foreach (string e in r.Extensions)
-                    sql.Add(String.Format("INSERT INTO FileExtensions VALUES ({0},'{1}',1,0,0)", i + 1, e));
+                    rows.Add(ConvertSCETests.Row("FileExtensions", i + 1, e, 1, 0, 0));
                 foreach (string e in r.ExcludedExtensions)
-                    sql.Add(String.Format("INSERT INTO FileExtensions VALUES ({0},'{1}',0,0,0)", i + 1, e));
+                    rows.Add(ConvertSCETests.Row("FileExtensions", i + 1, e, 0, 0, 0));
             }
             string old = t.File("rules.eds");
             string db = t.File("rules.db");
-            ConvertSCETests.MakeOldDatabase(old, sql);
-            Assert.Equal(0, Programs.Run(Path.Combine(Programs.OutputOf("002_ConvertSCE"), "ConvertSCE.exe"), "\"" + old + "\" \"" + db + "\""));
+            ConvertSCETests.MakeOldDatabase(old, rows);
+            Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
             Assert.True(File.Exists(db), File.ReadAllText(old + "conversion.log"));
             File.Copy(db, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rules.db"), true);
         }

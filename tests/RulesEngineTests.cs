@@ -70,39 +70,3 @@ namespace Tests
         }
     }
 }
-
-namespace Tests
-{
-    public class MivirioPathTests
-    {
-        private static readonly char S = System.IO.Path.DirectorySeparatorChar;
-
-        [Fact]
-        public void RootsOfEachFormAndTokens()
-        {
-            Assert.Equal("uuid:42" + S + "share" + S, MIVIRIO.Path.GetPathRoot("uuid:42" + S + "share" + S + "a" + S + "b.txt"));
-            string unc = "" + S + S + "?" + S + "UNC" + S;
-            Assert.Equal(unc + "srv" + S + "share" + S, MIVIRIO.Path.GetPathRoot(unc + "srv" + S + "share" + S + "a"));
-            Assert.Equal(new[] { "uuid:42" + S + "share" + S, "a", "b.txt" }, MIVIRIO.Path.Tokenize("uuid:42" + S + "share" + S + "a" + S + "b.txt"));
-            Assert.Equal(new[] { "server", "share" }, MIVIRIO.Path.Tokenize("server" + S + "share"));
-            Assert.Equal("uuid:42" + S + "share" + S + "a", MIVIRIO.Path.GetDirectoryName("uuid:42" + S + "share" + S + "a" + S + "b.txt"));
-            Assert.Equal("b.txt", MIVIRIO.Path.GetFileName("uuid:42" + S + "share" + S + "a" + S + "b.txt"));
-            Assert.Equal("a" + S + "b", MIVIRIO.Path.Combine("a" + S, S + "b"));
-        }
-
-        [Fact]
-        public void PathsOnOneVolumeShareOneVolumeRoot()
-        {
-            using (TempFolder t = new TempFolder())
-            {
-                string a = VolumeInfo.PathAsVolume(t.File("a.txt"));
-                string b = VolumeInfo.PathAsVolume(System.IO.Path.Combine(t.Path, "sub", "b.txt"));
-                string root = MIVIRIO.Path.GetPathRoot(a);
-                Assert.Matches(@"Volume\{[0-9a-f-]+\}" + S + "$", root);
-                Assert.Equal(root, MIVIRIO.Path.GetPathRoot(b));
-                Assert.EndsWith(t.Path.TrimStart(S) + S + "a.txt", a);
-                Assert.Equal(a, VolumeInfo.PathAsVolume(a));
-            }
-        }
-    }
-}

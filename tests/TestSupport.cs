@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using BrateTix;
 
 namespace Tests
 {
@@ -28,23 +30,38 @@ namespace Tests
 
     public static class Programs
     {
+        /// <summary>The root of the repository, three folders above the test run's output folder.</summary>
+        public static string Root
+        {
+            get { return System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..")); }
+        }
+
         /// <summary>The output folder of a part, built in the same configuration as the tests.</summary>
         public static string OutputOf(string part)
         {
-            string testDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar);
-            string configuration = System.IO.Path.GetFileName(testDir);
-            string root = System.IO.Path.GetFullPath(System.IO.Path.Combine(testDir, "..", "..", ".."));
-            return System.IO.Path.Combine(root, part, "bin", configuration);
+            string configuration = System.IO.Path.GetFileName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+            return System.IO.Path.Combine(Root, part, "bin", configuration);
         }
 
-        /// <summary>Runs an exe under mono and gives its exit code.</summary>
-        public static int Run(string exe, string arguments, int timeoutMs = 120000)
+        public static string ConvertSCE
+        {
+            get { return System.IO.Path.Combine(OutputOf("002_ConvertSCE"), "ConvertSCE.exe"); }
+        }
+
+        /// <summary>Starts an exe under mono from its own folder, as the README starts it.</summary>
+        public static Process Start(string exe, string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", String.Format("\"{0}\" {1}", exe, arguments));
             info.UseShellExecute = false;
             info.WorkingDirectory = System.IO.Path.GetDirectoryName(exe);
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process p = Process.Start(info))
+            return Process.Start(info);
+        }
+
+        /// <summary>Runs an exe under mono and gives its exit code.</summary>
+        public static int Run(string exe, string arguments, int timeoutMs = 120000)
+        {
+            using (Process p = Start(exe, arguments))
             {
                 if (!p.WaitForExit(timeoutMs))
                 {
@@ -52,6 +69,48 @@ namespace Tests
                     throw new TimeoutException(exe);
                 }
                 return p.ExitCode;
+            }
+        }
+
+        /// <summary>Waits, at most 30 seconds, until the condition holds.</summary>
+        public static bool Until(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(30))
+            {
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+    }
+
+    public static class Manifests
+    {
+        public static BackupItem Item(string path, string name, long bytes = 0, long modified = 0)
+        {
+            BackupItem item = new BackupItem();
+            item.path = path;
+            item.name = name;
+            item.fullPath = MIVIRIO.Path.Combine(path, name);
+            item.bytes = bytes;
+            item.lastWriteTime = modified;
+            item.attributes = (uint)System.IO.FileAttributes.Normal;
+            return item;
+        }
+
+        /// <summary>Runs a query on the manifest of the volume of a path, locked as its users lock it.</summary>
+        public static T With<T>(string path, Func<BackupManifest, T> action)
+        {
+            BackupManifest manifest = BackupManifestManager.Singleton.Lock(path);
+            try
+            {
+                return action(manifest);
+            }
+            finally
+            {
+                BackupManifestManager.Singleton.Unlock(manifest);
             }
         }
     }

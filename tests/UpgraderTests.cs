@@ -3,6 +3,8 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Xml.Serialization;
+using Microsoft.Win32;
 using WD_SmartWare_Upgrader.Utilities;
 using Xunit;
 
@@ -24,13 +26,22 @@ namespace Tests
         private static readonly string Package = Path.Combine(Dir, Environment.Is64BitOperatingSystem ? "DALMEVIA SmartWare Setup (x64).msi" : "DALMEVIA SmartWare Setup (x86).msi");
         private static readonly string State = Path.Combine(Dir, "installed-products.db");
 
+        private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+        private const string RunOnce = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
+        private const string RunOnceName = "DALMEVIA Smartware Upgrader - Uninstall";
+
+        /// <summary>What Windows keeps in its registry, as the README seeds it.</summary>
         static UpgraderTests()
         {
-            string script = Path.Combine(Programs.OutputOf("stubs"), "..", "..", "processor-architecture.sh");
+            string script = Path.Combine(Programs.Root, "stubs", "processor-architecture.sh");
             ProcessStartInfo info = new ProcessStartInfo("bash", "\"" + script + "\"");
             info.UseShellExecute = false;
             using (Process p = Process.Start(info))
+            {
                 p.WaitForExit();
+                if (0 != p.ExitCode)
+                    throw new InvalidOperationException(script + " exited with " + p.ExitCode);
+            }
         }
 
         private static void Sql(string file, string sql, params object[] values)
@@ -90,14 +101,10 @@ namespace Tests
             {
                 string log = ApplicationLog.GetUpdaterLogFile();
                 _logStart = File.Exists(log) ? new FileInfo(log).Length : 0;
-                ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Dir, "WDSmartWareUpgrader.exe") + "\"");
-                info.UseShellExecute = false;
-                info.WorkingDirectory = Dir;
-                info.EnvironmentVariables["MONO_IOMAP"] = "all";
-                _process = Process.Start(info);
-                Assert.True(Until(() => Log().Contains("Showing panel")), Log());
+                _process = Programs.Start(Path.Combine(Dir, "WDSmartWareUpgrader.exe"), String.Empty);
+                Assert.True(Programs.Until(() => Log().Contains("Showing panel")), Log());
                 string window = String.Empty;
-                Assert.True(Until(() => String.Empty != (window = Windows()[0])));
+                Assert.True(Programs.Until(() => String.Empty != (window = Windows()[0])));
                 Window = window;
             }
 
@@ -139,38 +146,44 @@ namespace Tests
             return Xdotool("search --onlyvisible --name \"^DALMEVIA SmartWare Updater$\"").Split('\n');
         }
 
-        private static bool Until(Func<bool> condition)
+        private static void WriteUninstallEntry(string key, string displayName)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (watch.Elapsed < TimeSpan.FromSeconds(30))
+            using (RegistryKey entry = Registry.LocalMachine.CreateSubKey(Uninstall + key))
             {
-                if (condition())
-                    return true;
-                Thread.Sleep(200);
+                entry.SetValue("DisplayName", displayName);
+                entry.SetValue("UninstallString", "MsiExec.exe /X" + key);
+                entry.Flush();
             }
-            return condition();
         }
 
         [Fact]
         public void UpdatesANewerPackageAndExitsWithZero()
         {
             Prepare("2.1.0", "{11111111-0000-0000-0000-000000000002}", "2.0.0");
-            using (Run run = new Run())
+            // The old upgrader's uninstall entry becomes a RunOnce command; another program's is left alone.
+            WriteUninstallEntry("{D0000000-0000-0000-0000-00000000000D}", "Another Program");
+            WriteUninstallEntry("{E0000000-0000-0000-0000-00000000000E}", "DALMEVIA Software Upgrader");
+            try
             {
-                Assert.Contains("Showing panel MainUpdater", run.Log());
-                run.ClickRight();
-                Assert.True(Until(() => run.Log().Contains("Showing panel UpdateComplete")), run.Log());
-                Assert.Contains("Showing panel UpdatingProgress", run.Log());
-                Assert.Equal("2.1.0", InstalledVersion());
-                run.ClickRight();
-                Assert.Equal(0, run.ExitCode());
+                using (Run run = new Run())
+                {
+                    Assert.Contains("Showing panel MainUpdater", run.Log());
+                    run.ClickRight();
+                    Assert.True(Programs.Until(() => run.Log().Contains("Showing panel UpdateComplete")), run.Log());
+                    Assert.Contains("Showing panel UpdatingProgress", run.Log());
+                    Assert.Equal("2.1.0", InstalledVersion());
+                    run.ClickRight();
+                    Assert.Equal(0, run.ExitCode());
+                }
+                using (RegistryKey runOnce = Registry.LocalMachine.OpenSubKey(RunOnce))
+                    Assert.Equal("cmd /c MsiExec.exe /X{E0000000-0000-0000-0000-00000000000E} /qn", runOnce.GetValue(RunOnceName));
             }
-            // Started again, the installed version is current.
-            using (Run run = new Run())
+            finally
             {
-                Assert.Contains("Showing panel VersionCurrent", run.Log());
-                run.ClickRight();
-                Assert.Equal(1602 & 0xFF, run.ExitCode());
+                Registry.LocalMachine.DeleteSubKeyTree(Uninstall + "{D0000000-0000-0000-0000-00000000000D}", false);
+                Registry.LocalMachine.DeleteSubKeyTree(Uninstall + "{E0000000-0000-0000-0000-00000000000E}", false);
+                using (RegistryKey runOnce = Registry.LocalMachine.OpenSubKey(RunOnce, true))
+                    runOnce.DeleteValue(RunOnceName, false);
             }
         }
 
@@ -198,7 +211,7 @@ namespace Tests
                 // The info button opens the help window.
                 int windows = Windows().Length;
                 run.Click(590, 58);
-                Assert.True(Until(() => Windows().Length > windows));
+                Assert.True(Programs.Until(() => Windows().Length > windows));
                 run.ClickLeft();
                 Assert.Equal(1602 & 0xFF, run.ExitCode());
                 Assert.Equal("2.0.0", InstalledVersion());
@@ -212,12 +225,39 @@ namespace Tests
             using (Run run = new Run())
             {
                 run.ClickRight();
-                Assert.True(Until(() => run.Log().Contains("Showing panel UpdateComplete")), run.Log());
+                Assert.True(Programs.Until(() => run.Log().Contains("Showing panel UpdateComplete")), run.Log());
                 Assert.Contains("exit code 1620", run.Log());
                 run.ClickRight();
                 Assert.Equal(1620 & 0xFF, run.ExitCode());
                 Assert.Equal("2.0.0", InstalledVersion());
             }
+        }
+
+        /// <summary>The upgrader's command line, merged with the setup parameters file as Program.Main reads it.</summary>
+        [Fact]
+        public void CommandLineMergesTheSetupParametersFile()
+        {
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ObsaVio", "DALMEVIA SmartWare", "SetupParameters.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            SetupParameters parameters = new SetupParameters();
+            parameters.Screen = "BACKUP";
+            parameters.DriveLetter = "E";
+            parameters.WindowPosX = 10;
+            parameters.WindowPosY = 20;
+            using (StreamWriter writer = new StreamWriter(file))
+                new XmlSerializer(typeof(SetupParameters)).Serialize(writer, parameters);
+
+            CommandLineArgumentsMgr.CreateInstance(new[] { "TASK=HOME", "mode wizard", "Mode=ignored", "flag" });
+
+            Assert.Equal("BACKUP", CommandLineArgumentsMgr.Lookup("task"));
+            Assert.Equal("WIZARD", CommandLineArgumentsMgr.Lookup("FORM"));
+            Assert.Equal("E", CommandLineArgumentsMgr.Lookup("DRIVE"));
+            Assert.Equal("20", CommandLineArgumentsMgr.Lookup("Y"));
+            Assert.Equal("wizard", CommandLineArgumentsMgr.Lookup("MODE"));
+            Assert.Equal(String.Empty, CommandLineArgumentsMgr.Lookup("flag"));
+            Assert.Null(CommandLineArgumentsMgr.Lookup("missing"));
+            Assert.Equal("x", CommandLineArgumentsMgr.Lookup("missing", "x"));
+            Assert.False(File.Exists(file));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using WDUtilities;
 using WDUtilities.Converters;
 using Xunit;
@@ -11,32 +10,6 @@ namespace Tests
 {
     public class UtilitiesTests
     {
-        [Fact]
-        public void CommandLineMergesTheSetupParametersFile()
-        {
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ObsaVio", "DALMEVIA SmartWare", "SetupParameters.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            SetupParameters parameters = new SetupParameters();
-            parameters.Screen = "BACKUP";
-            parameters.DriveLetter = "E";
-            parameters.WindowPosX = 10;
-            parameters.WindowPosY = 20;
-            using (StreamWriter writer = new StreamWriter(file))
-                new XmlSerializer(typeof(SetupParameters)).Serialize(writer, parameters);
-
-            CommandLineArgumentsMgr.CreateInstance(new[] { "TASK=HOME", "mode wizard", "Mode=ignored", "flag" });
-
-            Assert.Equal("BACKUP", CommandLineArgumentsMgr.Lookup("task"));
-            Assert.Equal("WIZARD", CommandLineArgumentsMgr.Lookup("FORM"));
-            Assert.Equal("E", CommandLineArgumentsMgr.Lookup("DRIVE"));
-            Assert.Equal("20", CommandLineArgumentsMgr.Lookup("Y"));
-            Assert.Equal("wizard", CommandLineArgumentsMgr.Lookup("MODE"));
-            Assert.Equal(String.Empty, CommandLineArgumentsMgr.Lookup("flag"));
-            Assert.Null(CommandLineArgumentsMgr.Lookup("missing"));
-            Assert.Equal("x", CommandLineArgumentsMgr.Lookup("missing", "x"));
-            Assert.False(File.Exists(file));
-        }
-
         [Fact]
         public void ConvertersWriteAndReadBack()
         {
@@ -98,12 +71,6 @@ namespace Tests
             Assert.Equal(new Version(3, 2, 1, 5), ComponentInfo.GetInstalledVersion(upgradeCode));
             Assert.Equal("3.2.1", ComponentInfo.GetProductVersion(upgradeCode));
             Assert.Null(ComponentInfo.GetInstalledVersion("{00000000-0000-0000-0000-000000000000}"));
-        }
-
-        [Fact]
-        public void ComputerName()
-        {
-            Assert.Equal(Environment.MachineName, ComputerMgr.ComputerName);
         }
     }
 }

@@ -9,7 +9,7 @@ using WDUtilities;
 /// Carries out backup items in order on one worker thread: Backup and Modify copy the file (or
 /// make the folder) into each destination folder, opCopyIfNewer only when the file is newer
 /// than the source volume's manifest records; Delete removes what the manifest recorded. Each
-/// outcome is recorded in the manifest.
+/// outcome is recorded in the manifest, and the manifests are committed when the queue runs empty.
 /// </summary>
 public class BackupController
 {
@@ -61,10 +61,24 @@ public class BackupController
             try
             {
                 Process(item);
+                // What was recorded is on disk once the queue runs empty.
+                if (0 == Count)
+                    BackupManifestManager.Singleton.CommitAll();
             }
             catch (Exception ex)
             {
                 MIVIRIO.EventLogger.Singleton.LogError("BackupController::Process", String.Format("{0} - {1}", item.fullPath, ex));
+            }
+        }
+    }
+
+    private int Count
+    {
+        get
+        {
+            lock (_queue)
+            {
+                return _queue.Count;
             }
         }
     }
@@ -96,7 +110,7 @@ public class BackupController
             {
                 if (item.isFolder)
                 {
-                    System.IO.Directory.CreateDirectory(destination);
+                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(destination, MIVIRIO.Path.GetFileName(item.fullPath.TrimEnd(System.IO.Path.DirectorySeparatorChar))));
                     continue;
                 }
                 FileInfo source = new FileInfo(item.fullPath);

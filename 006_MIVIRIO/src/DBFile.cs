@@ -23,13 +23,11 @@ namespace MIVIRIO
         private string _fileName;
 
         /// <summary>
-        /// A relative file name is kept in the app's data folder (CommonApplicationData,
-        /// "Contoso Storage", "BrateTix"), beside the event log.
+        /// A relative file name is kept in the app's data folder, beside the event log.
         /// </summary>
         protected void Init(string fileName)
         {
-            _fileName = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage"), "BrateTix"), fileName);
+            _fileName = System.IO.Path.Combine(EventLogger.DataFolder, fileName);
         }
 
         protected SQLiteTransaction Transaction

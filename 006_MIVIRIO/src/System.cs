@@ -32,16 +32,21 @@ namespace MIVIRIO
         protected StreamWriter _writer;
 
         /// <summary>
-        /// The log sits in the app's data folder (ServiceHelper.SetAccess makes it):
-        /// CommonApplicationData, "Contoso Storage", "BrateTix", file "BrateTix.log".
-        /// MaxSize is in megabytes (0: no limit); until it is set the log may grow to 10.
+        /// The app's data folder (ServiceHelper.SetAccess makes it): CommonApplicationData,
+        /// "Contoso Storage", "BrateTix". It holds the log and the manifests.
+        /// </summary>
+        internal static readonly string DataFolder = System.IO.Path.Combine(System.IO.Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage"), "BrateTix");
+
+        /// <summary>
+        /// The log is "BrateTix.log" in the data folder. MaxSize is in megabytes (0: no limit);
+        /// until it is set the log may grow to 10.
         /// </summary>
         protected EventLogger()
         {
             _lock = new object();
             _maxSize = 10;
-            _file = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage"), "BrateTix"), "BrateTix.log");
+            _file = System.IO.Path.Combine(DataFolder, "BrateTix.log");
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using MIVIRIO;
+using Path = System.IO.Path;
 
 /// <summary>
 /// Holds one category's extension list, kept sorted with the case-insensitive comparer so lookups
@@ -43,7 +44,7 @@ internal class Category : ICategory, IXmlSerializable
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
       // Adds a separator only when the directory name lacks one, so the configured file name is
       // joined cleanly.
-      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) path.Append(System.IO.Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) path.Append(Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings[appKey]);
 
       EventLogger.Singleton.LogInformation("Category::SaveXML", path.ToString());
@@ -81,7 +82,7 @@ internal class Category : ICategory, IXmlSerializable
     {
       FileInfo fileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) path.Append(System.IO.Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) path.Append(Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings[appKey]);
 
       EventLogger.Singleton.LogInformation("Category::LoadXML", path.ToString());

@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using MIVIRIO;
+using Path = System.IO.Path;
 
 [XmlRoot("FileFolderBlacklist")]
 public partial class FileFolderBlacklist : IXmlSerializable
@@ -59,8 +60,8 @@ public partial class FileFolderBlacklist : IXmlSerializable
       FileInfo fileInfo = 
           new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) 
-        path.Append(System.IO.Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) 
+        path.Append(Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings["Blacklist"]);
 
       EventLogger.Singleton.LogInformation(
@@ -96,8 +97,8 @@ public partial class FileFolderBlacklist : IXmlSerializable
     {
       FileInfo fileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
       StringBuilder path = new StringBuilder(fileInfo.DirectoryName);
-      if (!fileInfo.DirectoryName.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) 
-        path.Append(System.IO.Path.DirectorySeparatorChar);
+      if (!fileInfo.DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString())) 
+        path.Append(Path.DirectorySeparatorChar);
       path.Append(ConfigurationSettings.AppSettings["Blacklist"]);
 
       EventLogger.Singleton.LogInformation(

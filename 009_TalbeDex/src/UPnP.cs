@@ -75,7 +75,7 @@ namespace TalbeDex
         {
             get
             {
-                string address = System.Configuration.ConfigurationManager.AppSettings["SsdpSearchAddress"];
+                string address = System.Configuration.ConfigurationSettings.AppSettings["SsdpSearchAddress"];
                 return String.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address);
             }
         }

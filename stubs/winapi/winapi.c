@@ -2,8 +2,9 @@
  * Stand-in for the Windows DLLs that the project calls through [DllImport] (kernel32,
  * advapi32, gdi32, shell32, msi, SmartWarePatch.dll, ...). None exists on this machine; each
  * function here does the work from its input where the host can (a volume from the path, the
- * administrators from the real user id, an MSI view by running its SQL), or, where the host is
- * a device, a renderer or the OS's own UI, is a plain stand-in that lets the code run.
+ * administrators from the real user id, the registry from Mono's store, an MSI view by running
+ * its SQL), or, where the host is a device, a renderer or the OS's own UI, is a plain stand-in
+ * that lets the code run.
  * Bound to the DLL names with Mono's dllmap in each program's or library's config.
  * Strings are the ANSI (UTF-8) forms unless a function says otherwise.
  */
@@ -11,12 +12,88 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
+#include <ctype.h>
+#include <stdint.h>
 #include <limits.h>
+#include <unistd.h>
+#include <dirent.h>
+#include <iconv.h>
 #include <sys/stat.h>
 #include <dlfcn.h>
+#include <sqlite3.h>
 
 typedef int BOOL;
 typedef unsigned int UINT;
+typedef unsigned short WCHAR;
+
+/* ---- UTF-16 strings --------------------------------------------------------------------- */
+
+static size_t wlen(const WCHAR *s)
+{
+    size_t n = 0;
+    while (s && s[n])
+        n++;
+    return n;
+}
+
+/* UTF-16 to UTF-8, into a new buffer. */
+static char *utf8(const WCHAR *s)
+{
+    size_t n = wlen(s), i, o = 0;
+    char *out = (char *)malloc(n * 3 + 1);
+    if (!out)
+        return NULL;
+    for (i = 0; i < n; i++) {
+        unsigned c = s[i];
+        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n) {
+            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+        }
+        if (c < 0x80) {
+            out[o++] = (char)c;
+        } else if (c < 0x800) {
+            out[o++] = (char)(0xC0 | (c >> 6));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        } else if (c < 0x10000) {
+            out[o++] = (char)(0xE0 | (c >> 12));
+            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        } else {
+            out[o++] = (char)(0xF0 | (c >> 18));
+            out[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
+            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    out[o] = 0;
+    return out;
+}
+
+static WCHAR *wdup(const void *s, size_t bytes)
+{
+    WCHAR *out = (WCHAR *)malloc(bytes + sizeof(WCHAR));
+    if (out) {
+        memcpy(out, s, bytes);
+        out[bytes / sizeof(WCHAR)] = 0;
+    }
+    return out;
+}
+
+/* UTF-8 to UTF-16 (little-endian, as on x86 and Arm), into a new buffer; count gets its
+ * characters. */
+static WCHAR *utf16(const char *s, size_t *count)
+{
+    size_t in = strlen(s), out = in * sizeof(WCHAR);
+    WCHAR *result = (WCHAR *)calloc(in + 1, sizeof(WCHAR));
+    char *from = (char *)s, *to = (char *)result;
+    iconv_t cd = iconv_open("UTF-16LE", "UTF-8");
+    if (cd != (iconv_t)-1) {
+        iconv(cd, &from, &in, &to, &out);
+        iconv_close(cd);
+    }
+    *count = result ? (size_t)((WCHAR *)to - result) : 0;
+    return result;
+}
 
 /* ---- kernel32: volumes ------------------------------------------------------------------ */
 
@@ -217,8 +294,6 @@ BOOL DeleteDC(void *hdc)
 
 /* ---- advapi32: the administrators are the real user id 0 -------------------------------- */
 
-#include <unistd.h>
-
 typedef struct { unsigned char authority[6]; unsigned char count; int sub[8]; } SID;
 
 BOOL AllocateAndInitializeSid(const unsigned char *authority, unsigned char count, int s0, int s1, int s2,
@@ -253,52 +328,230 @@ void *FreeSid(SID *sid)
     return NULL;
 }
 
-/* The native registry: a plain stand-in that has no keys (Mono's managed registry is separate). */
+/* ---- advapi32: the registry, read from Mono's own store ---------------------------------
+ * Mono keeps HKEY_LOCAL_MACHINE in folders under its machine store (MONO_REGISTRY_PATH, else
+ * "registry" in Mono's configuration folder, as Mono's managed Registry finds it): one folder
+ * a key, its name in lower case, and the key's values in its values.xml. A key handle is its
+ * folder's path. Reading only; the 32-bit view flag has no meaning there. */
 #define ERROR_FILE_NOT_FOUND 2
 #define ERROR_INVALID_HANDLE 6
+#define ERROR_MORE_DATA 234
 #define ERROR_NO_MORE_ITEMS 259
+#define ERROR_UNSUPPORTED_TYPE 1630
+#define HKEY_LOCAL_MACHINE ((uintptr_t)0x80000002u)
+
+/* The folder of a subkey (or of the key itself, for NULL) of HKEY_LOCAL_MACHINE or of an open
+ * key, in a new buffer. */
+static char *key_folder(void *key, const char *subKey)
+{
+    const char *(*configDir)(void) = (const char *(*)(void))dlsym(RTLD_DEFAULT, "mono_get_config_dir");
+    const char *store = getenv("MONO_REGISTRY_PATH");
+    char base[PATH_MAX], *path, *p;
+    if ((uintptr_t)key == HKEY_LOCAL_MACHINE && store)
+        snprintf(base, sizeof(base), "%s/LocalMachine", store);
+    else if ((uintptr_t)key == HKEY_LOCAL_MACHINE)
+        snprintf(base, sizeof(base), "%s/mono/registry/LocalMachine", configDir ? configDir() : "/etc");
+    else
+        snprintf(base, sizeof(base), "%s", (const char *)key);
+    if (asprintf(&path, "%s/%s", base, subKey ? subKey : "") < 0)
+        return NULL;
+    for (p = path + strlen(base); *p; p++)
+        *p = (*p == '\\') ? '/' : (char)tolower((unsigned char)*p);
+    return path;
+}
+
+/* The subkeys of a key: the folders in its folder, sorted by name. */
+static int subkeys(void *key, char ***names)
+{
+    char *folder = key_folder(key, NULL), path[PATH_MAX];
+    struct dirent **entries = NULL;
+    struct stat st;
+    int n = folder ? scandir(folder, &entries, NULL, alphasort) : -1, i, count = 0;
+    *names = (char **)calloc(n > 0 ? (size_t)n : 1, sizeof(char *));
+    for (i = 0; i < n; i++) {
+        snprintf(path, sizeof(path), "%s/%s", folder, entries[i]->d_name);
+        if (entries[i]->d_name[0] != '.' && !stat(path, &st) && S_ISDIR(st.st_mode))
+            (*names)[count++] = strdup(entries[i]->d_name);
+        free(entries[i]);
+    }
+    free(entries);
+    free(folder);
+    return count;
+}
+
+static void free_names(char **names, int count)
+{
+    while (count > 0)
+        free(names[--count]);
+    free(names);
+}
+
+/* Replaces the XML escapes that Mono writes (&lt; &gt; &amp; &quot; &apos;) in place. */
+static void unescape(char *s)
+{
+    static const char *escapes[] = { "&lt;", "&gt;", "&amp;", "&quot;", "&apos;" };
+    static const char chars[] = "<>&\"'";
+    char *out = s;
+    size_t i;
+    while (*s) {
+        for (i = 0; i < 5 && strncmp(s, escapes[i], strlen(escapes[i])); i++)
+            ;
+        if (i < 5) {
+            *out++ = chars[i];
+            s += strlen(escapes[i]);
+        } else {
+            *out++ = *s++;
+        }
+    }
+    *out = 0;
+}
+
+/* An attribute (key="...") of the tag that runs from start to end, unescaped, in a new buffer. */
+static char *attribute(const char *start, const char *end, const char *key)
+{
+    char pattern[16], *at, *close, *value = NULL;
+    snprintf(pattern, sizeof(pattern), "%s=\"", key);
+    at = strstr(start, pattern);
+    if (at && at < end && (close = strchr(at + strlen(pattern), '"'))) {
+        value = strndup(at + strlen(pattern), (size_t)(close - at) - strlen(pattern));
+        unescape(value);
+    }
+    return value;
+}
+
+/* A value of a key (<value name="..." type="...">text</value> in its values.xml, the name
+ * compared without case as Windows does): its text, unescaped, in a new buffer, and its type;
+ * NULL when the key has no such value. */
+static char *read_value(void *key, const char *name, char **type)
+{
+    char *folder = key_folder(key, "values.xml"), *xml = NULL, *p, *text = NULL;
+    FILE *file = folder ? fopen(folder, "rb") : NULL;
+    long size;
+    free(folder);
+    *type = NULL;
+    if (!file)
+        return NULL;
+    fseek(file, 0, SEEK_END);
+    size = ftell(file);
+    rewind(file);
+    xml = (char *)calloc((size_t)size + 1, 1);
+    if (fread(xml, 1, (size_t)size, file) != (size_t)size)
+        xml[0] = 0;
+    fclose(file);
+    for (p = strstr(xml, "<value "); p && !text; p = strstr(p + 1, "<value ")) {
+        char *end = strchr(p, '>'), *valueName = end ? attribute(p, end, "name") : NULL, *close;
+        if (valueName && !strcasecmp(valueName, name)) {
+            *type = attribute(p, end, "type");
+            close = (end[-1] == '/') ? end + 1 : strstr(end, "</value>");
+            text = strndup(end + 1, close ? (size_t)(close - end - 1) : 0);
+            unescape(text);
+        }
+        free(valueName);
+    }
+    free(xml);
+    return text;
+}
 
 int RegOpenKeyEx(void *key, const char *subKey, int options, int sam, void **result)
 {
-    (void)key; (void)subKey; (void)options; (void)sam;
-    if (result)
-        *result = NULL;
-    return ERROR_FILE_NOT_FOUND;
+    struct stat st;
+    char *folder = key_folder(key, subKey);
+    (void)options; (void)sam;
+    *result = NULL;
+    if (!folder || stat(folder, &st) || !S_ISDIR(st.st_mode)) {
+        free(folder);
+        return ERROR_FILE_NOT_FOUND;
+    }
+    *result = folder;
+    return 0;
 }
 
-int RegQueryInfoKey(void *key, void *cls, unsigned *clsLen, void *reserved, unsigned *subKeys, unsigned *maxSubKey,
+/* Counts the subkeys (and the longest name); the class is empty, the other counts 0. */
+int RegQueryInfoKey(void *key, char *cls, unsigned *clsLen, void *reserved, unsigned *subKeys, unsigned *maxSubKey,
                     unsigned *maxClass, unsigned *values, unsigned *maxValueName, unsigned *maxValue,
                     unsigned *securityDescriptor, void *lastWrite)
 {
     unsigned *outs[] = { subKeys, maxSubKey, maxClass, values, maxValueName, maxValue, securityDescriptor };
-    size_t i;
-    (void)key; (void)cls; (void)clsLen; (void)reserved; (void)lastWrite;
-    for (i = 0; i < sizeof(outs) / sizeof(outs[0]); i++)
-        if (outs[i])
-            *outs[i] = 0;
-    return ERROR_INVALID_HANDLE;
+    char **names;
+    int count = subkeys(key, &names), i;
+    size_t n;
+    (void)reserved; (void)lastWrite;
+    for (n = 0; n < sizeof(outs) / sizeof(outs[0]); n++)
+        if (outs[n])
+            *outs[n] = 0;
+    for (i = 0; i < count && maxSubKey; i++)
+        if (strlen(names[i]) > *maxSubKey)
+            *maxSubKey = (unsigned)strlen(names[i]);
+    if (subKeys)
+        *subKeys = (unsigned)count;
+    if (cls && clsLen && *clsLen)
+        cls[0] = 0;
+    if (clsLen)
+        *clsLen = 0;
+    free_names(names, count);
+    return 0;
 }
 
-int RegEnumKeyEx(void *key, unsigned index, void *name, unsigned *nameLen, void *reserved, void *cls, void *clsLen,
+/* The index-th subkey's name; nameLen is in characters, with the terminator going in. */
+int RegEnumKeyEx(void *key, unsigned index, char *name, unsigned *nameLen, void *reserved, void *cls, void *clsLen,
                  long long *lastWrite)
 {
-    (void)key; (void)index; (void)name; (void)nameLen; (void)reserved; (void)cls; (void)clsLen;
+    char **names;
+    int count = subkeys(key, &names), rc = ERROR_NO_MORE_ITEMS;
+    (void)reserved; (void)cls; (void)clsLen;
     if (lastWrite)
         *lastWrite = 0;
-    return ERROR_NO_MORE_ITEMS;
+    if (index < (unsigned)count && strlen(names[index]) >= *nameLen) {
+        rc = ERROR_MORE_DATA;
+    } else if (index < (unsigned)count) {
+        strcpy(name, names[index]);
+        *nameLen = (unsigned)strlen(names[index]);
+        rc = 0;
+    }
+    free_names(names, count);
+    return rc;
 }
 
-int RegQueryValueExW(void *key, const void *name, void *reserved, unsigned *type, void *data, unsigned *dataLen)
+/* A string value (REG_SZ or REG_EXPAND_SZ) into data; dataLen is in bytes, with the
+ * terminator. Values of other types are not read here. */
+int RegQueryValueExW(void *key, const WCHAR *name, void *reserved, unsigned *type, void *data, unsigned *dataLen)
 {
-    (void)key; (void)name; (void)reserved; (void)data; (void)dataLen;
+    char *valueName = utf8(name), *kind = NULL, *text = valueName ? read_value(key, valueName, &kind) : NULL;
+    WCHAR *value = NULL;
+    size_t count = 0;
+    unsigned bytes;
+    int rc = ERROR_FILE_NOT_FOUND;
+    (void)reserved;
+    free(valueName);
     if (type)
         *type = 0;
-    return ERROR_FILE_NOT_FOUND;
+    if (text && kind && (!strcmp(kind, "string") || !strcmp(kind, "expand"))) {
+        value = utf16(text, &count);
+        bytes = (unsigned)((count + 1) * sizeof(WCHAR));
+        if (type)
+            *type = strcmp(kind, "string") ? 2 /* REG_EXPAND_SZ */ : 1 /* REG_SZ */;
+        if (data && dataLen && *dataLen < bytes) {
+            rc = ERROR_MORE_DATA;
+        } else {
+            if (data && value)
+                memcpy(data, value, bytes);
+            rc = 0;
+        }
+        if (dataLen)
+            *dataLen = bytes;
+    } else if (text) {
+        rc = ERROR_UNSUPPORTED_TYPE;
+    }
+    free(kind);
+    free(value);
+    free(text);
+    return rc;
 }
 
 int RegCloseKey(void *key)
 {
-    (void)key;
+    if ((uintptr_t)key != HKEY_LOCAL_MACHINE)
+        free(key);
     return 0;
 }
 
@@ -312,12 +565,6 @@ BOOL ShellExecuteEx(void *info)
 
 /* ---- msi: a package is a SQLite file holding the MSI tables (Property, ...) ------------- */
 
-#include <dlfcn.h>
-#include <sqlite3.h>
-
-typedef unsigned short WCHAR;
-
-#define ERROR_MORE_DATA 234
 #define ERROR_OPEN_FAILED 110
 #define ERROR_BAD_QUERY_SYNTAX 1615
 #define ERROR_FUNCTION_FAILED 1627
@@ -327,56 +574,6 @@ typedef unsigned short WCHAR;
 enum { H_DATABASE = 1, H_VIEW, H_RECORD };
 
 typedef struct { int kind; sqlite3 *db; sqlite3_stmt *stmt; int count; WCHAR **fields; } MSIHANDLE_DATA;
-
-static size_t wlen(const WCHAR *s)
-{
-    size_t n = 0;
-    while (s && s[n])
-        n++;
-    return n;
-}
-
-/* UTF-16 to UTF-8, into a new buffer. */
-static char *utf8(const WCHAR *s)
-{
-    size_t n = wlen(s), i, o = 0;
-    char *out = (char *)malloc(n * 3 + 1);
-    if (!out)
-        return NULL;
-    for (i = 0; i < n; i++) {
-        unsigned c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n) {
-            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-        }
-        if (c < 0x80) {
-            out[o++] = (char)c;
-        } else if (c < 0x800) {
-            out[o++] = (char)(0xC0 | (c >> 6));
-            out[o++] = (char)(0x80 | (c & 0x3F));
-        } else if (c < 0x10000) {
-            out[o++] = (char)(0xE0 | (c >> 12));
-            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-            out[o++] = (char)(0x80 | (c & 0x3F));
-        } else {
-            out[o++] = (char)(0xF0 | (c >> 18));
-            out[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
-            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-            out[o++] = (char)(0x80 | (c & 0x3F));
-        }
-    }
-    out[o] = 0;
-    return out;
-}
-
-static WCHAR *wdup(const void *s, size_t bytes)
-{
-    WCHAR *out = (WCHAR *)malloc(bytes + sizeof(WCHAR));
-    if (out) {
-        memcpy(out, s, bytes);
-        out[bytes / sizeof(WCHAR)] = 0;
-    }
-    return out;
-}
 
 /* Opens an existing SQLite file read-only, or gives NULL. */
 static sqlite3 *open_package(const char *path)

@@ -11,46 +11,214 @@ namespace WD_SmartWare_Upgrader.Controls
     /// </summary>
     public class BitmapButton : Button
     {
-        private BtnState _state = BtnState.Normal;
+        #region Constructors
 
         public BitmapButton()
         {
             SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.SupportsTransparentBackColor, true);
         }
 
-        [DefaultValue(false)] public bool FocusRectangleEnabled { get; set; }
-        [DefaultValue(false)] public bool ImageDropShadow { get; set; }
-        [DefaultValue(false)] public bool OffsetPressedContent { get; set; }
-        [DefaultValue(false)] public bool StretchImage { get; set; }
-        [DefaultValue(false)] public bool ImageBorderEnabled { get; set; }
-        [DefaultValue(false)] public bool TextDropShadow { get; set; }
+        #endregion Constructors
 
-        public Image ImageFocused { get; set; }
-        public Image ImageInactive { get; set; }
-        public Image ImageMouseOver { get; set; }
-        public Image ImageNormal { get; set; }
-        public Image ImagePressed { get; set; }
+        #region Properties
 
-        public Color BorderColor { get; set; }
-        public Color ImageBorderColor { get; set; }
-        public Color InnerBorderColor { get; set; }
-        public Color InnerBorderColor_Focus { get; set; }
-        public Color InnerBorderColor_MouseOver { get; set; }
-
-        protected void SetState(BtnState state)
+        [DefaultValue(false)]
+        public bool FocusRectangleEnabled
         {
-            if (_state != state)
+            get
             {
-                _state = state;
-                Invalidate();
+                return _focusRectangleEnabled;
+            }
+            set
+            {
+                _focusRectangleEnabled = value;
             }
         }
 
-        protected override void OnMouseEnter(EventArgs e) { SetState(BtnState.MouseOver); base.OnMouseEnter(e); }
-        protected override void OnMouseLeave(EventArgs e) { SetState(BtnState.Normal); base.OnMouseLeave(e); }
-        protected override void OnMouseDown(MouseEventArgs e) { SetState(BtnState.Pushed); base.OnMouseDown(e); }
-        protected override void OnMouseUp(MouseEventArgs e) { SetState(ClientRectangle.Contains(e.Location) ? BtnState.MouseOver : BtnState.Normal); base.OnMouseUp(e); }
-        protected override void OnEnabledChanged(EventArgs e) { SetState(Enabled ? BtnState.Normal : BtnState.Inactive); base.OnEnabledChanged(e); }
+        [DefaultValue(false)]
+        public bool ImageDropShadow
+        {
+            get
+            {
+                return _imageDropShadow;
+            }
+            set
+            {
+                _imageDropShadow = value;
+            }
+        }
+
+        [DefaultValue(false)]
+        public bool OffsetPressedContent
+        {
+            get
+            {
+                return _offsetPressedContent;
+            }
+            set
+            {
+                _offsetPressedContent = value;
+            }
+        }
+
+        [DefaultValue(false)]
+        public bool StretchImage
+        {
+            get
+            {
+                return _stretchImage;
+            }
+            set
+            {
+                _stretchImage = value;
+            }
+        }
+
+        [DefaultValue(false)]
+        public bool ImageBorderEnabled
+        {
+            get
+            {
+                return _imageBorderEnabled;
+            }
+            set
+            {
+                _imageBorderEnabled = value;
+            }
+        }
+
+        [DefaultValue(false)]
+        public bool TextDropShadow
+        {
+            get
+            {
+                return _textDropShadow;
+            }
+            set
+            {
+                _textDropShadow = value;
+            }
+        }
+
+        public Image ImageFocused
+        {
+            get
+            {
+                return _imageFocused;
+            }
+            set
+            {
+                _imageFocused = value;
+            }
+        }
+
+        public Image ImageInactive
+        {
+            get
+            {
+                return _imageInactive;
+            }
+            set
+            {
+                _imageInactive = value;
+            }
+        }
+
+        public Image ImageMouseOver
+        {
+            get
+            {
+                return _imageMouseOver;
+            }
+            set
+            {
+                _imageMouseOver = value;
+            }
+        }
+
+        public Image ImageNormal
+        {
+            get
+            {
+                return _imageNormal;
+            }
+            set
+            {
+                _imageNormal = value;
+            }
+        }
+
+        public Image ImagePressed
+        {
+            get
+            {
+                return _imagePressed;
+            }
+            set
+            {
+                _imagePressed = value;
+            }
+        }
+
+        public Color BorderColor
+        {
+            get
+            {
+                return _borderColor;
+            }
+            set
+            {
+                _borderColor = value;
+            }
+        }
+
+        public Color ImageBorderColor
+        {
+            get
+            {
+                return _imageBorderColor;
+            }
+            set
+            {
+                _imageBorderColor = value;
+            }
+        }
+
+        public Color InnerBorderColor
+        {
+            get
+            {
+                return _innerBorderColor;
+            }
+            set
+            {
+                _innerBorderColor = value;
+            }
+        }
+
+        public Color InnerBorderColor_Focus
+        {
+            get
+            {
+                return _innerBorderColor_Focus;
+            }
+            set
+            {
+                _innerBorderColor_Focus = value;
+            }
+        }
+
+        public Color InnerBorderColor_MouseOver
+        {
+            get
+            {
+                return _innerBorderColor_MouseOver;
+            }
+            set
+            {
+                _innerBorderColor_MouseOver = value;
+            }
+        }
 
         /// <summary>
         /// The image for the current state; a state without its own image shows the normal one.
@@ -61,16 +229,63 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 Image image = null;
                 if (!Enabled)
-                    image = ImageInactive;
+                    image = _imageInactive;
                 else if (BtnState.Pushed == _state)
-                    image = ImagePressed;
+                    image = _imagePressed;
                 else if (BtnState.MouseOver == _state)
-                    image = ImageMouseOver;
+                    image = _imageMouseOver;
                 else if (Focused)
-                    image = ImageFocused;
-                return image ?? ImageNormal ?? Image;
+                    image = _imageFocused;
+                return image ?? _imageNormal ?? Image;
             }
         }
+
+        #endregion Properties
+
+        #region Methods
+
+        protected void SetState(BtnState state)
+        {
+            if (_state != state)
+            {
+                _state = state;
+                Invalidate();
+            }
+        }
+
+        #region EventHandlers
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            SetState(BtnState.MouseOver);
+            base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            SetState(BtnState.Normal);
+            base.OnMouseLeave(e);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            SetState(BtnState.Pushed);
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            SetState(ClientRectangle.Contains(e.Location) ? BtnState.MouseOver : BtnState.Normal);
+            base.OnMouseUp(e);
+        }
+
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            SetState(Enabled ? BtnState.Normal : BtnState.Inactive);
+            base.OnEnabledChanged(e);
+        }
+
+        #endregion EventHandlers
 
         protected override void OnPaint(PaintEventArgs e)
         {
@@ -78,22 +293,22 @@ namespace WD_SmartWare_Upgrader.Controls
             Rectangle bounds = new Rectangle(0, 0, Width - 1, Height - 1);
             OnPaintBackground(e);
 
-            Point offset = (OffsetPressedContent && BtnState.Pushed == _state) ? new Point(1, 1) : Point.Empty;
+            Point offset = (_offsetPressedContent && BtnState.Pushed == _state) ? new Point(1, 1) : Point.Empty;
             Image image = CurrentImage;
             if (null != image)
             {
-                Rectangle target = StretchImage ? Rectangle.Inflate(bounds, -Padding.Left, -Padding.Top)
+                Rectangle target = _stretchImage ? Rectangle.Inflate(bounds, -Padding.Left, -Padding.Top)
                     : new Rectangle((Width - image.Width) / 2, (Height - image.Height) / 2, image.Width, image.Height);
                 target.Offset(offset);
-                if (ImageDropShadow)
+                if (_imageDropShadow)
                 {
                     using (Brush shadow = new SolidBrush(Color.FromArgb(64, Color.Black)))
                         g.FillRectangle(shadow, target.X + 2, target.Y + 2, target.Width, target.Height);
                 }
                 g.DrawImage(image, target);
-                if (ImageBorderEnabled)
+                if (_imageBorderEnabled)
                 {
-                    using (Pen pen = new Pen(ImageBorderColor))
+                    using (Pen pen = new Pen(_imageBorderColor))
                         g.DrawRectangle(pen, target.X, target.Y, target.Width - 1, target.Height - 1);
                 }
             }
@@ -102,7 +317,7 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 Rectangle textBounds = bounds;
                 textBounds.Offset(offset);
-                if (TextDropShadow)
+                if (_textDropShadow)
                 {
                     Rectangle shadowBounds = textBounds;
                     shadowBounds.Offset(1, 1);
@@ -111,19 +326,43 @@ namespace WD_SmartWare_Upgrader.Controls
                 TextRenderer.DrawText(g, Text, Font, textBounds, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
 
-            Color inner = (BtnState.MouseOver == _state) ? InnerBorderColor_MouseOver : (Focused ? InnerBorderColor_Focus : InnerBorderColor);
+            Color inner = (BtnState.MouseOver == _state) ? _innerBorderColor_MouseOver : (Focused ? _innerBorderColor_Focus : _innerBorderColor);
             if (!inner.IsEmpty)
             {
                 using (Pen pen = new Pen(inner))
                     g.DrawRectangle(pen, Rectangle.Inflate(bounds, -1, -1));
             }
-            if (!BorderColor.IsEmpty)
+            if (!_borderColor.IsEmpty)
             {
-                using (Pen pen = new Pen(BorderColor))
+                using (Pen pen = new Pen(_borderColor))
                     g.DrawRectangle(pen, bounds);
             }
-            if (FocusRectangleEnabled && Focused)
+            if (_focusRectangleEnabled && Focused)
                 ControlPaint.DrawFocusRectangle(g, Rectangle.Inflate(bounds, -2, -2));
         }
+
+        #endregion Methods
+
+        #region Attributes
+
+        private BtnState _state = BtnState.Normal;
+        private bool _focusRectangleEnabled;
+        private bool _imageDropShadow;
+        private bool _offsetPressedContent;
+        private bool _stretchImage;
+        private bool _imageBorderEnabled;
+        private bool _textDropShadow;
+        private Image _imageFocused;
+        private Image _imageInactive;
+        private Image _imageMouseOver;
+        private Image _imageNormal;
+        private Image _imagePressed;
+        private Color _borderColor;
+        private Color _imageBorderColor;
+        private Color _innerBorderColor;
+        private Color _innerBorderColor_Focus;
+        private Color _innerBorderColor_MouseOver;
+
+        #endregion Attributes
     }
 }

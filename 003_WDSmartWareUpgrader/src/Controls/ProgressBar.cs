@@ -1,58 +1,118 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 namespace WD_SmartWare_Upgrader.Controls
 {
     /// <summary>
-    /// A progress bar that shows Value between Minimum and Maximum, or, in the BarberPoll style,
-    /// diagonal stripes that its own timer moves by Stepping pixels every Interval milliseconds
-    /// while it is visible.
+    /// A progress bar whose BarberPoll style shows diagonal stripes that its own timer moves by
+    /// Stepping pixels every Interval milliseconds while it is visible.
     /// </summary>
     public class ProgressBar : Control
     {
+        #region ProgressBarStyle
+
         public enum ProgressBarStyle
         {
             Continuous,
             BarberPoll
         }
 
-        private const int StripeWidth = 8;
-        private readonly Timer _timer = new Timer();
-        private ProgressBarStyle _style = ProgressBarStyle.Continuous;
-        private long _maximum = 100;
-        private long _minimum;
-        private long _value;
-        private int _offset;
+        #endregion ProgressBarStyle
+
+        #region Constructors
 
         public ProgressBar()
         {
             SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
-            Stepping = 1;
+            _stepping = 1;
             _timer.Interval = 50;
             _timer.Tick += OnTick;
         }
 
+        #endregion Constructors
+
+        #region Properties
+
         public ProgressBarStyle Style
         {
-            get { return _style; }
-            set { _style = value; UpdateTimer(); Invalidate(); }
+            get
+            {
+                return _style;
+            }
+            set
+            {
+                _style = value;
+                UpdateTimer();
+                Invalidate();
+            }
         }
 
         [DefaultValue(50)]
         public int Interval
         {
-            get { return _timer.Interval; }
-            set { _timer.Interval = value; }
+            get
+            {
+                return _timer.Interval;
+            }
+            set
+            {
+                _timer.Interval = value;
+            }
         }
 
-        public long Maximum { get { return _maximum; } set { _maximum = value; Invalidate(); } }
-        public long Minimum { get { return _minimum; } set { _minimum = value; Invalidate(); } }
-        public long Value { get { return _value; } set { _value = value; Invalidate(); } }
+        public long Maximum
+        {
+            get
+            {
+                return _maximum;
+            }
+            set
+            {
+                _maximum = value;
+            }
+        }
 
-        public short Stepping { get; set; }
+        public long Minimum
+        {
+            get
+            {
+                return _minimum;
+            }
+            set
+            {
+                _minimum = value;
+            }
+        }
+
+        public long Value
+        {
+            get
+            {
+                return _value;
+            }
+            set
+            {
+                _value = value;
+            }
+        }
+
+        public short Stepping
+        {
+            get
+            {
+                return _stepping;
+            }
+            set
+            {
+                _stepping = value;
+            }
+        }
+
+        #endregion Properties
+
+        #region Methods
 
         private void UpdateTimer()
         {
@@ -61,13 +121,27 @@ namespace WD_SmartWare_Upgrader.Controls
 
         private void OnTick(object sender, EventArgs e)
         {
-            _offset = (_offset + Stepping) % (2 * StripeWidth);
+            _offset = (_offset + _stepping) % (2 * StripeWidth);
             Invalidate();
         }
 
-        protected override void OnVisibleChanged(EventArgs e) { UpdateTimer(); base.OnVisibleChanged(e); }
-        protected override void OnHandleCreated(EventArgs e) { base.OnHandleCreated(e); UpdateTimer(); }
-        protected override void OnHandleDestroyed(EventArgs e) { _timer.Enabled = false; base.OnHandleDestroyed(e); }
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            UpdateTimer();
+            base.OnVisibleChanged(e);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            UpdateTimer();
+        }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            _timer.Enabled = false;
+            base.OnHandleDestroyed(e);
+        }
 
         protected override void OnPaint(PaintEventArgs e)
         {
@@ -88,13 +162,6 @@ namespace WD_SmartWare_Upgrader.Controls
                 }
                 g.ResetClip();
             }
-            else if (_maximum > _minimum)
-            {
-                long value = Math.Max(_minimum, Math.Min(_maximum, _value));
-                int width = (int)((bounds.Width * (value - _minimum)) / (_maximum - _minimum));
-                using (Brush bar = new SolidBrush(Color.FromArgb(0, 114, 188)))
-                    g.FillRectangle(bar, 0, 0, width, bounds.Height);
-            }
             using (Pen border = new Pen(Color.FromArgb(128, 130, 133)))
                 g.DrawRectangle(border, bounds);
         }
@@ -105,5 +172,20 @@ namespace WD_SmartWare_Upgrader.Controls
                 _timer.Dispose();
             base.Dispose(disposing);
         }
+
+        #endregion Methods
+
+        #region Attributes
+
+        private const int StripeWidth = 8;
+        private readonly Timer _timer = new Timer();
+        private ProgressBarStyle _style = ProgressBarStyle.Continuous;
+        private long _maximum = 100;
+        private long _minimum;
+        private long _value;
+        private short _stepping;
+        private int _offset;
+
+        #endregion Attributes
     }
 }

@@ -7,9 +7,9 @@ using WDUtilities;
 namespace WDEngine
 {
     /// <summary>
-    /// Watches the source folders of the backup rules. What is already there is handed, item by
-    /// item, to GetItem and ProcessWatchItem (op opCopyIfNewer); each later change becomes a
-    /// ChangeInfo for ProcessChangeInfo.
+    /// Watches the source folders of the backup rules. What is already there, and what a folder
+    /// holds when it appears, is handed, item by item, to GetItem and ProcessWatchItem (op
+    /// opCopyIfNewer); each later change becomes a ChangeInfo for ProcessChangeInfo.
     /// </summary>
     public abstract class FileWatch
     {
@@ -72,6 +72,10 @@ namespace WDEngine
             // The watcher reports a change once it is made, as the journal does when the file is closed.
             info.Reason = reason | ChangeInfo.USN_REASON_CLOSE;
             ProcessChangeInfo(info);
+            // A folder that appears may already hold what was written before it was watched.
+            if (0 != (info.Attributes & (uint)System.IO.FileAttributes.Directory)
+                && (ChangeInfo.USN_REASON_FILE_CREATE == reason || ChangeInfo.USN_REASON_RENAME_NEW_NAME == reason))
+                ThreadPool.QueueUserWorkItem(state => Scan(new List<string> { fullPath }));
         }
 
         protected abstract object GetItem(string path, string file, ItemOp op);

@@ -19,6 +19,7 @@ using Microsoft.Win32;
 using AlraRia;
 using WDEncrypt;
 using MIVIRIO;
+using Path = System.IO.Path;
 using LormeVia;
 using WDUtilities;
 using WDUtilities.Converters;
@@ -525,12 +526,12 @@ namespace PRIDETEC
                     {
                         foreach (char letter in this.DriveLetters)
                         {
-                            DriveInfo di = new DriveInfo(string.Format("{0}{1}{2}", letter, System.IO.Path.VolumeSeparatorChar, System.IO.Path.DirectorySeparatorChar));
+                            DriveInfo di = new DriveInfo(string.Format("{0}{1}{2}", letter, Path.VolumeSeparatorChar, Path.DirectorySeparatorChar));
                             if (builder.Length > 0)
                             {
                                 builder.Append(", ");
                             }
-                            builder.Append(string.Format("{0} ({1}{2})", di.VolumeLabel, letter, System.IO.Path.VolumeSeparatorChar));
+                            builder.Append(string.Format("{0} ({1}{2})", di.VolumeLabel, letter, Path.VolumeSeparatorChar));
                         }
                         label = builder.ToString();
                     }
@@ -1836,7 +1837,7 @@ namespace PRIDETEC
                     this.MountPointRules = value;
                     string dl = MIVIRIO.VolumeInfo.VolumeDriveLetter(this._mountPointWin32);
                     string dn = MIVIRIO.VolumeInfo.VolumeLabel(this._mountPointWin32);
-                    this.MountPointLabel = string.Format("{0} ({1})", dn, dl.Trim((char)System.IO.Path.DirectorySeparatorChar));
+                    this.MountPointLabel = string.Format("{0} ({1})", dn, dl.Trim((char)Path.DirectorySeparatorChar));
                     this.BackupLocationLabel = this.MountPointLabel;
                 }
                 else
@@ -1938,9 +1939,9 @@ namespace PRIDETEC
                         if (DI.DriveType != System.IO.DriveType.Fixed) continue;
                         PartitionInfo PI = new PartitionInfo();
                         PI.Name = DI.Name;
-                        PI.Volume = MIVIRIO.VolumeInfo.RootFromPath(string.Concat(DI.Name[0].ToString().ToUpper(), System.IO.Path.VolumeSeparatorChar, System.IO.Path.DirectorySeparatorChar));
+                        PI.Volume = MIVIRIO.VolumeInfo.RootFromPath(string.Concat(DI.Name[0].ToString().ToUpper(), Path.VolumeSeparatorChar, Path.DirectorySeparatorChar));
                         string vol = MIVIRIO.VolumeInfo.VolumeLabel(PI.Volume);
-                        PI.Label = string.Format("{0} ({1}{2})", vol, DI.Name[0].ToString().ToUpper(), System.IO.Path.VolumeSeparatorChar);
+                        PI.Label = string.Format("{0} ({1}{2})", vol, DI.Name[0].ToString().ToUpper(), Path.VolumeSeparatorChar);
 
                         int index = _sourcePartitions.BinarySearch(PI);    // fast (i.e. log(n)) since _sourcePartitions assumed to be in sorted order.
                         if (index < 0)  // if element not already found.
@@ -2028,7 +2029,7 @@ namespace PRIDETEC
                     {
                         Label = string.Format(LocaleMgr.Instance.LookupString("DEFAULT_SHARE_lbl"), this.FriendlyName),
                         Name = BackupShare,
-                        Volume = string.Format(@"{0}{0}?{0}UNC{0}{1}{0}{2}{0}", System.IO.Path.DirectorySeparatorChar, IPAddress, BackupShare)
+                        Volume = string.Format(@"{0}{0}?{0}UNC{0}{1}{0}{2}{0}", Path.DirectorySeparatorChar, IPAddress, BackupShare)
                     };
                     // BinarySearch depends on Partitions being sorted. New entries are inserted at
                     // the complement of the miss index to keep that order.
@@ -2058,7 +2059,7 @@ namespace PRIDETEC
                 }
 
                 // Only disk shares are listed. Printer and other share types are skipped.
-                NetworkShare[] shares = NetworkUtilities.NetworkShares(string.Format(@"{0}{0}?{0}UNC{0}{1}{0}", System.IO.Path.DirectorySeparatorChar, IPAddress));
+                NetworkShare[] shares = NetworkUtilities.NetworkShares(string.Format(@"{0}{0}?{0}UNC{0}{1}{0}", Path.DirectorySeparatorChar, IPAddress));
                 foreach (NetworkShare share in shares)
                 {
                     if (share.stype == NetworkShareType.DISK)
@@ -2067,7 +2068,7 @@ namespace PRIDETEC
                         {
                             Label = share.netname,
                             Name = share.netname,
-                            Volume = string.Format(@"{0}{0}?{0}UNC{0}{1}{0}{2}{0}", System.IO.Path.DirectorySeparatorChar, IPAddress, share.netname)
+                            Volume = string.Format(@"{0}{0}?{0}UNC{0}{1}{0}{2}{0}", Path.DirectorySeparatorChar, IPAddress, share.netname)
                         };
                         int index = this.Partitions.BinarySearch(partInf);
                         if (index < 0)
@@ -2114,7 +2115,7 @@ namespace PRIDETEC
 
                     PartitionInfo partInf = new PartitionInfo()
                     {
-                        Label = string.Format("{0} ({1})", vol, dl.Trim((char)System.IO.Path.DirectorySeparatorChar)),
+                        Label = string.Format("{0} ({1})", vol, dl.Trim((char)Path.DirectorySeparatorChar)),
                         Volume = part,
                         Name = dl
                     };
