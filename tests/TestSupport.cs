@@ -72,14 +72,20 @@ namespace Tests
             }
         }
 
-        /// <summary>Waits, at most 30 seconds, until the condition holds.</summary>
+        /// <summary>Waits, at most 30 seconds, until the condition holds; a file still being written does not hold yet.</summary>
         public static bool Until(Func<bool> condition)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (watch.Elapsed < TimeSpan.FromSeconds(30))
             {
-                if (condition())
-                    return true;
+                try
+                {
+                    if (condition())
+                        return true;
+                }
+                catch (IOException)
+                {
+                }
                 Thread.Sleep(100);
             }
             return condition();
