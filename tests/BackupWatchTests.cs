@@ -12,8 +12,8 @@ namespace Tests
     {
         private static readonly char S = Path.DirectorySeparatorChar;
 
-        /// <summary>A count read from the manifest file of a path's volume through a connection of its own.</summary>
-        private static long OnDisk(string path, string sql)
+        /// <summary>How many files of a name the manifest file of a path's volume holds, read through a connection of its own.</summary>
+        private static long OnDisk(string path, string name)
         {
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
                 MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(MIVIRIO.VolumeInfo.PathAsVolume(path))) + ".db3");
@@ -21,7 +21,8 @@ namespace Tests
             {
                 c.Open();
                 SQLiteCommand cmd = c.CreateCommand();
-                cmd.CommandText = sql;
+                cmd.CommandText = "SELECT COUNT(1) FROM [Files] WHERE [FileName] = @name";
+                cmd.Parameters.AddWithValue("@name", name);
                 return Convert.ToInt64(cmd.ExecuteScalar());
             }
         }
@@ -63,7 +64,7 @@ namespace Tests
                 Assert.True(Programs.Until(() => Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
                 Assert.True(Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "before.txt"), dst + S)));
                 // Once the controller is idle, what it recorded is on disk.
-                Assert.True(Programs.Until(() => 0 < OnDisk(src, "SELECT COUNT(1) FROM [Files] WHERE [FileName] = 'new.doc'")));
+                Assert.True(Programs.Until(() => 0 < OnDisk(src, "new.doc")));
 
                 File.WriteAllText(Path.Combine(src, "before.txt"), "changed");
                 Assert.True(Programs.Until(() => File.ReadAllText(Path.Combine(dst, "before.txt")) == "changed"));

@@ -63,9 +63,10 @@ namespace Tests
             {
                 c.Open();
                 SQLiteCommand cmd = c.CreateCommand();
-                cmd.CommandText = "CREATE TABLE IF NOT EXISTS Installed (ProductCode TEXT PRIMARY KEY, UpgradeCode TEXT, ProductVersion TEXT); INSERT INTO Installed VALUES (@p, @u, '3.2.1.5')";
+                cmd.CommandText = "CREATE TABLE IF NOT EXISTS Installed (ProductCode TEXT PRIMARY KEY, UpgradeCode TEXT, ProductVersion TEXT); INSERT INTO Installed VALUES (@p, @u, @v)";
                 cmd.Parameters.AddWithValue("@p", "{" + Guid.NewGuid().ToString().ToUpperInvariant() + "}");
                 cmd.Parameters.AddWithValue("@u", upgradeCode);
+                cmd.Parameters.AddWithValue("@v", "3.2.1.5");
                 cmd.ExecuteNonQuery();
             }
             Assert.Equal(new Version(3, 2, 1, 5), ComponentInfo.GetInstalledVersion(upgradeCode));
