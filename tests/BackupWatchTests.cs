@@ -44,6 +44,8 @@ namespace Tests
                 string dst;
                 string src = Setup(t, out dst);
                 File.WriteAllText(Path.Combine(src, "before.txt"), "already there");
+                // A folder is matched by its path alone, so a name like an excluded file's still goes.
+                Directory.CreateDirectory(Path.Combine(src, "photos.skip"));
 
                 // A folder that arrives with a file in it, as a move or an unzip makes it.
                 string moved = Path.Combine(t.Path, "moved");
@@ -59,7 +61,7 @@ namespace Tests
                 Directory.Move(moved, Path.Combine(src, "moved"));
 
                 Assert.True(Programs.Until(() => File.Exists(Path.Combine(dst, "before.txt")) && File.Exists(Path.Combine(dst, "sub", "new.doc"))));
-                Assert.True(Programs.Until(() => Directory.Exists(Path.Combine(dst, "empty"))));
+                Assert.True(Programs.Until(() => Directory.Exists(Path.Combine(dst, "empty")) && Directory.Exists(Path.Combine(dst, "photos.skip"))));
                 Assert.True(Programs.Until(() => File.Exists(Path.Combine(dst, "moved", "inside.txt"))));
                 Assert.True(Programs.Until(() => Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(Path.Combine(src, "sub"), "new.doc"), Path.Combine(dst, "sub") + S))));
                 Assert.True(Manifests.With(src, m => m.IsFileInfoRecordedForDestination(Manifests.Item(src, "before.txt"), dst + S)));

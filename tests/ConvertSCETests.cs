@@ -131,6 +131,28 @@ namespace Tests
         }
 
         [Fact]
+        public void PathOnARamDiskHasAnEmptyRoot()
+        {
+            using (TempFolder t = new TempFolder())
+            {
+                string old = t.File("sync.eds");
+                string db = t.File("settings.db");
+                // /dev/shm is a tmpfs, which GetDriveType reports as a RAM disk: no volume name.
+                MakeOldDatabase(old, new[]
+                {
+                    Row("Directories", 1, -1, S.ToString()), Row("Directories", 2, 1, "dev" + S), Row("Directories", 3, 2, "shm" + S), Row("Directories", 4, 3, "backup" + S),
+                    Row("Directories", 5, -1, "uuid:0011" + S), Row("Directories", 6, 5, "share" + S),
+                    Row("Rules", 1, 6, 4, 1, 1, 1, 0, 0),
+                });
+
+                Assert.Equal(0, Programs.Run(Programs.ConvertSCE, "\"" + old + "\" \"" + db + "\""));
+
+                Assert.Single(Query(db, "SELECT Rule_ID FROM Rules"));
+                Assert.Contains(String.Empty, Query(db, "SELECT DirectoryName FROM Directories WHERE Parent_Directory_ID = -1"));
+            }
+        }
+
+        [Fact]
         public void MissingOldDatabaseIsLogged()
         {
             using (TempFolder t = new TempFolder())

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Threading.Tasks;
 using BrateTix;
 using Xunit;
 
@@ -153,6 +154,28 @@ namespace Tests
                     Assert.Empty(m.GetDirectoryFiles(id));
                     return 0;
                 });
+            }
+        }
+
+        [Fact]
+        public void AManifestThatFailsToOpenLeavesItsVolumeToOtherThreads()
+        {
+            string path = "uuid:" + Guid.NewGuid().ToString("N") + S + "share" + S + "docs";
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
+                MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(path)) + ".db3");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, new string('x', 4096));
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => BackupManifestManager.Singleton.Lock(path));
+                File.Delete(file);
+
+                Task<bool> other = Task.Run(() => Manifests.With(path, m => -1 == m.GetDirectoryID(path)));
+                Assert.True(other.Wait(TimeSpan.FromSeconds(30)) && other.Result);
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }

@@ -247,7 +247,8 @@ namespace Tests
             using (StreamWriter writer = new StreamWriter(file))
                 new XmlSerializer(typeof(SetupParameters)).Serialize(writer, parameters);
 
-            CommandLineArgumentsMgr.CreateInstance(new[] { "TASK=HOME", "mode wizard", "Mode=ignored", "flag" });
+            // An empty argument, or one of separators only, is skipped.
+            CommandLineArgumentsMgr.CreateInstance(new[] { "TASK=HOME", "", "mode wizard", " = ", "Mode=ignored", "flag" });
 
             Assert.Equal("BACKUP", CommandLineArgumentsMgr.Lookup("task"));
             Assert.Equal("WIZARD", CommandLineArgumentsMgr.Lookup("FORM"));

@@ -232,32 +232,34 @@ namespace ConvertSCE
         private static string GetPath(SqlCeConnection connection, long ID)
         {
             StringBuilder path = new StringBuilder();
-            SqlCeCommand cmd = connection.CreateCommand();
-            SqlCeParameter param = cmd.CreateParameter();
-            param.DbType = DbType.Int64;
-            param.Direction = ParameterDirection.Input;
-            param.ParameterName = "@ID";
-            // Size is the byte width of an Int64, which is 8.
-            param.Size = Marshal.SizeOf(typeof(long));
-            cmd.Parameters.Add(param);
-            cmd.CommandText = "SELECT [Parent_Directory_ID], [DirectoryName] FROM [Directories] WHERE [Directory_ID] = @ID";
-            cmd.Prepare();
-            do
+            using (SqlCeCommand cmd = connection.CreateCommand())
             {
-                param.Value = ID;
-                using (SqlCeDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleRow))
+                SqlCeParameter param = cmd.CreateParameter();
+                param.DbType = DbType.Int64;
+                param.Direction = ParameterDirection.Input;
+                param.ParameterName = "@ID";
+                // Size is the byte width of an Int64, which is 8.
+                param.Size = Marshal.SizeOf(typeof(long));
+                cmd.Parameters.Add(param);
+                cmd.CommandText = "SELECT [Parent_Directory_ID], [DirectoryName] FROM [Directories] WHERE [Directory_ID] = @ID";
+                cmd.Prepare();
+                do
                 {
-                    if (reader.Read())
+                    param.Value = ID;
+                    using (SqlCeDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleRow))
                     {
-                        ID = reader.GetInt64(0);
-                        path.Insert(0, reader.GetString(1));
+                        if (reader.Read())
+                        {
+                            ID = reader.GetInt64(0);
+                            path.Insert(0, reader.GetString(1));
+                        }
+                        else
+                        {
+                            ID = -1;
+                        }
                     }
-                    else
-                    {
-                        ID = -1;
-                    }
-                }
-            } while (-1 != ID);
+                } while (-1 != ID);
+            }
             return path.ToString();
         }
         /// <summary>
@@ -294,8 +296,9 @@ namespace ConvertSCE
             long ID = -1;
             string root = RootFromPath(Path);
             // The root is removed and the rest is split into segments. The empty entries created
-            // by leading or doubled separators are dropped.
-            string remainder = Path.Replace(root, String.Empty);
+            // by leading or doubled separators are dropped. An empty root (a drive type other than
+            // removable or fixed, or a failed lookup) leaves the whole path to be split.
+            string remainder = String.IsNullOrEmpty(root) ? Path : Path.Replace(root, String.Empty);
             StringBuilder work = new StringBuilder(root);
             _getDirectoryIDNameParam.Value = root;
             _getDirectoryIDParentParam.Value = ID;

@@ -89,7 +89,9 @@ namespace WD_SmartWare_Upgrader
         {
             IntPtr destinationHandle = destination.GetHdc();
             // The region handle is built for the destination's device context.
-            IntPtr regionHandle = clipRegion.GetHrgn(Graphics.FromHdc(destinationHandle));
+            IntPtr regionHandle;
+            using (Graphics destinationGraphics = Graphics.FromHdc(destinationHandle))
+                regionHandle = clipRegion.GetHrgn(destinationGraphics);
 
             
 

@@ -132,6 +132,7 @@ public class BackupFileWatch : FileWatch
         item.name = file;
         item.fullPath = MIVIRIO.Path.Combine(item.path, item.name);
         item.root = MIVIRIO.Path.GetPathRoot(item.path);
+        item.attributes = isFolder ? (uint)System.IO.FileAttributes.Directory : 0;
         item.op = op;
         item.isFolder = isFolder;
 
@@ -176,6 +177,7 @@ public class BackupFileWatch : FileWatch
             if (ItemOp.Delete == item.op)
             {
                 BackupController.Singleton.EnqueueTask(item);
+                return;
             }
 
             destinations = GetDestinations(item.path, item.name, item.attributes);

@@ -112,7 +112,8 @@ public partial class BackupManifest : ManifestDB
 
     /// <summary>
     /// Builds a new database by running the script stored as resource 105 of type SCRIPT in this
-    /// module. The connection is closed afterwards whether or not the script succeeds.
+    /// module. The command is disposed and the connection closed afterwards whether or not the
+    /// script succeeds.
     /// </summary>
     protected	override void						Create()
     {
@@ -133,6 +134,8 @@ public partial class BackupManifest : ManifestDB
 		}
 		finally
 		{
+			if (null != command)
+				command.Dispose();
 			_connection.Close();
 		}
     }

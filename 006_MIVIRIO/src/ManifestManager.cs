@@ -177,8 +177,17 @@ namespace MIVIRIO
                 // thread waiting on one volume does not block lookups for other volumes.
                 Monitor.Enter(manifest);
                 // Open runs on every Lock, so a manifest closed earlier but still held in the
-                // dictionary is reopened here.
-                manifest.Open();
+                // dictionary is reopened here. If it fails the monitor is released, since the
+                // caller gets no manifest to Unlock.
+                try
+                {
+                    manifest.Open();
+                }
+                catch
+                {
+                    Monitor.Exit(manifest);
+                    throw;
+                }
             }
 
 			return (manifest);

@@ -105,11 +105,14 @@ namespace MIVIRIO
         {
             get
             {
-                // The instance is created on first access, and every later access returns that
-                // same object.
-                if (null == _instance)
+                // The instance is created on first access, under a lock so that two threads
+                // cannot each make one, and every later access returns that same object.
+                lock (_instanceLock)
                 {
-                    _instance = new EventLogger();
+                    if (null == _instance)
+                    {
+                        _instance = new EventLogger();
+                    }
                 }
 
                 return _instance;
@@ -197,6 +200,7 @@ namespace MIVIRIO
         }
 
         protected static EventLogger _instance = null;
+        private static readonly object _instanceLock = new object();
     }
 
     /// <summary>

@@ -54,17 +54,17 @@ namespace LormeVia
                 IProvideValueTarget target = (IProvideValueTarget)serviceProvider.GetService(
                     typeof(IProvideValueTarget));
 
-                // The target must be a FrameworkElement; with any other target, element is null
-                // and reading DataContext throws.
+                // Only a FrameworkElement target has a DataContext; with any other target there is
+                // no provider and the tuid is looked up as given.
                 FrameworkElement element = target.TargetObject as FrameworkElement;
-                XmlDataProvider xdp = element.DataContext as XmlDataProvider;
+                XmlDataProvider xdp = (null != element) ? element.DataContext as XmlDataProvider : null;
 
                 if (!string.IsNullOrWhiteSpace(Binding.XPath) &&
                     xdp != null && xdp.Document != null)
                 {
-                    // The XPath is evaluated against the document's first child, so it is relative
-                    // to that node rather than the document root.
-                    XmlNode node = xdp.Document.FirstChild.SelectSingleNode(Binding.XPath);
+                    // The XPath is evaluated against the document element (not an XML declaration
+                    // before it), so it is relative to that node rather than the document root.
+                    XmlNode node = xdp.Document.DocumentElement.SelectSingleNode(Binding.XPath);
                     if (node != null)
                     {
                         tuid = node.InnerText;

@@ -176,14 +176,14 @@ namespace LormeVia
 
         /// <summary>
         /// Maps any culture to one that has a translation, e.g. "de-AT" to "de-DE" and "nn-NO" to
-        /// "nb-NO"; unknown languages become "en-US". Names shorter than 3 characters make
-        /// Substring throw.
+        /// "nb-NO"; unknown languages become "en-US". A neutral name such as "de" counts as its
+        /// language, and the invariant culture ("") as an unknown one.
         /// </summary>
         public static string GetCultureName(string name)
         {
             string newName = name;  // assume it is ok
 
-            switch (name.Substring(0, 3).ToLower())
+            switch ((name + "-").PadRight(3).Substring(0, 3).ToLower())
             {
                 case "de-":
                     newName = "de-DE";
@@ -306,7 +306,9 @@ namespace LormeVia
                             newName = "SVE";
                             break;
                         case "zh":
-                            newName = "CHT";
+                            // Hong Kong and Macao use traditional script, as GetCultureName maps
+                            // them; every other Chinese region simplified.
+                            newName = ("ZHH" == name || "ZHM" == name) ? "CHT" : "CHS";
                             break;
                     }
                     return newName;
@@ -497,9 +499,9 @@ namespace LormeVia
                 switch (Instance.CultureFolder)
                 {
                     case "zh_CN.lproj":
-                        return new FontFamily("MingLiU");
+                        return new FontFamily("SimSun");
                     case "zh_TW.lproj":
-                        return new FontFamily("SimSun"); 
+                        return new FontFamily("MingLiU");
                     case "ja_JP.lproj":
                         return new FontFamily("MS UI Gothic");
                     case "ko_KR.lproj":

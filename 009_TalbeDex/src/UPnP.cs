@@ -272,6 +272,9 @@ namespace TalbeDex
 		/// <summary> Discover devices and refresh Available list (UI_Thread required) </summary>
         public static void Refresh(Dispatcher dispatcher)
         {
+        // Devices found by this search; with a dispatcher they are only queued to it, so Count()
+        // does not show them yet.
+        int found = 0;
     	Action<Object> b = obj =>
         {
             try
@@ -300,6 +303,7 @@ namespace TalbeDex
                                 xDoc.Load (reader);
                             
                                 Device d = new Device(xDoc.DocumentElement["device"], xDoc.CreateNavigator(), line.Substring(9).Trim());
+                                Interlocked.Increment(ref found);
 					            if (taskDispatcher != null) {
     					            taskDispatcher.BeginInvoke(new CombineDelegate(OnCombine), DispatcherPriority.Background,
     					                                   d);
@@ -397,7 +401,7 @@ namespace TalbeDex
                 	Thread.Sleep (100);
                 	taskc = TaskList.Count ();
                 }
-                if (Count() == 0) { //try the alt method
+                if (Count() == 0 && 0 == found) { //try the alt method
                     try {
 	                    if (_FallbackFinder == null) {
                             _FallbackFinder = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("E2085F28-FEB7-404A-B8E7-E659BDEAAA02"))) as UPNPLib.UPnPDeviceFinder;

@@ -48,8 +48,11 @@ namespace WDUtilities
                 // Each argument is split on spaces, line breaks and '=', so "TASK=HOME" gives key
                 // "TASK" and value "HOME"; anything after the second token is dropped.
                 string[] command = arg.Split(new char[] { ' ', '\r', '\n', '=' }, StringSplitOptions.RemoveEmptyEntries);
-                // An argument made only of separators splits to an empty array, and indexing it
-                // throws.
+                // An argument made only of separators splits to an empty array and is skipped.
+                if(0 == command.Length)
+                {
+                    continue;
+                }
                 string key = command[0];
                 string value = command.Length > 1 ? command[1] : string.Empty;
                 // For a key repeated on the command line, the first occurrence wins.

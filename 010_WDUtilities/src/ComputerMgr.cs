@@ -18,13 +18,13 @@ namespace WDUtilities
         }
 
         /// <summary>
-        /// Treats any battery reporting a charge level or charging state as a laptop; a desktop
-        /// reports NoSystemBattery or Unknown, and neither flag is tested.
+        /// Treats any machine with a battery as a laptop, whatever its charge; a desktop reports
+        /// NoSystemBattery or Unknown (every bit set).
         /// </summary>
         public static bool IsLaptop()
         {
             BatteryChargeStatus status = SystemInformation.PowerStatus.BatteryChargeStatus;
-            return (0 != (status & (BatteryChargeStatus.High | BatteryChargeStatus.Low | BatteryChargeStatus.Critical | BatteryChargeStatus.Charging)));
+            return (BatteryChargeStatus.Unknown != status && 0 == (status & BatteryChargeStatus.NoSystemBattery));
         }
 
         /// <summary>
@@ -87,14 +87,14 @@ namespace WDUtilities
                                         break;
                                 }
                                 break;
-                            // Minor versions above 1 leave the string empty, since there is no
-                            // else branch.
+                            // Minor versions above 1 are not named, and read as an unknown NT
+                            // version.
                             case 6:
                                 if(os.Version.Minor == 0)
                                 {
                                     // Workstation product type separates client editions from
                                     // their server counterparts.
-                                    if((osVersionInfo.wProductType & WinApi.VER_NT_WORKSTATION) > 0)
+                                    if(WinApi.VER_NT_WORKSTATION == osVersionInfo.wProductType)
                                     {
                                         version = LormeVia.LocaleMgr.Instance.LookupString("GENERIC_OS_WINDOWSVISTA");
                                     }
@@ -105,7 +105,7 @@ namespace WDUtilities
                                 }
                                 else if(os.Version.Minor == 1)
                                 {
-                                    if((osVersionInfo.wProductType & WinApi.VER_NT_WORKSTATION) > 0)
+                                    if(WinApi.VER_NT_WORKSTATION == osVersionInfo.wProductType)
                                     {
                                         version = LormeVia.LocaleMgr.Instance.LookupString("GENERIC_OS_WINDOWS7");
                                     }
@@ -113,6 +113,10 @@ namespace WDUtilities
                                     {
                                         version = LormeVia.LocaleMgr.Instance.LookupString("GENERIC_OS_WINDOWSSERVER2008R2");
                                     }
+                                }
+                                else
+                                {
+                                    version = LormeVia.LocaleMgr.Instance.LookupString("GENERIC_OS_UNKNOWNWIN32NTWINDOWS");
                                 }
                                 break;
                             default:
@@ -153,8 +157,8 @@ namespace WDUtilities
                         version = LormeVia.LocaleMgr.Instance.LookupString("GENERIC_OS_WINDOWSCOMPACTEDITION");
                         break;
                 }
-                // An empty service pack string still adds a trailing space.
-                if(null != os.ServicePack)
+                // The service pack is appended only when there is one.
+                if(!string.IsNullOrEmpty(os.ServicePack))
                 {
                     version = version + " " + os.ServicePack;
                 }

@@ -33,7 +33,7 @@ namespace System.Data.SqlServerCe
         }
     }
 
-    public sealed class SqlCeCommand
+    public sealed class SqlCeCommand : IDisposable
     {
         private readonly SQLiteCommand _command;
 
@@ -54,6 +54,11 @@ namespace System.Data.SqlServerCe
         public SqlCeParameter CreateParameter()
         {
             return new SqlCeParameter(_command.CreateParameter());
+        }
+
+        public void Dispose()
+        {
+            _command.Dispose();
         }
 
         public void Prepare()

@@ -116,11 +116,16 @@ namespace WD_SmartWare_Upgrader.Collections
       System.Globalization.CultureInfo systemsCulture = System.Globalization.CultureInfo.CurrentCulture;
 
       bool found = false;
-      // Only the two-letter language is compared, so both Chinese entries match any Chinese system
-      // culture and FindIndex returns the first one, simplified Chinese.
+      // The two-letter language is compared; for Chinese the script must match too, so the
+      // traditional-script regions (TW, HK, MO, as LocaleMgr maps them) find the traditional entry.
       if (systemsCulture.TwoLetterISOLanguageName == ci.Culture.TwoLetterISOLanguageName)
       {
         found = true;
+        if ("zh" == ci.Culture.TwoLetterISOLanguageName)
+        {
+          bool traditional = systemsCulture.Name.StartsWith("zh-TW") || systemsCulture.Name.StartsWith("zh-HK") || systemsCulture.Name.StartsWith("zh-MO");
+          found = (31748 == ci.Culture.LCID) == traditional;
+        }
       }
 
       return found;

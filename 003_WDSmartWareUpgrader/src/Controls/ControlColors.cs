@@ -614,8 +614,8 @@ namespace WD_SmartWare_Upgrader.Controls
         }
 
         /// <summary>
-        /// Single B1 to B2 gradient over rect. The intersect is applied to rgn itself, not the
-        /// copy, so the caller's region is left clipped to rect on return.
+        /// Single B1 to B2 gradient over rect. The intersect is applied to a copy of rgn, so the
+        /// caller's region is left as it was.
         /// </summary>
         public static void PaintGradient(Graphics graphics, ControlColors drawColors, Region rgn, Rectangle rect)
         {
@@ -623,8 +623,8 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 using (System.Drawing.Drawing2D.LinearGradientBrush topBrush = new System.Drawing.Drawing2D.LinearGradientBrush(rect, drawColors.B1, drawColors.B2, LinearGradientMode.Vertical))
                 {
-                    rgn.Intersect(rect);
-                    graphics.FillRegion(topBrush, rgn);
+                    rgnTop.Intersect(rect);
+                    graphics.FillRegion(topBrush, rgnTop);
                 }
             }
         }
@@ -638,7 +638,8 @@ namespace WD_SmartWare_Upgrader.Controls
             using (System.Drawing.Drawing2D.LinearGradientBrush topBrush = new System.Drawing.Drawing2D.LinearGradientBrush(rect, drawColors.B1, drawColors.B2, LinearGradientMode.Vertical))
             {
                 graphics.FillPath(topBrush, path);
-                graphics.DrawPath(new Pen(topBrush), path);
+                using (Pen outlinePen = new Pen(topBrush))
+                    graphics.DrawPath(outlinePen, path);
             }
         }
 
@@ -664,8 +665,8 @@ namespace WD_SmartWare_Upgrader.Controls
             // The premultiplied-alpha format lets the transparent corners outside the rounded path
             // blend correctly when the bitmap is composited.
             using (Bitmap bmp = new Bitmap(clientRect.Width, clientRect.Height, PixelFormat.Format32bppPArgb))
+            using (Graphics gfx = Graphics.FromImage(bmp))
             {
-                Graphics gfx = Graphics.FromImage(bmp);
                 gfx.PixelOffsetMode = PixelOffsetMode.HighQuality;
                 gfx.SmoothingMode = SmoothingMode.AntiAlias;
 
@@ -683,9 +684,12 @@ namespace WD_SmartWare_Upgrader.Controls
                 {
                     // The SolidColor backdrop covers the whole rect. The inset gradients drawn
                     // next leave its edge showing as a border.
-                    SolidBrush bgBrush = new SolidBrush(drawColors.SolidColor);
-                    gfx.FillPath(bgBrush, path);
-                    gfx.DrawPath(new Pen(bgBrush), path);
+                    using (SolidBrush bgBrush = new SolidBrush(drawColors.SolidColor))
+                    using (Pen bgPen = new Pen(bgBrush))
+                    {
+                        gfx.FillPath(bgBrush, path);
+                        gfx.DrawPath(bgPen, path);
+                    }
 
                     // Two-tone face: a gradient with a white sheen inset 1 px, then an unsheened
                     // gradient inset a further 1 px over it. Each rect is made 1 px taller than
@@ -698,8 +702,8 @@ namespace WD_SmartWare_Upgrader.Controls
                         using (GraphicsPath tpUpper = GraphicsUtilities.GetRoundPath(upper, radius, corners))
                         {
                             // Alpha 59 of 255 gives a sheen that is about 23% opaque white.
-                            SolidBrush whiteBrush = new SolidBrush(Color.FromArgb(59, 255, 255, 255));
-                            PaintGradients(gfx, drawColors, tpUpper, upper, whiteBrush);
+                            using (SolidBrush whiteBrush = new SolidBrush(Color.FromArgb(59, 255, 255, 255)))
+                                PaintGradients(gfx, drawColors, tpUpper, upper, whiteBrush);
                         }
 
                         rect.Inflate(-1, -1);
@@ -740,33 +744,35 @@ namespace WD_SmartWare_Upgrader.Controls
                     // The shadow is drawn 1 px above the text position. The text itself is drawn
                     // after the offset is moved back.
                     rectF.Offset(0, -1);
-                    StringFormat sf = new StringFormat();
-                    sf.Alignment = StringAlignment.Center;
-                    sf.LineAlignment = StringAlignment.Center;
-                    // Shows the ampersand mnemonic as an underlined character instead of printing
-                    // the ampersand.
-                    sf.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
-
-                    #region Draw Text Effect
-
-                    if (useTextEffect)
+                    using (StringFormat sf = new StringFormat())
                     {
-                        using (Brush effectB = new SolidBrush(drawColors.TextEffect))
+                        sf.Alignment = StringAlignment.Center;
+                        sf.LineAlignment = StringAlignment.Center;
+                        // Shows the ampersand mnemonic as an underlined character instead of printing
+                        // the ampersand.
+                        sf.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
+
+                        #region Draw Text Effect
+
+                        if (useTextEffect)
                         {
-                            gfx.DrawString(text, font, effectB, rectF, sf);
+                            using (Brush effectB = new SolidBrush(drawColors.TextEffect))
+                            {
+                                gfx.DrawString(text, font, effectB, rectF, sf);
+                            }
                         }
+                        rectF.Offset(0, 1);
+                        #endregion
+
+                        #region Draw Text
+
+                        using (Brush brush = new SolidBrush(textColor))
+                        {
+                            gfx.DrawString(text, font, brush, rectF, sf);
+                        }
+
+                        #endregion
                     }
-                    rectF.Offset(0, 1);
-                    #endregion
-
-                    #region Draw Text
-
-                    using (Brush brush = new SolidBrush(textColor))
-                    {
-                        gfx.DrawString(text, font, brush, rectF, sf);
-                    }
-
-                    #endregion
                 }
 
                 if (Focused)
@@ -776,10 +782,12 @@ namespace WD_SmartWare_Upgrader.Controls
                     ControlPaint.DrawFocusRectangle(gfx, rect, Color.White, Color.Black);
                 }
 
-                ImageAttributes ia = new ImageAttributes();
-                ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                using (ImageAttributes ia = new ImageAttributes())
+                {
+                    ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                g.DrawImage(bmp, clientRect, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+                    g.DrawImage(bmp, clientRect, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+                }
             }
         }
 
@@ -791,8 +799,8 @@ namespace WD_SmartWare_Upgrader.Controls
         public static void Paint(Graphics g, ControlColors drawColors, GraphicsUtilities.RectangleCorners corners, Rectangle clientRect, bool Focused, Font font, Image image, bool useTextEffect, float radius, float opacity, bool twoTone)
         {
             using (Bitmap bmp = new Bitmap(clientRect.Width, clientRect.Height, PixelFormat.Format32bppPArgb))
+            using (Graphics gfx = Graphics.FromImage(bmp))
             {
-                Graphics gfx = Graphics.FromImage(bmp);
                 gfx.PixelOffsetMode = PixelOffsetMode.HighQuality;
                 gfx.SmoothingMode = SmoothingMode.AntiAlias;
 
@@ -804,9 +812,12 @@ namespace WD_SmartWare_Upgrader.Controls
                 Rectangle rect = new Rectangle(0, 0, clientRect.Width, clientRect.Height);
                 using (GraphicsPath path = GraphicsUtilities.GetRoundPath(rect, radius, corners))
                 {
-                    SolidBrush bgBrush = new SolidBrush(drawColors.SolidColor);
-                    gfx.FillPath(bgBrush, path);
-                    gfx.DrawPath(new Pen(bgBrush), path);
+                    using (SolidBrush bgBrush = new SolidBrush(drawColors.SolidColor))
+                    using (Pen bgPen = new Pen(bgBrush))
+                    {
+                        gfx.FillPath(bgBrush, path);
+                        gfx.DrawPath(bgPen, path);
+                    }
 
                     if (twoTone)
                     {
@@ -814,8 +825,8 @@ namespace WD_SmartWare_Upgrader.Controls
                         Rectangle upper = new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height + 1);
                         using (GraphicsPath tpUpper = GraphicsUtilities.GetRoundPath(upper, radius, corners))
                         {
-                            SolidBrush whiteBrush = new SolidBrush(Color.FromArgb(59, 255, 255, 255));
-                            PaintGradients(gfx, drawColors, tpUpper, upper, whiteBrush);
+                            using (SolidBrush whiteBrush = new SolidBrush(Color.FromArgb(59, 255, 255, 255)))
+                                PaintGradients(gfx, drawColors, tpUpper, upper, whiteBrush);
                         }
 
                         rect.Inflate(-1, -1);
@@ -845,10 +856,12 @@ namespace WD_SmartWare_Upgrader.Controls
                     ControlPaint.DrawFocusRectangle(gfx, rect, Color.White, Color.Black);
                 }
 
-                ImageAttributes ia = new ImageAttributes();
-                ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                using (ImageAttributes ia = new ImageAttributes())
+                {
+                    ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                g.DrawImage(bmp, clientRect, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+                    g.DrawImage(bmp, clientRect, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+                }
 
             }
         }

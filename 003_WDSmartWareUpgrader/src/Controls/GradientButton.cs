@@ -175,14 +175,20 @@ namespace WD_SmartWare_Upgrader.Controls
         }
 
         /// <summary>
-        /// Replaces all three state bitmaps with fresh ones at the current size. Premultiplied ARGB
-        /// is used because these images are drawn repeatedly with transparency.
+        /// Replaces all three state bitmaps with fresh ones at the current size, releasing the old
+        /// ones; a button of no width or height has none. Premultiplied ARGB is used because these
+        /// images are drawn repeatedly with transparency.
         /// </summary>
         protected void CreateBiptmaps()
         {
+            if (null != _normal) _normal.Dispose();
+            if (null != _pressed) _pressed.Dispose();
+            if (null != _hot) _hot.Dispose();
             _normal = null;
             _pressed = null;
             _hot = null;
+            if (0 == Width || 0 == Height)
+                return;
 
             _normal = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             _pressed = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
@@ -289,18 +295,19 @@ namespace WD_SmartWare_Upgrader.Controls
                 Rectangle r1 = new Rectangle(rect.X, rect.Y, rect.Width, h);
                 Rectangle r2 = new Rectangle(rect.X, rect.Y + h, rect.Width, h2);
 
-                LinearGradientBrush upperBrush = new LinearGradientBrush(r1, colors.MiddleUpper1, colors.MiddleUpper2, LinearGradientMode.Vertical);
-                LinearGradientBrush lowerBrush = new LinearGradientBrush(r2, colors.MiddleLower1, colors.MiddleLower2, LinearGradientMode.Vertical);
+                using (LinearGradientBrush upperBrush = new LinearGradientBrush(r1, colors.MiddleUpper1, colors.MiddleUpper2, LinearGradientMode.Vertical))
+                using (LinearGradientBrush lowerBrush = new LinearGradientBrush(r2, colors.MiddleLower1, colors.MiddleLower2, LinearGradientMode.Vertical))
+                using (Region r = new Region(outlinePath))
+                using (Region r12 = new Region(outlinePath))
+                {
+                    // Each half rectangle is clipped to the rounded outline, so the two gradients keep
+                    // the rounded corners.
+                    r.Intersect(r1);
+                    r12.Intersect(r2);
 
-                // Each half rectangle is clipped to the rounded outline, so the two gradients keep
-                // the rounded corners.
-                Region r = new Region(outlinePath);
-                r.Intersect(r1);
-                Region r12 = new Region(outlinePath);
-                r12.Intersect(r2);
-
-                graphics.FillRegion(upperBrush, r);
-                graphics.FillRegion(lowerBrush, r12);
+                    graphics.FillRegion(upperBrush, r);
+                    graphics.FillRegion(lowerBrush, r12);
+                }
 
                 // The 1 px inset leaves a ring of this layer visible around the top layer.
                 rect.Inflate(-1, -1);
@@ -321,16 +328,17 @@ namespace WD_SmartWare_Upgrader.Controls
                 Rectangle r1 = new Rectangle(rect.X, rect.Y, rect.Width, h);
                 Rectangle r2 = new Rectangle(rect.X, rect.Y + h, rect.Width, h2);
 
-                LinearGradientBrush upperBrush = new LinearGradientBrush(r1, colors.TopUpper1, colors.TopUpper2, LinearGradientMode.Vertical);
-                LinearGradientBrush lowerBrush = new LinearGradientBrush(r2, colors.TopLower1, colors.TopLower2, LinearGradientMode.Vertical);
+                using (LinearGradientBrush upperBrush = new LinearGradientBrush(r1, colors.TopUpper1, colors.TopUpper2, LinearGradientMode.Vertical))
+                using (LinearGradientBrush lowerBrush = new LinearGradientBrush(r2, colors.TopLower1, colors.TopLower2, LinearGradientMode.Vertical))
+                using (Region r = new Region(outlinePath))
+                using (Region r12 = new Region(outlinePath))
+                {
+                    r.Intersect(r1);
+                    r12.Intersect(r2);
 
-                Region r = new Region(outlinePath);
-                r.Intersect(r1);
-                Region r12 = new Region(outlinePath);
-                r12.Intersect(r2);
-
-                graphics.FillRegion(upperBrush, r);
-                graphics.FillRegion(lowerBrush, r12);
+                    graphics.FillRegion(upperBrush, r);
+                    graphics.FillRegion(lowerBrush, r12);
+                }
 
                 rect.Inflate(-2, -2);
             }
@@ -379,6 +387,8 @@ namespace WD_SmartWare_Upgrader.Controls
             if (_normal == null || _pressed == null || _hot == null)
             {
                 CreateBiptmaps();
+                if (null == _normal)
+                    return;
             }
 
             // Create a ColorMatrix and set the elements to change the opacity of the drawn image.
@@ -388,20 +398,22 @@ namespace WD_SmartWare_Upgrader.Controls
                 // Opacity = 50%
                 m[3, 3] = 0.5F;
             }
-            System.Drawing.Imaging.ImageAttributes attr = new System.Drawing.Imaging.ImageAttributes();
-            attr.SetColorMatrix(m, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
-
-            switch (_buttonState)
+            using (System.Drawing.Imaging.ImageAttributes attr = new System.Drawing.Imaging.ImageAttributes())
             {
-                case PushButtonState.Hot:
-                    e.Graphics.DrawImage(_hot, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
-                    break;
-                case PushButtonState.Pressed:
-                    e.Graphics.DrawImage(_pressed, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
-                    break;
-                default:
-                    e.Graphics.DrawImage(_normal, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
-                    break;
+                attr.SetColorMatrix(m, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
+
+                switch (_buttonState)
+                {
+                    case PushButtonState.Hot:
+                        e.Graphics.DrawImage(_hot, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
+                        break;
+                    case PushButtonState.Pressed:
+                        e.Graphics.DrawImage(_pressed, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
+                        break;
+                    default:
+                        e.Graphics.DrawImage(_normal, this.ClientRectangle, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, attr);
+                        break;
+                }
             }
         }
 

@@ -168,7 +168,8 @@ namespace WD_SmartWare_Upgrader.Controls
             // Index -1 is the edit portion with no item, so only the background is painted for it.
             if ((e.Index >= 0) && ((e.State & DrawItemState.Selected) != 0))
             {
-                e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 140, 204, 229)), r2);
+                using (SolidBrush selectedBrush = new SolidBrush(Color.FromArgb(255, 140, 204, 229)))
+                    e.Graphics.FillRectangle(selectedBrush, r2);
 
                 r2.Inflate(0, -1);
                 // The row is split into two halves that overlap by half a pixel so no seam appears
@@ -316,27 +317,32 @@ namespace WD_SmartWare_Upgrader.Controls
             }
 
             // Centres the arrow image vertically and places it 8px in from the inner right edge.
-            int dropdownIconStartY = (ClientRectangle.Height - WD_SmartWare_Upgrader.Properties.Resources.DisclosureTriangle_down_11.Height) / 2;
-            Point imgLocation = new Point(cliprect.Right - (WD_SmartWare_Upgrader.Properties.Resources.DisclosureTriangle_down_11.Width + 8), dropdownIconStartY);
-            g.DrawImage( WD_SmartWare_Upgrader.Properties.Resources.DisclosureTriangle_down_11, imgLocation);
+            using (Image dropdownIcon = WD_SmartWare_Upgrader.Properties.Resources.DisclosureTriangle_down_11)
+            {
+                int dropdownIconStartY = (ClientRectangle.Height - dropdownIcon.Height) / 2;
+                Point imgLocation = new Point(cliprect.Right - (dropdownIcon.Width + 8), dropdownIconStartY);
+                g.DrawImage(dropdownIcon, imgLocation);
+            }
             // Text starts 9px in; the first pass is drawn 1px lower in the effect colour, then the
             // text colour on top, giving an embossed shadow.
             cliprect.Offset(9, 1);
 
-            StringFormat stringFormat = new StringFormat();
-            stringFormat.Alignment = StringAlignment.Near;
-            stringFormat.LineAlignment = StringAlignment.Center;
-            stringFormat.FormatFlags = StringFormatFlags.NoWrap;
+            using (StringFormat stringFormat = new StringFormat())
+            {
+                stringFormat.Alignment = StringAlignment.Near;
+                stringFormat.LineAlignment = StringAlignment.Center;
+                stringFormat.FormatFlags = StringFormatFlags.NoWrap;
 
 
-            using (SolidBrush textEffectBrush = new SolidBrush(ControlColors.ComboBox1.TextEffect))
-            {
-                g.DrawString(this.Text, Font, textEffectBrush, cliprect, stringFormat);
-            }
-            cliprect.Offset(0, -1);
-            using (SolidBrush textBrush = new SolidBrush(ControlColors.ComboBox1.Text))
-            {
-                g.DrawString(this.Text, Font, textBrush, cliprect, stringFormat);
+                using (SolidBrush textEffectBrush = new SolidBrush(ControlColors.ComboBox1.TextEffect))
+                {
+                    g.DrawString(this.Text, Font, textEffectBrush, cliprect, stringFormat);
+                }
+                cliprect.Offset(0, -1);
+                using (SolidBrush textBrush = new SolidBrush(ControlColors.ComboBox1.Text))
+                {
+                    g.DrawString(this.Text, Font, textBrush, cliprect, stringFormat);
+                }
             }
             
 
@@ -389,6 +395,11 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 components.Dispose();
             }
+            // The one CJK font that every list entry shares.
+            if (disposing && (_foreignLanguages != null) && (0 < _foreignLanguages.Count))
+            {
+                _foreignLanguages[0].Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -407,6 +418,7 @@ namespace WD_SmartWare_Upgrader.Controls
         {
             protected override void PreFilterProperties(System.Collections.IDictionary properties)
             {
+                base.PreFilterProperties(properties);
                 properties.Remove("Font");
                 properties.Remove("ForeColor");
                 properties.Remove("BackColor");

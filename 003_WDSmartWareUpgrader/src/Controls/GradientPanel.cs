@@ -83,8 +83,8 @@ namespace WD_SmartWare_Upgrader.Controls
 
         #region Public Properties 
         /// <summary>
-        /// Setters only invalidate; the cached bitmap is rebuilt on resize, so a changed divider
-        /// setting shows after the next size change.
+        /// Setters rebuild the cached bitmap and invalidate, so a changed divider setting shows at
+        /// the next paint.
         /// </summary>
         public virtual int EcoSystemDividerYOffset
         {
@@ -96,6 +96,7 @@ namespace WD_SmartWare_Upgrader.Controls
             set
             {
                 _ecoSystemDivierYOffset = value;
+                CreateBackgroundImage();
                 Invalidate();
             }
         }
@@ -109,6 +110,7 @@ namespace WD_SmartWare_Upgrader.Controls
             set
             {
                 _showTopdivider = value;
+                CreateBackgroundImage();
                 Invalidate();
             }
         }
@@ -122,6 +124,7 @@ namespace WD_SmartWare_Upgrader.Controls
             set
             {
                 _showEcoSystemDivider = value;
+                CreateBackgroundImage();
                 Invalidate();
             }
         }
@@ -136,6 +139,7 @@ namespace WD_SmartWare_Upgrader.Controls
             set
             {
                 _showBottomDivider = value;
+                CreateBackgroundImage();
                 Invalidate();
             }
         }
@@ -192,8 +196,8 @@ namespace WD_SmartWare_Upgrader.Controls
 
         #region Private Properties
         /// <summary>
-        /// Built lazily from the client size at first use and then kept, so later resizes keep the
-        /// first gradient's extent.
+        /// Built lazily from the client size at first use and kept until the size changes, so the
+        /// gradient always spans the control.
         /// </summary>
         private Brush GradientBrush
         {
@@ -218,7 +222,12 @@ namespace WD_SmartWare_Upgrader.Controls
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-           
+
+            if (null != gradientBrush)
+            {
+                gradientBrush.Dispose();
+                gradientBrush = null;
+            }
             CreateBackgroundImage();
 
         }
@@ -249,8 +258,8 @@ namespace WD_SmartWare_Upgrader.Controls
 
                     for (int i = 0; i < _topDividerColors.Length; i++)
                     {
-                        pen = new Pen(_topDividerColors[i]);
-                        g.DrawLine(pen, p1, p2);
+                        using (pen = new Pen(_topDividerColors[i]))
+                            g.DrawLine(pen, p1, p2);
                         p1.Offset(0, 1);
                         p2.Offset(0, 1);
                     }
@@ -262,13 +271,13 @@ namespace WD_SmartWare_Upgrader.Controls
                         p1.Offset(5, _ecoSystemDivierYOffset);
                         p2.Offset(-5, _ecoSystemDivierYOffset);
 
-                        pen = new Pen(Color.FromArgb(191, 191, 191));
-                        g.DrawLine(pen, p1, p2);
+                        using (pen = new Pen(Color.FromArgb(191, 191, 191)))
+                            g.DrawLine(pen, p1, p2);
                         p1.Offset(0, 1);
                         p2.Offset(0, 1);
 
-                        pen = new Pen(Color.FromArgb(255, 255, 255));
-                        g.DrawLine(pen, p1, p2);
+                        using (pen = new Pen(Color.FromArgb(255, 255, 255)))
+                            g.DrawLine(pen, p1, p2);
                     }
                 }
                 #endregion
@@ -282,8 +291,8 @@ namespace WD_SmartWare_Upgrader.Controls
 
                     for (int i = 0; i < _bottomDividerColors.Length; i++)
                     {
-                        pen = new Pen(_bottomDividerColors[i]);
-                        g.DrawLine(pen, p1, p2);
+                        using (pen = new Pen(_bottomDividerColors[i]))
+                            g.DrawLine(pen, p1, p2);
                         p1.Offset(0, 1);
                         p2.Offset(0, 1);
                     }
@@ -302,7 +311,9 @@ namespace WD_SmartWare_Upgrader.Controls
         {
             if (this.Width > 0 && this.Height > 0)
             {
-                // Premultiplied ARGB is the format GDI+ draws fastest.
+                // Premultiplied ARGB is the format GDI+ draws fastest. The bitmap it replaces is
+                // released.
+                if (null != _bitmap) _bitmap.Dispose();
                 _bitmap = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 this.CreateBackgroundImage(_bitmap);
             }
@@ -341,6 +352,11 @@ namespace WD_SmartWare_Upgrader.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                if (null != gradientBrush) gradientBrush.Dispose();
+                if (null != _bitmap) _bitmap.Dispose();
+            }
             base.Dispose(disposing);
 
         }

@@ -63,7 +63,7 @@ namespace WD_SmartWare_Upgrader.Controls
             _rolloverColors = new ColorScheme();
 
             _rolloverColors.Text = Color.FromArgb(255, 255, 255);
-            _rolloverColors.TextEffect = Color.FromArgb(112, 114, 168);
+            _rolloverColors.TextEffect = Color.FromArgb(107, 107, 110);
 
             _rolloverColors.TopUpper1 = Color.FromArgb(140, 141, 143);
             _rolloverColors.TopUpper2 = Color.FromArgb(111, 111, 113);

@@ -137,12 +137,13 @@ namespace WD_SmartWare_Upgrader.Controls
         {
             using (System.Drawing.Drawing2D.GraphicsPath outlinePath = GraphicsUtilities.GetRoundPath(rect, 2))
             {
-                System.Drawing.Drawing2D.LinearGradientBrush lgb =
+                using (System.Drawing.Drawing2D.LinearGradientBrush lgb =
                     new System.Drawing.Drawing2D.LinearGradientBrush(
                         rect, colors.TopUpper1, colors.TopUpper2, 
-                        System.Drawing.Drawing2D.LinearGradientMode.Vertical);
-
-                graphics.FillPath(lgb, outlinePath);
+                        System.Drawing.Drawing2D.LinearGradientMode.Vertical))
+                {
+                    graphics.FillPath(lgb, outlinePath);
+                }
 
                 rect.Inflate(-3, -3);
             }

@@ -260,6 +260,11 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 e.Graphics.DrawString(this.Text, this.Font, Brushes.Gray, drawRectangle, textStringFormat);
             }
+
+            imageAtt.Dispose();
+            textStringFormat.Dispose();
+            graphics.Dispose();
+            memoryBitmap.Dispose();
         }
 
         /// <summary>
@@ -271,22 +276,24 @@ namespace WD_SmartWare_Upgrader.Controls
             // The wrap width comes from the current control width less the image margin, bounded
             // by the MinimumSize and MaximumSize widths; proposedSize is not consulted.
             Rectangle drawRectangle = new Rectangle(0, 0, Math.Min(this.MaximumSize.Width > 0 ? this.MaximumSize.Width : this.Width - leftMargin, Math.Max(this.Width - leftMargin, this.MinimumSize.Width)), this.Height);
-            StringFormat textStringFormat = new StringFormat();
-            textStringFormat.Alignment = StringAlignment.Near;
-            textStringFormat.LineAlignment = StringAlignment.Near;
-            textStringFormat.FormatFlags = MultiLine ? StringFormatFlags.LineLimit : StringFormatFlags.NoClip;
-
-            // Reading Handle creates the window handle if it does not exist yet, so measuring can
-            // force handle creation.
-            using (var graphics = Graphics.FromHwnd(this.Handle))
+            using (StringFormat textStringFormat = new StringFormat())
             {
-                graphics.PageUnit = GraphicsUnit.Pixel;
-                SizeF renderSize = graphics.MeasureString(this.Text, this.Font, drawRectangle.Width, textStringFormat);
-                // Width is the measured text plus the image margin, capped by the MaximumSize
-                // width when that is set. For example, 80-pixel text with a 13-pixel image gives
-                // 13 + 4 + 80 = 97, and a MaximumSize width of 90 caps it at 90. Height is at
-                // least the image height plus 4.
-                return new Size(Math.Min(this.MaximumSize.Width > 0 ? this.MaximumSize.Width : (int)Math.Ceiling(leftMargin + renderSize.Width), Math.Max((int)Math.Ceiling(leftMargin + renderSize.Width), this.MinimumSize.Width)), Math.Max((int)renderSize.Height, Properties.Resources.checkbox_normal_unchecked.Height + 4));
+                textStringFormat.Alignment = StringAlignment.Near;
+                textStringFormat.LineAlignment = StringAlignment.Near;
+                textStringFormat.FormatFlags = MultiLine ? StringFormatFlags.LineLimit : StringFormatFlags.NoClip;
+
+                // Reading Handle creates the window handle if it does not exist yet, so measuring can
+                // force handle creation.
+                using (var graphics = Graphics.FromHwnd(this.Handle))
+                {
+                    graphics.PageUnit = GraphicsUnit.Pixel;
+                    SizeF renderSize = graphics.MeasureString(this.Text, this.Font, drawRectangle.Width, textStringFormat);
+                    // Width is the measured text plus the image margin, capped by the MaximumSize
+                    // width when that is set. For example, 80-pixel text with a 13-pixel image gives
+                    // 13 + 4 + 80 = 97, and a MaximumSize width of 90 caps it at 90. Height is at
+                    // least the image height plus 4.
+                    return new Size(Math.Min(this.MaximumSize.Width > 0 ? this.MaximumSize.Width : (int)Math.Ceiling(leftMargin + renderSize.Width), Math.Max((int)Math.Ceiling(leftMargin + renderSize.Width), this.MinimumSize.Width)), Math.Max((int)renderSize.Height, Properties.Resources.checkbox_normal_unchecked.Height + 4));
+                }
             }
         }
 
@@ -329,6 +336,7 @@ namespace WD_SmartWare_Upgrader.Controls
         {
             protected override void PreFilterProperties(System.Collections.IDictionary properties)
             {
+                base.PreFilterProperties(properties);
                 // Hides these from the designer property grid, since the control sets them itself.
                 properties.Remove("Font");
                 properties.Remove("BackColor");

@@ -167,6 +167,11 @@ namespace WD_SmartWare_Upgrader.Controls
             {
                 e.Graphics.DrawString(this.Text, this.Font, Brushes.Gray, drawRectangle, textStringFormat);
             }
+
+            imageAtt.Dispose();
+            textStringFormat.Dispose();
+            graphics.Dispose();
+            memoryBitmap.Dispose();
         }
 
         /// <summary>

@@ -61,10 +61,12 @@ namespace WD_SmartWare_Upgrader.Panels
 
         protected virtual void SetEllipseRegion()
         {
-            using (GraphicsPath path = new GraphicsPath())
+            using (GraphicsPath path = GraphicsUtilities.GetRoundPath(this.ClientRectangle, 10))
             {
-                // rounded corner
-                this.Region = new Region(GraphicsUtilities.GetRoundPath(this.ClientRectangle, 10));
+                // rounded corner; the region it replaces is released
+                Region previous = this.Region;
+                this.Region = new Region(path);
+                if (null != previous) previous.Dispose();
             }
 
         }
@@ -93,7 +95,11 @@ namespace WD_SmartWare_Upgrader.Panels
 
             // The border uses the same path and radius as the window Region, drawn last so it lies
             // over the title band.
-            graphics.DrawPath(new Pen(Brushes.LightGray, 4), GraphicsUtilities.GetRoundPath(this.ClientRectangle, 10));
+            using (Pen borderPen = new Pen(Brushes.LightGray, 4))
+            using (GraphicsPath borderPath = GraphicsUtilities.GetRoundPath(this.ClientRectangle, 10))
+            {
+                graphics.DrawPath(borderPen, borderPath);
+            }
 
         }
 
@@ -138,10 +144,11 @@ namespace WD_SmartWare_Upgrader.Panels
                     if ((int)message.Result == 1)
                     {
                         // The cursor position comes in screen coordinates, with X in the low word
-                        // and Y in the high word of LParam.
+                        // and Y in the high word of LParam, each signed (left of or above the
+                        // primary monitor they are negative).
                         long lParam = message.LParam.ToInt64();
-                        int pointX = (int)(lParam & 0xFFFF);
-                        int pointY = (int)((lParam >> 16) & 0xFFFF);
+                        int pointX = (short)(lParam & 0xFFFF);
+                        int pointY = (short)((lParam >> 16) & 0xFFFF);
                         Point point = PointToClient(new Point(pointX, pointY));
 
                         // within the caption?

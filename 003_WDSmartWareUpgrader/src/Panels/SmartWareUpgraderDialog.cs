@@ -83,8 +83,10 @@ namespace WD_SmartWare_Upgrader.Panels
             const float radiusInner = 4;
             
 
+            Image previousBackground = this.BackgroundImage;
             this.BackgroundImage = new Bitmap(this.Width, this.Height, 
                 System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+            if (null != previousBackground) previousBackground.Dispose();
             using (Graphics g = Graphics.FromImage(background))
             {
                 g.PixelOffsetMode = PixelOffsetMode.Half;
@@ -99,12 +101,14 @@ namespace WD_SmartWare_Upgrader.Panels
                 {
                     // Pixels outside the radius-8 outline are no longer part of the window, so
                     // they are neither painted nor clickable.
+                    Region previousRegion = this.Region;
                     this.Region = new Region(path);
+                    if (null != previousRegion) previousRegion.Dispose();
 
                     // Draw line around the exterior
-                    LinearGradientBrush brush = new LinearGradientBrush(rect, Color.FromArgb(167,169,172),
-                        Color.FromArgb(128,130,133), LinearGradientMode.Vertical);
-                    g.FillPath(brush, path);
+                    using (LinearGradientBrush brush = new LinearGradientBrush(rect, Color.FromArgb(167,169,172),
+                        Color.FromArgb(128,130,133), LinearGradientMode.Vertical))
+                        g.FillPath(brush, path);
                 }
                 // Each Inflate(-1, -1) shrinks every side by 1 pixel, so each fill leaves a
                 // 1-pixel ring of the one below. A 625-wide form gives 625, then 623, then 621.
@@ -113,8 +117,8 @@ namespace WD_SmartWare_Upgrader.Panels
                 using (GraphicsPath path = GraphicsUtilities.GetRoundPath(rect,
                     radiusOuter, eCorners))
                 {
-                    SolidBrush greyBrush = new SolidBrush(Color.FromArgb(204,204,204));
-                    g.FillPath(greyBrush, path);
+                    using (SolidBrush greyBrush = new SolidBrush(Color.FromArgb(204,204,204)))
+                        g.FillPath(greyBrush, path);
                 }
                 rect.Inflate(-1, -1);
             
@@ -122,24 +126,27 @@ namespace WD_SmartWare_Upgrader.Panels
                 using (GraphicsPath path = GraphicsUtilities.GetRoundPath(rect, 
                     radiusOuter, eCorners))
                 {
-                    SolidBrush blueBrush = new SolidBrush(Color.FromArgb(147,149,152));
-                    g.FillPath(blueBrush, path);
+                    using (SolidBrush blueBrush = new SolidBrush(Color.FromArgb(147,149,152)))
+                        g.FillPath(blueBrush, path);
                     //Make the background graphic the image brush.
                     //First, clip the internal region to make sure
                     //we don't draw outside that area.
                     g.SetClip(path);
                     // Now create attributes telling it to repeat (tile) the image
-                    ImageAttributes attributes = new ImageAttributes();
-                    attributes.SetWrapMode(WrapMode.Tile);
+                    using (ImageAttributes attributes = new ImageAttributes())
+                    {
+                        attributes.SetWrapMode(WrapMode.Tile);
 
-                    // The source is the whole png and the destination is rect, so the image is
-                    // scaled to the area inside the two rings.
-                    g.DrawImage(png, rect, 0, 0, png.Width, png.Height, 
-                        GraphicsUnit.Pixel, attributes);
+                        // The source is the whole png and the destination is rect, so the image is
+                        // scaled to the area inside the two rings.
+                        g.DrawImage(png, rect, 0, 0, png.Width, png.Height, 
+                            GraphicsUnit.Pixel, attributes);
+                    }
                 }
             
                 // Draw the graphics
-                g.DrawIcon(Resources.SW_Application_Icon, 7, 7);
+                using (Icon icon = Resources.SW_Application_Icon)
+                    g.DrawIcon(icon, 7, 7);
                 using (StringFormat sf = new StringFormat())
                 {
                     sf.Alignment = StringAlignment.Center;
@@ -206,8 +213,8 @@ namespace WD_SmartWare_Upgrader.Panels
                                     // previous, so the array length sets the line count.
                                     for (i = 0; i < topRuleLineColors.Length; i++)
                                     {
-                                        Pen pen = new Pen(topRuleLineColors[i]);
-                                        g.DrawLine(pen, s1, s2);
+                                        using (Pen pen = new Pen(topRuleLineColors[i]))
+                                            g.DrawLine(pen, s1, s2);
                                         s1.Offset(0, 1);
                                         s2.Offset(0, 1);
                                     }
@@ -220,8 +227,8 @@ namespace WD_SmartWare_Upgrader.Panels
                                         int j;
                                         for (j = 0; j < bottomRuleLineColors.Length; j++)
                                         {
-                                            Pen pen = new Pen(bottomRuleLineColors[j]);
-                                            g.DrawLine(pen, s1, s2);
+                                            using (Pen pen = new Pen(bottomRuleLineColors[j]))
+                                                g.DrawLine(pen, s1, s2);
                                             s1.Offset(0, 1);
                                             s2.Offset(0, 1);
                                         }
@@ -240,6 +247,8 @@ namespace WD_SmartWare_Upgrader.Panels
         protected void CreateBackgroundImage()
         {
             // Kill bitmaps
+            if (null != _bitmapActive) _bitmapActive.Dispose();
+            if (null != _bitmapInactive) _bitmapInactive.Dispose();
             _bitmapActive = null;
             _bitmapInactive = null;
 
@@ -247,18 +256,16 @@ namespace WD_SmartWare_Upgrader.Panels
             {
                 _bitmapActive = new Bitmap(this.Width, this.Height, 
                     System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                Image imagePng = Resources.Background_graphic_629x738;
-
-                CreateBackgroundImage(_bitmapActive, imagePng);
+                using (Image imagePng = Resources.Background_graphic_629x738)
+                    CreateBackgroundImage(_bitmapActive, imagePng);
             }
 
             if (_bitmapInactive == null)
             {
                 _bitmapInactive = new Bitmap(this.Width, this.Height,
                     System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                Image imagePng = Resources.Background_graphic_defocused_629x738;
-
-                CreateBackgroundImage(_bitmapInactive, imagePng);
+                using (Image imagePng = Resources.Background_graphic_defocused_629x738)
+                    CreateBackgroundImage(_bitmapInactive, imagePng);
                 
             }
         }
@@ -337,10 +344,10 @@ namespace WD_SmartWare_Upgrader.Panels
                         // The packed screen point has x in the low 16 bits and y in the high 16
                         // bits.
                         long lparam = message.LParam.ToInt64();
-                        // Extract LOWORD
-                        int x = (int)lparam & 0xffff;
-                        // Extract HIWORD
-                        int y = (int)((lparam >> 16) & 0xffff);
+                        // Extract LOWORD, signed (negative left of the primary monitor)
+                        int x = (short)(lparam & 0xffff);
+                        // Extract HIWORD, signed (negative above the primary monitor)
+                        int y = (short)((lparam >> 16) & 0xffff);
 
                         Point clientPoint = PointToClient(new Point(x, y));
 

@@ -115,23 +115,19 @@ namespace WD_SmartWare_Upgrader.Utilities
         /// <param name="eventToLog"></param>
         public void LogEvent(string eventToLog)
         {
-            // The file is opened and closed per entry. Any I/O failure is swallowed, so logging
-            // never stops the upgrade.
+            // The file is opened and closed per entry, also when a write fails. Any I/O failure is
+            // swallowed, so logging never stops the upgrade.
             try
             {
-                StreamWriter stream;
-
                 DateTime now = DateTime.Now;
 
-                stream = File.AppendText(_filePath);
-
-                // hh is the 12-hour clock and no AM/PM marker is written. Each entry is followed
-                // by a blank line.
-                string message = String.Format("{0}>> {1}", now.ToString("MM-dd-yyyy hh:mm:ss"), eventToLog);
-                stream.WriteLine(message);
-                stream.WriteLine(String.Empty);
-
-                stream.Close();
+                using (StreamWriter stream = File.AppendText(_filePath))
+                {
+                    // HH is the 24-hour clock. Each entry is followed by a blank line.
+                    string message = String.Format("{0}>> {1}", now.ToString("MM-dd-yyyy HH:mm:ss"), eventToLog);
+                    stream.WriteLine(message);
+                    stream.WriteLine(String.Empty);
+                }
             }
             catch
             {

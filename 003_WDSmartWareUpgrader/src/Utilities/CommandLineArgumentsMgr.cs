@@ -53,8 +53,10 @@ namespace WD_SmartWare_Upgrader.Utilities
             {
                 // Splits on space, CR, LF and '=' and drops empty pieces. For example,
                 // "runas=true" gives name "runas" and value "true", and "a=b=c" keeps only "b". An
-                // argument made only of separators leaves no parts, and parts[0] throws.
+                // argument made only of separators leaves no parts and is skipped.
                 parts = arg.Split(new char[] { (char)0x20, (char)0x0d, (char)0x0a, (char)0x3d }, StringSplitOptions.RemoveEmptyEntries);
+                if (0 == parts.Length)
+                    continue;
                 name = parts[0];
                 value = parts.Length > 1 ? parts[1] : String.Empty;
 

@@ -114,13 +114,13 @@ namespace WD_SmartWare_Upgrader.Utilities
             {
                 case "zh_CN.lproj":
                     {
-                        CreateMingLiFonts();
+                        CreateSimSunFonts();
                         break;
                     }
                 case "zh_TW.lproj":
                 case "zh_HK.lproj":
                     {
-                        CreateSimSunFonts();
+                        CreateMingLiFonts();
                         break;
                     }
                 case "ja_JP.lproj":
@@ -419,7 +419,9 @@ namespace WD_SmartWare_Upgrader.Utilities
                                 newName = "SWE";
                                 break;
                             case "zh":
-                                newName = "CHT";
+                                // Hong Kong and Macao use traditional script, as GetLocaleFile maps
+                                // them; every other Chinese region simplified.
+                                newName = ("ZHH" == name || "ZHM" == name) ? "CHT" : "CHS";
                                 break;
                         }
 
@@ -1184,6 +1186,7 @@ namespace WD_SmartWare_Upgrader.Utilities
                                         }
                                         // Stops at the first match; later entries with the same
                                         // name are not examined.
+                                        RegCloseKey(hopensubkey);
                                         break;
                                     }
                                 }

@@ -50,9 +50,9 @@ namespace WD_SmartWare_Upgrader.XmlTools
         {
             string valueString;
             RetrieveValue(key, out valueString);
-            // Parsing uses the current culture, so a decimal separator that differs from the
-            // file's makes a valid-looking value fail here.
-            if (!double.TryParse(valueString, out value))
+            // The file's numbers are culture-neutral (a dot as decimal mark), whatever the user's
+            // locale.
+            if (!double.TryParse(valueString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
             {
                 string messageString = "Attribute({0}={1}) found at line {2} in file {3} is not valid.";
                 string message = String.Format(messageString,

@@ -46,8 +46,8 @@ namespace WD_SmartWare_Upgrader.XmlTools
         public XmlContentReader(string pathName)
         {
             _pathName = pathName;
-            // The file is opened here, but only closed when Read runs to the end; a construction
-            // without Read, or an exception inside a handler, leaves it open.
+            // The file is opened here and closed when Read ends, normally or through an exception;
+            // a construction without Read leaves it open.
             _xmlReader = new XmlTextReader(pathName);
             // A null resolver stops the reader from fetching external DTDs or entities referenced
             // by the file.
@@ -60,26 +60,31 @@ namespace WD_SmartWare_Upgrader.XmlTools
             // The caller's handler sits at the bottom of the stack and receives every element no
             // nested handler claims.
             PushHandler(handler);
-            while (_xmlReader.Read())
+            try
             {
-                switch (_xmlReader.NodeType)
+                while (_xmlReader.Read())
                 {
-                    case XmlNodeType.Element:
-                        ProcessElementStart();
-                        break;
-                    case XmlNodeType.Text:
-                        ProcessElementText();
-                        break;
-                    case XmlNodeType.EndElement:
-                        ProcessElementEnd();
-                        break;
-                    default:
-                        break;
+                    switch (_xmlReader.NodeType)
+                    {
+                        case XmlNodeType.Element:
+                            ProcessElementStart();
+                            break;
+                        case XmlNodeType.Text:
+                            ProcessElementText();
+                            break;
+                        case XmlNodeType.EndElement:
+                            ProcessElementEnd();
+                            break;
+                        default:
+                            break;
+                    }
                 }
             }
-            // Closing happens only after a normal end of input; an exception from a handler or
-            // from malformed XML skips it.
-            _xmlReader.Close();
+            finally
+            {
+                // Closed whether the input ends or a handler or malformed XML throws.
+                _xmlReader.Close();
+            }
         }
         public int LineNumber { get { return _xmlReader.LineNumber; } }
         public int LinePosition { get { return _xmlReader.LinePosition; } }

@@ -1097,8 +1097,9 @@ namespace PRIDETEC
                         throw new Exception("Read Handy Store Checksum error.");
                     }
 
-                    // Get the hint - includes a null-terminator
-                    hintStr = Encoding.Unicode.GetString(data, 24, 101);
+                    // Get the hint: up to 202 bytes of UTF-16 (as CreatePasswordInfoDataBlock writes
+                    // it), with the null padding after a shorter hint trimmed
+                    hintStr = Encoding.Unicode.GetString(data, 24, 202).TrimEnd('\0');
                 }
                 catch (Exception exception)
                 {
@@ -2175,26 +2176,28 @@ namespace PRIDETEC
                     x.IsDriveErasing = true;
                     x.MountPointWin32 = string.Empty;
 
-                    Process p = new Process();
-                    p.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                    p.StartInfo.FileName = WdDrive.EraseDriveApp;
-                    // An encrypted drive is passed to "EraseDrive", otherwise to "QuickFormat",
-                    // together with the device id and the short name.
-                    p.StartInfo.Arguments = string.Format("{0} {1} {2}",
-                        (true == x.DriveSecurity() ? "EraseDrive" : "QuickFormat"),
-                        x.DeviceUniqueId, x.ToShortString());
-                    p.StartInfo.CreateNoWindow = true;
-                    p.EnableRaisingEvents = false;
-                    p.Start();
-                    // Timeout is in milliseconds. A tool that overruns is killed and the erase
-                    // counts as failed.
-                    if (!p.WaitForExit(y))
+                    using (Process p = new Process())
                     {
-                        p.Kill();
-                    }
-                    else
-                    {
-                        success = true;
+                        p.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                        p.StartInfo.FileName = WdDrive.EraseDriveApp;
+                        // An encrypted drive is passed to "EraseDrive", otherwise to "QuickFormat",
+                        // together with the device id and the short name.
+                        p.StartInfo.Arguments = string.Format("{0} {1} {2}",
+                            (true == x.DriveSecurity() ? "EraseDrive" : "QuickFormat"),
+                            x.DeviceUniqueId, x.ToShortString());
+                        p.StartInfo.CreateNoWindow = true;
+                        p.EnableRaisingEvents = false;
+                        p.Start();
+                        // Timeout is in milliseconds. A tool that overruns is killed and the erase
+                        // counts as failed.
+                        if (!p.WaitForExit(y))
+                        {
+                            p.Kill();
+                        }
+                        else
+                        {
+                            success = true;
+                        }
                     }
                 }
                 catch (Exception e)

@@ -13,12 +13,14 @@ namespace WDUtilities.Converters
         /// </summary>
         /// <param name="stm">The stream containing the data.</param>
         /// <param name="storage">The variable that will contain the data.</param>
-        /// <returns>1.</returns>
+        /// <returns>1, or 0 at the end of the stream.</returns>
         public static int Read(System.IO.Stream stm, ref byte storage)
         {
-            // ReadByte returns -1 at end of stream, and the cast turns that into 255.
-            storage = (byte)stm.ReadByte();
-            return 1;
+            // ReadByte returns -1 at end of stream: then 0 is stored and no byte is counted, as
+            // the other overloads leave unread bytes zero.
+            int value = stm.ReadByte();
+            storage = (byte)Math.Max(value, 0);
+            return (-1 == value) ? 0 : 1;
         }
         /// <summary>
         /// Reads the "bool" data type.
