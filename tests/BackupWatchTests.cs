@@ -15,8 +15,7 @@ namespace Tests
         /// <summary>How many files of a name the manifest file of a path's volume holds, read through a connection of its own.</summary>
         private static long OnDisk(string path, string name)
         {
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
-                MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(MIVIRIO.VolumeInfo.PathAsVolume(path))) + ".db3");
+            string file = Manifests.FileOf(path);
             using (SQLiteConnection c = new SQLiteConnection("Data Source = " + file + "; Read Only = True;"))
             {
                 c.Open();

@@ -161,8 +161,7 @@ namespace Tests
         public void AManifestThatFailsToOpenLeavesItsVolumeToOtherThreads()
         {
             string path = "uuid:" + Guid.NewGuid().ToString("N") + S + "share" + S + "docs";
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
-                MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(path)) + ".db3");
+            string file = Manifests.FileOf(path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, new string('x', 4096));
             try

@@ -94,6 +94,13 @@ namespace Tests
 
     public static class Manifests
     {
+        /// <summary>The manifest file of the volume of a path.</summary>
+        public static string FileOf(string path)
+        {
+            return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Storage", "BrateTix",
+                MIVIRIO.Utilities.GetAlnum(MIVIRIO.Path.GetPathRoot(MIVIRIO.VolumeInfo.PathAsVolume(path))) + ".db3");
+        }
+
         public static BackupItem Item(string path, string name, long bytes = 0, long modified = 0)
         {
             BackupItem item = new BackupItem();
