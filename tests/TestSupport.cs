@@ -45,7 +45,7 @@ namespace Tests
 
         public static string ConvertSCE
         {
-            get { return System.IO.Path.Combine(OutputOf("002_ConvertSCE"), "ConvertSCE.exe"); }
+            get { return System.IO.Path.Combine(OutputOf("ConvertSCE"), "ConvertSCE.exe"); }
         }
 
         /// <summary>Starts an exe under mono from its own folder, as the README starts it.</summary>
