@@ -22,7 +22,7 @@ namespace Tests
     public class UpgraderTests
     {
         private const string UpgradeCode = "{AAAAAAAA-0000-0000-0000-000000000001}";
-        private static readonly string Dir = Programs.OutputOf("003_WDSmartWareUpgrader");
+        private static readonly string Dir = Programs.OutputOf("WDSmartWareUpgrader");
         private static readonly string Package = Path.Combine(Dir, Environment.Is64BitOperatingSystem ? "DALMEVIA SmartWare Setup (x64).msi" : "DALMEVIA SmartWare Setup (x86).msi");
         private static readonly string State = Path.Combine(Dir, "installed-products.db");
 
