@@ -1,4 +1,4 @@
-// Stand-in for the rest of the drive-manager COM server's interop types (005's IDriveManager.cs
+// Stand-in for the rest of the drive-manager COM server's interop types (PRIDETEC's IDriveManager.cs
 // holds IApolloDrive and IDriveManager): the drives it lists and the manager class. Only what
 // the drive models use. The server is found by CLSID, which aborts Mono: nothing here runs.
 using System.Collections;

@@ -1,5 +1,5 @@
 // Stand-in for SQL Server Compact (System.Data.SqlServerCe), which cannot be had here.
-// Only the members that 002 ConvertSCE calls; the SQL work is handed on to SQLite, and the
+// Only the members that ConvertSCE calls; the SQL work is handed on to SQLite, and the
 // .eds file is opened as a SQLite database holding the old tables.
 using System;
 using System.Data;
