@@ -76,7 +76,6 @@ internal class Category : ICategory, IXmlSerializable
   {
     StreamReader sr = null;
     XmlTextReader reader = null;
-    Exception error = null;
 
     try
     {
@@ -99,8 +98,7 @@ internal class Category : ICategory, IXmlSerializable
     }
     catch (Exception ex)
     {
-      error = ex;
-      EventLogger.Singleton.LogError("Category::LoadXML", error.ToString());
+      EventLogger.Singleton.LogError("Category::LoadXML", ex.ToString());
     }
   }
 

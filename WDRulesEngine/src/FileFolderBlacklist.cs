@@ -90,8 +90,7 @@ public partial class FileFolderBlacklist : IXmlSerializable
   protected void LoadXml()
   {
     StreamReader sr = null;
-    XmlTextReader reader = null ;
-    Exception error = null;
+    XmlTextReader reader = null;
 
     try
     {
@@ -114,9 +113,8 @@ public partial class FileFolderBlacklist : IXmlSerializable
     }
     catch (Exception ex)
     {
-      error = ex;
       EventLogger.Singleton.LogError(
-          "FileFolderBlacklist::LoadXml", error.ToString());
+          "FileFolderBlacklist::LoadXml", ex.ToString());
     }
   }
 
