@@ -15,13 +15,7 @@ public class BackupFileWatch : FileWatch
     {
         BackupItem item = null;
         BackupManifest manifest = null;
-        string cleanPath = null;
-        item = null;
-        manifest = null;
-
-        cleanPath = MIVIRIO.Path.Combine(path, file);
-        item = null;
-        manifest = null;
+        string cleanPath = MIVIRIO.Path.Combine(path, file);
 
         try
         {
@@ -74,7 +68,6 @@ public class BackupFileWatch : FileWatch
         finally
         {
             BackupManifestManager.Singleton.Unlock(manifest);
-            manifest = null;
         }
 
         // Reached only when a missing path is in neither table; it is then treated as a file.
@@ -87,9 +80,7 @@ public class BackupFileWatch : FileWatch
 
     protected BackupItem GetItem(ChangeInfo info, ItemOp op, List<string> destinations)
     {
-        BackupItem item = null;
-
-        item = new BackupItem();
+        BackupItem item = new BackupItem();
 
         // A folder item has an empty name and the folder's own full path as its path, so fullPath
         // still names the folder itself.
@@ -124,9 +115,7 @@ public class BackupFileWatch : FileWatch
 
     protected BackupItem GetNewItem(string path, string file, ItemOp op, [MarshalAs(UnmanagedType.U1)] bool isFolder)
     {
-        BackupItem item = null;
-
-        item = new BackupItem();
+        BackupItem item = new BackupItem();
 
         item.path = path;
         item.name = file;
@@ -142,7 +131,6 @@ public class BackupFileWatch : FileWatch
    protected List<string> GetDestinations(string path, string file, uint attributes)
    {
         List<string> destinations = null;
-        destinations = null;
 
         // Folders are matched by path alone, and the file name is passed only for files.
         if (0 != (attributes & (uint)System.IO.FileAttributes.Directory))
@@ -163,14 +151,12 @@ public class BackupFileWatch : FileWatch
 
     protected override void ProcessWatchItem(object obj)
     {
-        BackupItem item = null;
         List<string> destinations = null;
-        Exception exception = null;
 
         if (null == obj)
             return;
 
-        item = obj as BackupItem;
+        BackupItem item = obj as BackupItem;
 
         try
         {
@@ -191,8 +177,7 @@ public class BackupFileWatch : FileWatch
         }
         catch (Exception ex)
         {
-            exception = ex;
-            MIVIRIO.EventLogger.Singleton.LogError("BackupFileWatch::ProcessWatchItem", string.Format("{0} - {1}", item.fullPath, exception.ToString()));
+            MIVIRIO.EventLogger.Singleton.LogError("BackupFileWatch::ProcessWatchItem", string.Format("{0} - {1}", item.fullPath, ex.ToString()));
         }
     }
 
@@ -200,15 +185,9 @@ public class BackupFileWatch : FileWatch
     {
         BackupItem item = null;
         ItemOp op = ItemOp.Backup;
-        item = null;
-        Exception exception = null;
 
         if (null == info)
             return;
-
-        op = ItemOp.Backup;
-
-        item = null;
 
         try
         {
@@ -237,10 +216,8 @@ public class BackupFileWatch : FileWatch
         }
         catch (Exception ex)
         {
-            exception = ex;
-            
             MIVIRIO.EventLogger.Singleton.LogError("BackupFileWatch::ProcessChangeInfo", 
-                string.Format("{0}\r\n{1}{2}, reason: {3}", exception.ToString(), info.Path, info.File, info.Reason));
+                string.Format("{0}\r\n{1}{2}, reason: {3}", ex.ToString(), info.Path, info.File, info.Reason));
         }
 
     }
@@ -249,22 +226,16 @@ public class BackupFileWatch : FileWatch
 
     protected BackupItem Match(ChangeInfo info, ItemOp op)
     {
-        List<string> destinations;
-        destinations = null;
         BackupItem item = null;
-        item = null;
-        Exception exception = null;
 
         // Returns null for null input, when no destination matches, or when matching throws; the
         // error is logged, not rethrown.
         if (null == info)
             return null;
 
-        item = null;
-
         try
         {
-            destinations = GetDestinations(info.Path, info.File, info.Attributes);
+            List<string> destinations = GetDestinations(info.Path, info.File, info.Attributes);
 
             if (null != destinations && 0 != destinations.Count)
             {
@@ -273,9 +244,7 @@ public class BackupFileWatch : FileWatch
         }
         catch (Exception ex)
         {
-            exception = ex;
-
-            MIVIRIO.EventLogger.Singleton.LogError("BackupFileWatch::Match", string.Format("{0} - {1}", MIVIRIO.Path.Combine(info.Path, info.File), exception.ToString()));
+            MIVIRIO.EventLogger.Singleton.LogError("BackupFileWatch::Match", string.Format("{0} - {1}", MIVIRIO.Path.Combine(info.Path, info.File), ex.ToString()));
         }
 
         return item;

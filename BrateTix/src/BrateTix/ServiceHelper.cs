@@ -14,15 +14,10 @@ namespace BrateTix
         /// </summary>        
         public static void SetAccess(string serviceName)
         {
-            StringBuilder sTempBase;
-            string assemblyName;
-            string commonAppData = null;
-            sTempBase = null;
-            assemblyName = null;            
             // The folder is built as CommonApplicationData, then "Contoso Storage", then the
             // assembly name (or serviceName when that is empty).
-            commonAppData = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);            
-            sTempBase = new StringBuilder(commonAppData);
+            string commonAppData = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            StringBuilder sTempBase = new StringBuilder(commonAppData);
 
             // Adds a separator only when none is present, so the path never ends up with a doubled
             // separator.
@@ -38,7 +33,7 @@ namespace BrateTix
                 MIVIRIO.Directory.CreateDirectoryAllAccess(sTempBase.ToString());
             }
 
-            assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
+            string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
             string folderName;
             if (string.IsNullOrEmpty(assemblyName))
                 folderName = serviceName;
@@ -55,16 +50,14 @@ namespace BrateTix
 
         public static void OnStart()
         {
-            Exception ex = null;
             try
             {
                 // A missing setting converts to 0, while a non-numeric one throws and gets logged,
                 // which leaves MaxSize unchanged.
                 EventLogger.Singleton.MaxSize = Convert.ToInt32(ConfigurationSettings.AppSettings["MaxLogFileSize"]);
             }
-            catch (Exception exception)
+            catch (Exception ex)
             {
-                ex = exception;
                 EventLogger.Singleton.LogError("ServiceHelper::OnStart", String.Format("Error getting max log file size - {0}", ex.ToString()));
             }
         }
