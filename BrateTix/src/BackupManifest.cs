@@ -102,11 +102,7 @@ public partial class BackupManifest : ManifestDB
 	{
 		get
 		{
-			uint	result;
-			
-			result = _transactionCount;
-			
-			return(result);
+			return(_transactionCount);
 		}
 	}
 
@@ -117,18 +113,15 @@ public partial class BackupManifest : ManifestDB
     /// </summary>
     protected	override void						Create()
     {
-		SQLiteCommand	command;
-        Module module;
+		SQLiteCommand	command = null;
 
-        command = null;
         _connection = new SQLiteConnection(base.ConnectionString);
 
 		try
 		{
 			_connection.Open();
 
-			module = GetType().Module;
-			IntPtr moduleHandle = Marshal.GetHINSTANCE(module);
+			IntPtr moduleHandle = Marshal.GetHINSTANCE(GetType().Module);
 			command = CreateCommand(moduleHandle, 105, "SCRIPT");
 			command.ExecuteNonQuery();
 		}
@@ -141,32 +134,22 @@ public partial class BackupManifest : ManifestDB
     }
     protected	SQLiteCommand			PrepareDirectorySelectCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT [DirectoryID], [DirectoryName] FROM [Directories] WHERE [DirectoryID] = @ID";
         command.Parameters.Add(DBFile.GetInt64Param("@ID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareDirectoryUpdateCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "UPDATE [Directories] SET [DirectoryName] = @Name WHERE [DirectoryID] = @ID";
         command.Parameters.Add(DBFile.GetInt64Param("@ID"));
         command.Parameters.Add(DBFile.GetStringParam("@Name"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     /// <summary>
     /// Caches the source directory ID and its root's ID in _lastPathID and _lastRootID. The
@@ -230,19 +213,11 @@ public partial class BackupManifest : ManifestDB
     }
 public override long				GetDirectoryID(string path)
 {
-	long							result;
-	
-	result = base.GetDirectoryID(path);
-	
-	return(result);
+	return(base.GetDirectoryID(path));
 }
 protected	override long				GetDirectoryID(SQLiteCommand commandDirectoryIDSelect, string path)
 {
-	long							result;
-	
-	result = base.GetDirectoryID(commandDirectoryIDSelect, path);
-	
-	return(result);
+	return(base.GetDirectoryID(commandDirectoryIDSelect, path));
 }
 
     /// <summary>
@@ -328,40 +303,31 @@ protected	override long				GetDirectoryID(SQLiteCommand commandDirectoryIDSelect
     }
 public				BackupItem				GetDirectory(string path)
 {
-	BackupItem						result = null;
-
 	if (null == _commandDirectoryIDSelect)
 		_commandDirectoryIDSelect = PrepareDirectoryIDSelectCommand();
 
 	if (null == _commandDirectorySelect)
 		_commandDirectorySelect = PrepareDirectorySelectCommand();
 
-	result = GetDirectory(_commandDirectoryIDSelect, _commandDirectorySelect, path);
-
-	return(result);
+	return(GetDirectory(_commandDirectoryIDSelect, _commandDirectorySelect, path));
 }
 public				BackupItem				GetDirectory(long ID)
 {
-	BackupItem						result = null;
-
 	if (null == _commandDirectorySelect)
 		_commandDirectorySelect = PrepareDirectorySelectCommand();
 
-	result = GetDirectory(_commandDirectorySelect, ID);
-
-	return(result);
+	return(GetDirectory(_commandDirectorySelect, ID));
 }
 
 /// <summary>
 /// Reads one row shaped (DirectoryID, ...) and rebuilds the full path from the ID. Returns null
-/// when there is no row, and also when the read throws, since the exception is caught and kept.
+/// when there is no row, and also when the read throws, since the exception is caught and dropped.
 /// </summary>
 public				BackupItem				GetDirectory(IDataReader reader)
 {
 	BackupItem						result = null;
 	BackupItem						item;
 	long							directoryID;
-	Exception						exception = null;
 
 	if (null == reader)
 		result = null;
@@ -382,9 +348,8 @@ public				BackupItem				GetDirectory(IDataReader reader)
 				item.isFolder = true;
 			}
 		}
-		catch (Exception ex)
+		catch (Exception)
 		{
-			exception = ex;
 		}
 
 		result = item;
@@ -395,13 +360,9 @@ public				BackupItem				GetDirectory(IDataReader reader)
 
     protected	BackupItem				GetDirectory(SQLiteCommand commandDirectoryIDSelect, SQLiteCommand commandDirectorySelect, string path)
     {
-        BackupItem				result;
-        long					DirectoryID;
+        long					DirectoryID = GetDirectoryID(commandDirectoryIDSelect, path);
 
-        DirectoryID = GetDirectoryID(commandDirectoryIDSelect, path);
-        result = GetDirectory(commandDirectorySelect, DirectoryID);
-
-        return result;
+        return GetDirectory(commandDirectorySelect, DirectoryID);
     }
     protected	BackupItem				GetDirectory(SQLiteCommand commandDirectorySelect, long ID)
     {
@@ -409,12 +370,10 @@ public				BackupItem				GetDirectory(IDataReader reader)
         BackupItem				item = null;
 
         reader = null;
-        item = null;
 
 		if (-1 != ID)
 		{
 			commandDirectorySelect.Parameters["@ID"].Value = ID;
-			reader = null;
 
 			try
 			{
@@ -478,40 +437,27 @@ public				BackupItem				GetDirectory(IDataReader reader)
     }
 protected override SQLiteCommand				PrepareFileIDSelectCommand()
 {
-	SQLiteCommand					result;
-	SQLiteCommand					command = null;
-
-	command = _connection.CreateCommand();
+	SQLiteCommand command = _connection.CreateCommand();
 	command.CommandText = "SELECT [FileID] FROM [Files] WHERE [DirectoryID] = @ID AND [FileName] = @FileName";
 	command.Parameters.Add(DBFile.GetInt64Param("@ID"));
 	command.Parameters.Add(DBFile.GetStringParam("@FileName"));
 	command.Prepare();
-	result = command;
-
-	return(result);
+	return command;
 }
     protected	SQLiteCommand			PrepareFileInsertCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "INSERT INTO [Files] ([DirectoryID], [FileName]) VALUES (@DirectoryID, @FileName)";
         command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
         command.Parameters.Add(DBFile.GetStringParam("@FileName"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareFileUpdateCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "UPDATE [Files] SET [DirectoryID] = @DirectoryID, [FileName] = @FileName WHERE [FileID] = @FileID";
         command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
@@ -519,16 +465,11 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareFileDestinationInsertCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         // INSERT OR IGNORE relies on a unique key over (FileID, DirectoryID); the caller falls
         // back to the update when no row is added.
@@ -539,16 +480,11 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt64Param("@Modified"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareFileDestinationUpdateCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "UPDATE [FileDestinations] SET [Bytes] = @Bytes, [Modified] = @Modified, [Copied] = CURRENT_TIMESTAMP WHERE [FileID] = @FileID AND [DirectoryID] = @DirectoryID";
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
@@ -557,16 +493,11 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt64Param("@Modified"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareFileDestinationDeleteCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         // Two statements share @DirectoryID, so one call clears both the copy and the error rows
         // for a destination.
@@ -574,29 +505,19 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareFileSelectCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT [FileName], [DirectoryID] FROM [Files] WHERE [FileID] = @ID";
         command.Parameters.Add(DBFile.GetInt64Param("@ID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareErrorInsertCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "INSERT OR IGNORE INTO [ErrorFiles] ([FileID], [DirectoryID], [Bytes], [HRESULT]) VALUES (@FileID, @DirectoryID, @Bytes, @HRESULT)";
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
@@ -605,16 +526,11 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt32Param("@HRESULT"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareErrorUpdateCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "UPDATE [ErrorFiles] SET [Bytes] = @Bytes, [HRESULT] = @HRESULT WHERE [FileID] = @FileID AND [DirectoryID] = @DirectoryID";
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
@@ -623,16 +539,11 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetInt32Param("@HRESULT"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareShadowCopyInsertCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "INSERT OR IGNORE INTO [ShadowCopyFiles] ([FileID], [DirectoryID], [InitialBackup]) VALUES (@FileID, @DirectoryID, @InitialBackup)";
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
@@ -640,61 +551,42 @@ protected override SQLiteCommand				PrepareFileIDSelectCommand()
         command.Parameters.Add(DBFile.GetBoolParam("@InitialBackup"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareSelectFileOnDestinationCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT COUNT(1) AS Expr1 FROM Files INNER JOIN FileDestinations ON Files.FileID = FileDestinations.FileID WHERE (Files.FileName = @Name) AND (Files.DirectoryID = @SourceDirectoryID) AND (FileDestinations.DirectoryID = @DestinationDirectoryID)";
         command.Parameters.Add(DBFile.GetStringParam("@Name"));
         command.Parameters.Add(DBFile.GetInt64Param("@SourceDirectoryID"));
         command.Parameters.Add(DBFile.GetInt64Param("@DestinationDirectoryID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareClearFileRetryCommand()
 	{
-		SQLiteCommand					result;
-		SQLiteCommand					command = null;
-
-		command = _connection.CreateCommand();
+		SQLiteCommand command = _connection.CreateCommand();
 		command.Transaction = base.Transaction;
 		command.CommandText = "DELETE FROM [ShadowCopyFiles] WHERE [FileID] = @FileID AND [DirectoryID] = @DirectoryID; DELETE FROM [ErrorFiles] WHERE [FileID] = @FileID AND [DirectoryID] = @DirectoryID; ";
 		command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
 		command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
 		command.Prepare();
 		base.Add(command);
-		result = command;
-
-		return(result);
+		return command;
 	}
     protected	SQLiteCommand			PrepareClearFileFolderTallyCommand()
 	{
-		SQLiteCommand					result;
-		SQLiteCommand					command = null;
-
-		command = _connection.CreateCommand();
+		SQLiteCommand command = _connection.CreateCommand();
 		command.Transaction = base.Transaction;
 		command.CommandText = "DELETE FROM [FileFolderTally] WHERE [FileID] = @FileID AND [DirectoryID] = @DirectoryID; ";
 		command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
 		command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
 		command.Prepare();
 		base.Add(command);
-		result = command;
-
-		return(result);
+		return command;
 	}
 public long							InsertFile(BackupItem item)
 {
-	long							result;
-	
 	if (null == _commandDirectoryIDSelect)
 		_commandDirectoryIDSelect = PrepareDirectoryIDSelectCommand();
 
@@ -708,9 +600,8 @@ public long							InsertFile(BackupItem item)
 		_commandFileInsert = PrepareFileInsertCommand();
 
 	_lastFileID = InsertFile(_commandDirectoryIDSelect, _commandDirectoryInsert, _commandIdentity, _commandFileInsert, item);
-	result = _lastFileID;
 	
-	return(result);
+	return(_lastFileID);
 }
     /// <summary>
     /// Returns -1 when the directory cannot be resolved or no identity comes back. The insert does
@@ -806,14 +697,10 @@ public long							InsertFile(BackupItem item)
 
     public BackupItem				GetFile(long ID)
     {
-        BackupItem				result = null;
-
         if (null == _commandFileSelect)
 			_commandFileSelect = PrepareFileSelectCommand();
 
-        result = GetFile(_commandFileSelect, ID);
-
-        return result;
+        return GetFile(_commandFileSelect, ID);
     }
 
     /// <summary>
@@ -824,7 +711,6 @@ public long							InsertFile(BackupItem item)
     {
         BackupItem				result = null;
         BackupItem				item;
-        Exception				exception = null;
         long					DirectoryID;
 
         if (null == reader)
@@ -847,9 +733,8 @@ public long							InsertFile(BackupItem item)
                     item.isFolder = false;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                exception = ex;
             }
 
             result = item;
@@ -860,13 +745,9 @@ public long							InsertFile(BackupItem item)
 
     protected	BackupItem				GetFile(SQLiteCommand commandDirectoryIDSelect, SQLiteCommand commandFileIDSelect, SQLiteCommand commandFileSelect, string fullpath)
     {
-        BackupItem				result;
-        long					FileID;
+        long					FileID = GetFileID(commandDirectoryIDSelect, commandFileIDSelect, fullpath);
 
-        FileID = GetFileID(commandDirectoryIDSelect, commandFileIDSelect, fullpath);
-        result = GetFile(commandFileSelect, FileID);
-
-        return result;
+        return GetFile(commandFileSelect, FileID);
     }
 
     protected	BackupItem				GetFile(SQLiteCommand commandFileSelect, long ID)
@@ -875,12 +756,10 @@ public long							InsertFile(BackupItem item)
         BackupItem				item = null;
 
         reader = null;
-        item = null;
 
 		if (-1 != ID)
 		{
 			commandFileSelect.Parameters["@ID"].Value = ID;
-			reader = null;
 
             try
             {
@@ -983,38 +862,25 @@ public long							InsertFile(BackupItem item)
     }
     protected	SQLiteCommand			PrepareInsertUserCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = "INSERT OR IGNORE INTO [Users] ([UserName]) VALUES (@Name)";
         command.Parameters.Add(DBFile.GetStringParam("@Name"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareSelectUserCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT [UserID] FROM [Users] WHERE ([UserName]= @Name)";
         command.Parameters.Add(DBFile.GetStringParam("@Name"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareSetTalliedCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         // Tallied holds a single row with ID 1. The insert creates it if missing, then the update
         // sets Categories, so repeated calls overwrite the value.
@@ -1022,28 +888,18 @@ public long							InsertFile(BackupItem item)
         command.Parameters.Add(DBFile.GetInt32Param("@Categories"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareGetTalliedCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT [Categories] FROM [Tallied] WHERE (TalliedID = 1)";
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareInsertStatisticsCommand(string table)
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = String.Format(CultureInfo.CurrentCulture, "INSERT OR IGNORE INTO [{0}] ([UserID], [FileID], [DirectoryID], [Bytes]) VALUES (@UserID, @FileID, @DirectoryID, @Bytes)", table);
         command.Parameters.Add(DBFile.GetInt64Param("@UserID"));
@@ -1052,16 +908,11 @@ public long							InsertFile(BackupItem item)
         command.Parameters.Add(DBFile.GetInt64Param("@Bytes"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareUpdateStatisticsCommand(string table)
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.Transaction = base.Transaction;
         command.CommandText = String.Format(CultureInfo.CurrentCulture, "UPDATE [{0}] SET [Bytes] = @Bytes WHERE [UserID] = @UserID AND [FileID] = @FileID AND [DirectoryID] = @DirectoryID", table);
         command.Parameters.Add(DBFile.GetInt64Param("@UserID"));
@@ -1070,16 +921,11 @@ public long							InsertFile(BackupItem item)
         command.Parameters.Add(DBFile.GetInt64Param("@Bytes"));
         command.Prepare();
         base.Add(command);
-        result = command;
-
-        return result;
+        return command;
     }
     protected	SQLiteCommand			PrepareSelectTotalsCommand([MarshalAs (UnmanagedType.U1)] bool bUser, string table)
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
 		string				filter;
 		
 		if (bUser)
@@ -1091,9 +937,7 @@ public long							InsertFile(BackupItem item)
         command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
         command.Parameters.Add(DBFile.GetInt64Param("@UserID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     /// <summary>
     /// Inserting with OR IGNORE and then selecting returns the existing ID for a user who is
@@ -1207,7 +1051,6 @@ public long							InsertFile(BackupItem item)
         {
             command.Parameters["@UserID"].Value = UserID;
             command.Parameters["@DirectoryID"].Value = DirectoryID;
-            reader = null;
 
             try
             {
@@ -1266,39 +1109,26 @@ public long							InsertFile(BackupItem item)
 
     protected SQLiteCommand		PrepareGetLastBackedUpFilesCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         // The parameter is a string, but DirectoryID is compared as a number; SQLite's type
         // affinity converts the value.
         command.CommandText = "SELECT [FileID] FROM [FileDestinations] WHERE [DirectoryID] = @DestinationDirectoryID ORDER BY [Copied] DESC";
         command.Parameters.Add(DBFile.GetStringParam("@DestinationDirectoryID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected SQLiteCommand		PrepareGetErrorFilesCommand()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         // LIMIT is the table's current row count, so at most that many rows come back. The shadow
         // copy queries below use the same bound.
         command.CommandText = "SELECT [FileID], [DirectoryID] FROM [ErrorFiles] LIMIT (SELECT COUNT(1) FROM [ErrorFiles])";
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected SQLiteCommand		PrepareGetShadowCopyFilesCommand([MarshalAs (UnmanagedType.U1)] bool bInitial)
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
 
         if (bInitial)
         {
@@ -1310,23 +1140,16 @@ public long							InsertFile(BackupItem item)
         }
 
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
     protected SQLiteCommand		PrepareGetFileModifiedforDestination()
     {
-        SQLiteCommand result;
-        SQLiteCommand command = null;
-
-        command = _connection.CreateCommand();
+        SQLiteCommand command = _connection.CreateCommand();
         command.CommandText = "SELECT [Modified] FROM [FileDestinations] WHERE [DirectoryID] = @DirectoryID AND [FileID] = @FileID";
         command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
         command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
         command.Prepare();
-        result = command;
-
-        return result;
+        return command;
     }
 
     /// <summary>
@@ -1767,7 +1590,6 @@ public long							InsertFile(BackupItem item)
                 _commandSelectBackupCounts = PrepareSelectTotalsCommand(false, "BackupTotals");
 
             _commandSelectBackupCounts.Parameters["@DirectoryID"].Value = DirectoryID;
-            reader = null;
 
             try
             {
@@ -1856,7 +1678,6 @@ public long							InsertFile(BackupItem item)
         BackupItem				result = null;
         BackupItem				item;
         BackupItem				parent;
-        Exception				exception = null;
         long					DirectoryID;
         long					FileID;
 
@@ -1887,9 +1708,8 @@ public long							InsertFile(BackupItem item)
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                exception = ex;
             }
 
             result = item;
@@ -1922,7 +1742,6 @@ public long							InsertFile(BackupItem item)
 
         if (DirectoryID != -1)
         {
-            command = null;
 
 			try
 			{
@@ -1932,7 +1751,6 @@ public long							InsertFile(BackupItem item)
 				command.Parameters.Add(DBFile.GetInt64Param("@DirectoryID"));
 				command.Parameters["@SourceID"].Value = sourceID.ToString(CultureInfo.CurrentCulture);
 				command.Parameters["@DirectoryID"].Value = DirectoryID;
-				reader = null;
 
                 try
                 {
@@ -1978,7 +1796,6 @@ public long							InsertFile(BackupItem item)
         Open();
 
         result = new BackupErrorItem();
-        command = null;
 
 		try
 		{
@@ -1986,7 +1803,6 @@ public long							InsertFile(BackupItem item)
 			command.CommandText = "SELECT Files.FileName, Files.DirectoryID, ErrorFiles.Bytes, ErrorFiles.HRESULT, ErrorFiles.[Failed] FROM ErrorFiles INNER JOIN Files ON ErrorFiles.FileID = Files.FileID WHERE ErrorFiles.FileID = @FileID";
 			command.Parameters.Add(DBFile.GetInt64Param("@FileID"));
 			command.Parameters["@FileID"].Value = FileID;
-			reader = null;
 
             try
             {
@@ -2047,7 +1863,6 @@ public long							InsertFile(BackupItem item)
 
         Open();
 
-        command = null;
         try
         {
             command = _connection.CreateCommand();
