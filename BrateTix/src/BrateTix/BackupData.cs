@@ -39,9 +39,7 @@ namespace BrateTix
         /// </summary>
         public static BackupCategoryCounts operator +(BackupCategoryCounts x, BackupCategoryCounts y)
         {
-            BackupCategoryCounts z = null;
-
-            z = new BackupCategoryCounts();
+            BackupCategoryCounts z = new BackupCategoryCounts();
             // Every category field must be summed here, including any field added later, or it
             // comes back as zero. Example: 3 files of 100 bytes plus 2 files of 50 bytes gives 5
             // files, 150 bytes.
