@@ -558,7 +558,7 @@ namespace MIVIRIO
                     // "False" parses, a missing key gives false, and "1" or other text throws
                     // FormatException. The result is mapped to 1 or 0 so the stored DWord and the
                     // default are compared the same way.
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableHash"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableHash"]) ? 1u : 0u;
                     // Any non-zero stored number reads as true, not only 1.
                     bEnableHash = (Convert.ToUInt32(rk.GetValue("EnableHash", defaultVal)) == 0) ? false : true;
                 }
@@ -622,7 +622,7 @@ namespace MIVIRIO
                 {
                     // Same config-to-DWord default mapping as EnableHash, so "true" or "false" is
                     // required and "1" throws.
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableShadowCopySize"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableShadowCopySize"]) ? 1u : 0u;
                     bEnableShadowCopySize = (Convert.ToUInt32(rk.GetValue("EnableShadowCopySize", defaultVal)) == 0) ? false : true;
                 }
                 finally
@@ -684,7 +684,7 @@ namespace MIVIRIO
                  try
                  {
                     // Same config-to-DWord default mapping as EnableHash.
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableShadowCopy"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableShadowCopy"]) ? 1u : 0u;
                     bEnableShadowCopy = (Convert.ToUInt32(rk.GetValue("EnableShadowCopy", defaultVal)) == 0) ? false : true;
                  }
                  finally
@@ -1004,7 +1004,7 @@ namespace MIVIRIO
 
                 try
                 {
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["ShowNotifications"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["ShowNotifications"]) ? 1u : 0u;
                     bEnableShowNotifications = (Convert.ToUInt32(rk.GetValue("ShowNotifications", defaultVal)) == 0) ? false : true;
                 }
                 finally
@@ -1130,7 +1130,7 @@ namespace MIVIRIO
                 {
                     // The default comes from the "EnableApp" app setting, not from a setting named
                     // IsRunning.
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableApp"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["EnableApp"]) ? 1u : 0u;
                     bIsRunning = (Convert.ToUInt32(rk.GetValue("IsRunning", defaultVal)) == 0) ? false : true;
                 }
                 finally
@@ -1209,7 +1209,7 @@ namespace MIVIRIO
                 {
                     // The default comes from the "AutoResolve" app setting, while the registry
                     // value is named "AutoResolveConflicts".
-                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["AutoResolve"]) ? (uint)1 : (uint)0;
+                    uint defaultVal = Convert.ToBoolean(ConfigurationSettings.AppSettings["AutoResolve"]) ? 1u : 0u;
                     bEnableAutoResolveConflicts = (Convert.ToUInt32(rk.GetValue("AutoResolveConflicts", defaultVal)) == 0) ? false : true;
                 }
                 finally

@@ -1838,7 +1838,7 @@ namespace PRIDETEC
                     this.MountPointRules = value;
                     string dl = MIVIRIO.VolumeInfo.VolumeDriveLetter(this._mountPointWin32);
                     string dn = MIVIRIO.VolumeInfo.VolumeLabel(this._mountPointWin32);
-                    this.MountPointLabel = string.Format("{0} ({1})", dn, dl.Trim((char)Path.DirectorySeparatorChar));
+                    this.MountPointLabel = string.Format("{0} ({1})", dn, dl.Trim(Path.DirectorySeparatorChar));
                     this.BackupLocationLabel = this.MountPointLabel;
                 }
                 else
@@ -2116,7 +2116,7 @@ namespace PRIDETEC
 
                     PartitionInfo partInf = new PartitionInfo()
                     {
-                        Label = string.Format("{0} ({1})", vol, dl.Trim((char)Path.DirectorySeparatorChar)),
+                        Label = string.Format("{0} ({1})", vol, dl.Trim(Path.DirectorySeparatorChar)),
                         Volume = part,
                         Name = dl
                     };
