@@ -1185,11 +1185,7 @@ public long							InsertFile(BackupItem item)
 
     public override string			GetPath(long ID)
     {
-        string					path = null;
-
-        path = base.GetPath(ID);
-
-        return path;
+        return base.GetPath(ID);
     }
 
 	/// <summary>
