@@ -14,27 +14,27 @@ namespace WD_SmartWare_Upgrader.Controls
     /// </summary>
     public struct ControlColors
     {
-        Color _A;
-        Color _T;
-        Color _C;
+        Color _textEffect;
+        Color _text;
+        Color _solidColor;
         Color _B1;
         Color _B2;
         Color _B3;
         Color _B4;
         public Color TextEffect
         {
-            get { return _A; }
-            set { _A = value; }
+            get { return _textEffect; }
+            set { _textEffect = value; }
         }
         public Color Text
         {
-            get { return _T; }
-            set { _T = value; }
+            get { return _text; }
+            set { _text = value; }
         }
         public Color SolidColor
         {
-            get { return _C; }
-            set { _C = value; }
+            get { return _solidColor; }
+            set { _solidColor = value; }
         }
         public Color B1
         {
