@@ -32,7 +32,7 @@ namespace TalbeDex
             "MX: 3\r\n" +
             "\r\n";
         
-		static EndPoint R_Ep;
+		static EndPoint RemoteEp;
         static UPNPLib.UPnPDeviceFinder _FallbackFinder;
         static byte[] MainBuffer = new byte[4096];
 
@@ -120,9 +120,9 @@ namespace TalbeDex
 				{
 					Console.WriteLine(string.Format("{0}, {1}", SsdpByeByeNts, line));
 					string usn = line.Substring(4).Trim();
-					Device DeleteMePlease = new Device(usn);
+					Device gone = new Device(usn);
 					lock (Available) {
-						Available.Remove(DeleteMePlease);
+						Available.Remove(gone);
 					}
 				}
 			}
@@ -184,7 +184,7 @@ namespace TalbeDex
                 
                 try
                 {
-                    int length = socket.EndReceiveFrom(result, ref R_Ep);
+                    int length = socket.EndReceiveFrom(result, ref RemoteEp);
                     string decoded = System.Text.Encoding.ASCII.GetString(MainBuffer, 0, length);
                     if (!decoded.ToLower().StartsWith("m-search *"))
                     {
@@ -218,7 +218,7 @@ namespace TalbeDex
                 }
                 finally
                 {
-                    socket.BeginReceiveFrom(MainBuffer, 0, 4096, SocketFlags.None, ref R_Ep, HandleReceive, args);
+                    socket.BeginReceiveFrom(MainBuffer, 0, MainBuffer.Length, SocketFlags.None, ref RemoteEp, HandleReceive, args);
                 }
             }
             catch (Exception ex)
@@ -264,8 +264,8 @@ namespace TalbeDex
             }
             IPEndPoint localEp = new IPEndPoint(IPAddress.Any, 1900);
             sock.Bind(localEp);
-            R_Ep = new IPEndPoint(0, 1900);
-            sock.BeginReceiveFrom(MainBuffer, 0, 4096, SocketFlags.None, ref R_Ep, HandleReceive, new Object[] { sock, dispatcher });
+            RemoteEp = new IPEndPoint(0, 1900);
+            sock.BeginReceiveFrom(MainBuffer, 0, MainBuffer.Length, SocketFlags.None, ref RemoteEp, HandleReceive, new Object[] { sock, dispatcher });
             
         }
 
@@ -336,10 +336,8 @@ namespace TalbeDex
                 
                 sock.ReceiveTimeout = 1500;
                 
-                byte[] send_buffer;
+                byte[] send_buffer = Encoding.ASCII.GetBytes(discovery_request);
                 byte[] recvBuffer = new byte[4096];
-
-                send_buffer = Encoding.ASCII.GetBytes(discovery_request);
 
                 IPEndPoint ep = new IPEndPoint(SearchAddress, 1900);
 
@@ -427,6 +425,6 @@ namespace TalbeDex
                 Console.WriteLine ("Finished discovery.");
         }
         
-        public static void Refresh() { Refresh ((Dispatcher)null); }
+        public static void Refresh() { Refresh (null); }
     }
 }
