@@ -48,10 +48,9 @@ namespace WDUtilities.Converters
             // ConverterWriter.
             int sizeOf = 2;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
             // A short read is not retried; the return value shows how many bytes arrived, and
             // unfilled bytes stay zero.
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToChar(buffer, 0);
             return bytesRead;
         }
@@ -84,8 +83,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 2;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToInt16(buffer, 0);
             return bytesRead;
         }
@@ -99,8 +97,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 4;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToInt32(buffer, 0);
             return bytesRead;
         }
@@ -114,8 +111,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 8;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToInt64(buffer, 0);
             return bytesRead;
         }
@@ -145,8 +141,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 2;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToUInt16(buffer, 0);
             return bytesRead;
         }
@@ -160,8 +155,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 4;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToUInt32(buffer, 0);
             return bytesRead;
         }
@@ -175,8 +169,7 @@ namespace WDUtilities.Converters
         {
             int sizeOf = 8;
             byte[] buffer = new byte[sizeOf];
-            int bytesRead = 0;
-            bytesRead = stm.Read(buffer, 0, sizeOf);
+            int bytesRead = stm.Read(buffer, 0, sizeOf);
             storage = BitConverter.ToUInt64(buffer, 0);
             return bytesRead;
         }
