@@ -25,7 +25,6 @@ namespace WDUtilities
             WindowHelper.RemoveIcon(this);
             WindowHelper.AddContextHelp(this);
 
-            IntPtr hWnd = new WindowInteropHelper(this).Handle;
             HwndSource hWndSource = (HwndSource)PresentationSource.FromVisual(this);
             hWndSource.AddHook(new HwndSourceHook(this.HelpHook));
         }
