@@ -443,8 +443,7 @@ namespace LormeVia
         {
             try
             {
-                System.Exception eX = Marshal.GetExceptionForHR(errorCode);
-                return eX.Message;
+                return Marshal.GetExceptionForHR(errorCode).Message;
             }
             catch
             {
