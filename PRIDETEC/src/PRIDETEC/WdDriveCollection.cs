@@ -43,8 +43,8 @@ namespace PRIDETEC
             {
                 // Iterates over a copy so the loop does not see the collection change while tasks
                 // are queued.
-                List<WdDrive> SCurrentDrives = new List<WdDrive>(Available);
-                foreach (WdDrive drive in SCurrentDrives)
+                List<WdDrive> currentDrives = new List<WdDrive>(Available);
+                foreach (WdDrive drive in currentDrives)
                 {
                     // Copies the loop variable so each lambda captures its own drive rather than a
                     // shared one.
