@@ -54,7 +54,7 @@ namespace WD_SmartWare_Upgrader.Controls
             GraphicsPath path = new GraphicsPath();
             path.StartFigure();
 
-            if ((int)(RectangleCorners.TopLeft & corners) == (int)RectangleCorners.TopLeft)
+            if ((RectangleCorners.TopLeft & corners) == RectangleCorners.TopLeft)
             {
                 path.AddArc(X, Y, rX2, rX2, 180, 90);
             }
@@ -70,7 +70,7 @@ namespace WD_SmartWare_Upgrader.Controls
             // GraphicsPathIterator.
             path.SetMarkers();
 
-            if ((int)(RectangleCorners.TopRight & corners) == (int)RectangleCorners.TopRight)
+            if ((RectangleCorners.TopRight & corners) == RectangleCorners.TopRight)
             {
                 path.AddArc(X + width - rX2, Y, rX2, rX2, 270, 90);
             }
@@ -84,7 +84,7 @@ namespace WD_SmartWare_Upgrader.Controls
             }
             path.SetMarkers();
 
-            if ((int)(RectangleCorners.BottomRight & corners) == (int)RectangleCorners.BottomRight)
+            if ((RectangleCorners.BottomRight & corners) == RectangleCorners.BottomRight)
             {
                 path.AddArc(X + width - rX2, Y + height - rX2, rX2, rX2, 0, 90);
             }
@@ -98,7 +98,7 @@ namespace WD_SmartWare_Upgrader.Controls
             }
             path.SetMarkers();
 
-            if ((int)(RectangleCorners.BottomLeft & corners) == (int)RectangleCorners.BottomLeft)
+            if ((RectangleCorners.BottomLeft & corners) == RectangleCorners.BottomLeft)
             {
                 path.AddArc(X, Y + height - rX2, rX2, rX2, 90, 90);
             }
@@ -127,7 +127,7 @@ namespace WD_SmartWare_Upgrader.Controls
             float Y = r.Y;
             float rX2 = radius * 2f;
             GraphicsPath path = new GraphicsPath();
-            if ((int)(RectangleCorners.TopLeft & corners) == (int)RectangleCorners.TopLeft)
+            if ((RectangleCorners.TopLeft & corners) == RectangleCorners.TopLeft)
             {
                 path.AddArc(X, Y, rX2, rX2, 180, 90);
             }
@@ -140,7 +140,7 @@ namespace WD_SmartWare_Upgrader.Controls
                 path.AddLines(p1);
             }
             path.SetMarkers();
-            if ((int)(RectangleCorners.TopRight & corners) == (int)RectangleCorners.TopRight)
+            if ((RectangleCorners.TopRight & corners) == RectangleCorners.TopRight)
             {
                 path.AddArc(X + width - rX2, Y, rX2, rX2, 270, 90);
             }
@@ -153,7 +153,7 @@ namespace WD_SmartWare_Upgrader.Controls
                 path.AddLines(p1);
             }
             path.SetMarkers();
-            if ((int)(RectangleCorners.BottomRight & corners) == (int)RectangleCorners.BottomRight)
+            if ((RectangleCorners.BottomRight & corners) == RectangleCorners.BottomRight)
             {
                 path.AddArc(X + width - rX2, Y + height - rX2, rX2, rX2, 0, 90);
             }
@@ -166,7 +166,7 @@ namespace WD_SmartWare_Upgrader.Controls
                 path.AddLines(p1);
             }
             path.SetMarkers();
-            if ((int)(RectangleCorners.BottomLeft & corners) == (int)RectangleCorners.BottomLeft)
+            if ((RectangleCorners.BottomLeft & corners) == RectangleCorners.BottomLeft)
             {
                 path.AddArc(X, Y + height - rX2, rX2, rX2, 90, 90);
             }
