@@ -985,9 +985,7 @@ public long							InsertFile(BackupItem item)
     /// </summary>
     public BackupCategoryCounts		GetStatistics(string user, string location, string locationTally)
     {
-        BackupCategoryCounts	result = null;
-
-        result = new BackupCategoryCounts();
+        BackupCategoryCounts	result = new BackupCategoryCounts();
 
         base.Open();
 
@@ -1035,11 +1033,8 @@ public long							InsertFile(BackupItem item)
     /// </summary>
     protected	BackupCounts			GetStatistics(SQLiteCommand command, string user, string location)
     {
-        SQLiteDataReader reader;
-        BackupCounts result = null;
-
-        reader = null;
-        result = new BackupCounts();
+        SQLiteDataReader reader = null;
+        BackupCounts result = new BackupCounts();
 
         long					UserID;
         long					DirectoryID;
@@ -1570,11 +1565,8 @@ public long							InsertFile(BackupItem item)
 
     public BackupCounts GetBackupCounts(string location)
     {
-        SQLiteDataReader		reader;
-        BackupCounts result = null;
-
-        reader = null;
-        result = new BackupCounts();
+        SQLiteDataReader		reader = null;
+        BackupCounts result = new BackupCounts();
 
         long					DirectoryID;
 
@@ -1783,15 +1775,11 @@ public long							InsertFile(BackupItem item)
     /// </summary>
     public BackupErrorItem	GetBackupErrorItem(long FileID)
     {
-        IDataReader				reader;
-        BackupErrorItem result = null;
+        IDataReader				reader = null;
+        BackupErrorItem result = new BackupErrorItem();
         SQLiteCommand			command = null;
 
-        reader = null;
-
         Open();
-
-        result = new BackupErrorItem();
 
 		try
 		{
