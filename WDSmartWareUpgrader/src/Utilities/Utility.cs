@@ -606,10 +606,7 @@ namespace WD_SmartWare_Upgrader.Utilities
 
                     resource = AdjustNewLine(resource);
 
-                    String newResource = "";
-                    newResource = String.Format(resource, arg0);
-
-                    return newResource;
+                    return String.Format(resource, arg0);
                 }
                 catch
                 {
@@ -641,10 +638,7 @@ namespace WD_SmartWare_Upgrader.Utilities
 
                     resource = AdjustNewLine(resource);
 
-                    String newResource = "";
-                    newResource = String.Format(resource, arg0, arg1);
-
-                    return newResource;
+                    return String.Format(resource, arg0, arg1);
                 }
                 catch
                 {
@@ -675,10 +669,7 @@ namespace WD_SmartWare_Upgrader.Utilities
 
                     resource = AdjustNewLine(resource);
 
-                    String newResource = "";
-                    newResource = String.Format(resource, arg0, arg1, arg2);
-
-                    return newResource;
+                    return String.Format(resource, arg0, arg1, arg2);
                 }
                 catch
                 {
@@ -710,10 +701,7 @@ namespace WD_SmartWare_Upgrader.Utilities
 
                     resource = AdjustNewLine(resource);
 
-                    String newResource = "";
-                    newResource = String.Format(resource, arg0, arg1, arg2, arg3);
-
-                    return newResource;
+                    return String.Format(resource, arg0, arg1, arg2, arg3);
                 }
                 catch
                 {
