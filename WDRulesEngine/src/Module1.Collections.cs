@@ -2,7 +2,7 @@ using System;
 
 partial class Module1
 {
-	unsafe static internal __POSITION * bzp(ATL.gz * h,void * element,__POSITION * posStartAfter)
+	unsafe static internal __POSITION * FindInPointerList(ATL.gz * h,void * element,__POSITION * posStartAfter)
 	{
 	    ATL.gz.CNode * p;
 	    if ((posStartAfter == null))
@@ -24,29 +24,29 @@ partial class Module1
 	    return null;
 	}
 
-	unsafe static internal void bzq(ATL.gz * h)
+	unsafe static internal void DestroyPointerList(ATL.gz * h)
 	{
-	    ccy(h);
+	    RemoveAllFromPointerList(h);
 	}
 
-	unsafe static internal System.Boolean bzr(ATL.gk * h)
+	unsafe static internal System.Boolean IsStringListEmpty(ATL.gk * h)
 	{
 	    return ((h->_nElements == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.be * cxy(ATL.gk * h,__POSITION * * pos)
+	unsafe static internal ATL.be * GetStringListNextConst(ATL.gk * h,__POSITION * * pos)
 	{
 	    ATL.gk.CNode * p;
 	    p = (ATL.gk.CNode *)(*pos);
 	    if ((p == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
 	    (*pos) = (__POSITION *)p->_pNext;
 	    return &p->element;
 	}
 
-	unsafe static internal __POSITION * bzs(ATL.gk * h,System.Char * element,__POSITION * posStartAfter)
+	unsafe static internal __POSITION * FindInStringList(ATL.gk * h,System.Char * element,__POSITION * posStartAfter)
 	{
 	    ATL.gk.CNode * p;
 	    if ((posStartAfter == null))
@@ -68,7 +68,7 @@ partial class Module1
 	    return null;
 	}
 
-	unsafe static internal ATL.gs * bzt(ATL.gs * h,UInt32 nBlockSize)
+	unsafe static internal ATL.gs * ConstructRulePointerList(ATL.gs * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -79,29 +79,29 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal __POSITION * bzw(ATL.gs * h)
+	unsafe static internal __POSITION * GetRulePointerListHeadPosition(ATL.gs * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal BackupRule * * bzx(ATL.gs * h,__POSITION * * pos)
+	unsafe static internal BackupRule * * GetRulePointerListNext(ATL.gs * h,__POSITION * * pos)
 	{
 	    ATL.gs.CNode * p;
 	    p = (ATL.gs.CNode *)(*pos);
 	    if ((p == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
 	    (*pos) = (__POSITION *)p->_pNext;
 	    return &p->element;
 	}
 
-	unsafe static internal void bzy(ATL.gs * h)
+	unsafe static internal void DestroyRulePointerList(ATL.gs * h)
 	{
-	    bzv(h);
+	    RemoveAllFromRulePointerList(h);
 	}
 
-	unsafe static internal ATL.gt * bzz(ATL.gt * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
+	unsafe static internal ATL.gt * ConstructFourthMap(ATL.gt * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
 	{
 	    h->_pHashTable = null;
 	    h->_nCount = 0;
@@ -122,15 +122,15 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal ATL.gt.CPair * cae(ATL.gt * h,__POSITION * * pos)
+	unsafe static internal ATL.gt.CPair * GetNextFourthMapPair(ATL.gt * h,__POSITION * * pos)
 	{
 	    ATL.gt.CNode * pNode;
 	    pNode = (ATL.gt.CNode *)(*pos);
-	    (*pos) = cdq(h,pNode);
+	    (*pos) = FindNextFourthMapNode(h,pNode);
 	    return (ATL.gt.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.gr * cag(ATL.gr * h,UInt32 nBlockSize)
+	unsafe static internal ATL.gr * ConstructRuleList(ATL.gr * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -141,46 +141,46 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal System.Boolean cah(ATL.gr * h)
+	unsafe static internal System.Boolean IsRuleListEmpty(ATL.gr * h)
 	{
 	    return ((h->_nElements == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal __POSITION * cak(ATL.gr * h)
+	unsafe static internal __POSITION * GetRuleListHeadPosition(ATL.gr * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal BackupRule * cal(ATL.gr * h,__POSITION * * pos)
+	unsafe static internal BackupRule * GetRuleListNext(ATL.gr * h,__POSITION * * pos)
 	{
 	    ATL.gr.CNode * p;
 	    p = (ATL.gr.CNode *)(*pos);
 	    if ((p == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
 	    (*pos) = (__POSITION *)p->_pNext;
 	    return &p->element;
 	}
 
-	unsafe static internal BackupRule * cxz(ATL.gr * h,__POSITION * * pos)
+	unsafe static internal BackupRule * GetRuleListNextConst(ATL.gr * h,__POSITION * * pos)
 	{
 	    ATL.gr.CNode * p;
 	    p = (ATL.gr.CNode *)(*pos);
 	    if ((p == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
 	    (*pos) = (__POSITION *)p->_pNext;
 	    return &p->element;
 	}
 
-	unsafe static internal void cam(ATL.gr * h)
+	unsafe static internal void DestroyRuleList(ATL.gr * h)
 	{
-	    caj(h);
+	    RemoveAllFromRuleList(h);
 	}
 
-	unsafe static internal ATL.gv * can(ATL.gv * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
+	unsafe static internal ATL.gv * ConstructFifthMap(ATL.gv * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
 	{
 	    h->_pHashTable = null;
 	    h->_nCount = 0;
@@ -201,20 +201,20 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal System.Boolean cao(ATL.gv * h)
+	unsafe static internal System.Boolean IsFifthMapEmpty(ATL.gv * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.gv.CPair * cau(ATL.gv * h,__POSITION * * pos)
+	unsafe static internal ATL.gv.CPair * GetNextFifthMapPair(ATL.gv * h,__POSITION * * pos)
 	{
 	    ATL.gv.CNode * pNode;
 	    pNode = (ATL.gv.CNode *)(*pos);
-	    (*pos) = cee(h,pNode);
+	    (*pos) = FindNextFifthMapNode(h,pNode);
 	    return (ATL.gv.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.ha * caw(ATL.ha * h)
+	unsafe static internal ATL.ha * ConstructStringArray(ATL.ha * h)
 	{
 	    h->_pData = null;
 	    h->_nSize = 0;
@@ -223,12 +223,12 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal UInt32 cax(ATL.ha * h)
+	unsafe static internal UInt32 GetStringArrayCount(ATL.ha * h)
 	{
 	    return h->_nSize;
 	}
 
-	unsafe static internal UInt32 cay(ATL.ha * h,System.Char * element)
+	unsafe static internal UInt32 AddToStringArray(ATL.ha * h,System.Char * element)
 	{
 	    UInt32 iElement;
 	    ATL.be * pElement;
@@ -236,9 +236,9 @@ partial class Module1
 	    iElement = h->_nSize;
 	    if ((iElement >= h->_nMaxSize))
 	    {
-	        if (!cef(h,(iElement + 1)))
+	        if (!GrowStringArrayBuffer(h,(iElement + 1)))
 	        {
-	            brt(-2147024882);
+	            AtlThrow(-2147024882);
 	        }
 	    }
 	    pElement = h->_pData + iElement;
@@ -247,7 +247,7 @@ partial class Module1
 	    {
 	        if (pElement != null)
 	        {
-	            bbf(pElement,element);
+	            ConstructStringFromPsz(pElement,element);
 	        }
 	        constructed = true;
 	    }
@@ -261,33 +261,33 @@ partial class Module1
 	    return iElement;
 	}
 
-	unsafe static internal ATL.be * caz(ATL.ha * h,UInt32 iElement)
+	unsafe static internal ATL.be * GetStringArrayAt(ATL.ha * h,UInt32 iElement)
 	{
 	    if ((iElement >= h->_nSize))
 	    {
-	        brt(-2147024809);
+	        AtlThrow(-2147024809);
 	    }
 	    return h->_pData + iElement;
 	}
 
-	unsafe static internal void cba(ATL.ha * h)
+	unsafe static internal void DestroyStringArray(ATL.ha * h)
 	{
 	    if ((h->_pData != null))
 	    {
-	        ceg(h->_pData,h->_nSize);
+	        DestructStringArrayElements(h->_pData,h->_nSize);
 	        free(h->_pData);
 	    }
 	}
 
-	unsafe static internal ATL.gx.CPair * cbe(ATL.gx * h,__POSITION * * pos)
+	unsafe static internal ATL.gx.CPair * GetNextSixthMapPair(ATL.gx * h,__POSITION * * pos)
 	{
 	    ATL.gx.CNode * pNode;
 	    pNode = (ATL.gx.CNode *)(*pos);
-	    (*pos) = cek(h,pNode);
+	    (*pos) = FindNextSixthMapNode(h,pNode);
 	    return (ATL.gx.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.hb * cbf(ATL.hb * h,UInt32 nBlockSize)
+	unsafe static internal ATL.hb * ConstructInt64List(ATL.hb * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -298,59 +298,59 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal UInt32 cbg(ATL.hb * h)
+	unsafe static internal UInt32 GetInt64ListCount(ATL.hb * h)
 	{
 	    return h->_nElements;
 	}
 
-	unsafe static internal __POSITION * cbj(ATL.hb * h)
+	unsafe static internal __POSITION * GetInt64ListHeadPosition(ATL.hb * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal System.Int64 * cbk(ATL.hb * h,__POSITION * * pos)
+	unsafe static internal System.Int64 * GetInt64ListNext(ATL.hb * h,__POSITION * * pos)
 	{
 	    ATL.hb.CNode * p;
 	    p = (ATL.hb.CNode *)(*pos);
 	    if ((p == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
 	    (*pos) = (__POSITION *)p->_pNext;
 	    return &p->element;
 	}
 
-	unsafe static internal void cbl(ATL.hb * h)
+	unsafe static internal void DestroyInt64List(ATL.hb * h)
 	{
-	    cem(h);
+	    RemoveAllFromInt64List(h);
 	}
 
-	unsafe static internal System.Boolean cbm(void * * element1,void * * element2)
+	unsafe static internal System.Boolean ArePointersEqual(void * * element1,void * * element2)
 	{
 	    return ((*element1 == *element2) ? 1: 0) != 0;
 	}
 
-	unsafe static internal System.Boolean cbn(System.Char * str1,System.Char * str2)
+	unsafe static internal System.Boolean AreStringsEqualNoCase(System.Char * str1,System.Char * str2)
 	{
 	    return ((_wcsicmp(str1,str2) == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal System.Boolean cbo(ATL.gq * h)
+	unsafe static internal System.Boolean IsFirstMapEmpty(ATL.gq * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void cbq(ATL.gq * h)
+	unsafe static internal void EnableFirstMapAutoRehash(ATL.gq * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void cbr(ATL.gq * h)
+	unsafe static internal void DisableFirstMapAutoRehash(ATL.gq * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void cbs(ATL.gq * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFirstMapOptimalLoad(ATL.gq * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -367,39 +367,39 @@ partial class Module1
 	        nCount = h->_nCount;
 	        if ((nCount > h->_nHiRehashThreshold || nCount < h->_nLoRehashThreshold))
 	        {
-	            cfy(h,cbu(h,nCount));
+	            RehashFirstMap(h,PickFirstMapSize(h,nCount));
 	        }
 	    }
 	}
 
-	unsafe static internal System.Boolean cbt(ATL.gq * h)
+	unsafe static internal System.Boolean IsFirstMapLocked(ATL.gq * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void cbv(ATL.gq * h,ATL.gq.CNode * pNode)
+	unsafe static internal void FreeFirstMapNode(ATL.gq * h,ATL.gq.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
-	    cfe((ATL.gq.CPair *)pNode);
+	    DestructFirstMapPair((ATL.gq.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
 	    nCount = h->_nCount;
 	    if ((nCount < h->_nLoRehashThreshold && h->_nElementsPick == 0))
 	    {
-	        cfy(h,cbu(h,nCount));
+	        RehashFirstMap(h,PickFirstMapSize(h,nCount));
 	    }
 	    if ((h->_nCount == 0))
 	    {
-	        cbw(h);
+	        FreeFirstMapPlexes(h);
 	    }
 	}
 
-	unsafe static internal void cbw(ATL.gq * h)
+	unsafe static internal void FreeFirstMapPlexes(ATL.gq * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -418,31 +418,31 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gq.CNode * cby(ATL.gq * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gq.CNode * CreateFirstMapNode(ATL.gq * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !cbp(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitFirstMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cfz(h,key,iBin,nHash);
+	    return NewFirstMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean cca(ATL.gw * h)
+	unsafe static internal System.Boolean IsSecondMapEmpty(ATL.gw * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void ccc(ATL.gw * h)
+	unsafe static internal void EnableSecondMapAutoRehash(ATL.gw * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void ccd(ATL.gw * h)
+	unsafe static internal void DisableSecondMapAutoRehash(ATL.gw * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void cce(ATL.gw * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetSecondMapOptimalLoad(ATL.gw * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -459,39 +459,39 @@ partial class Module1
 	        nCount = h->_nCount;
 	        if ((nCount > h->_nHiRehashThreshold || nCount < h->_nLoRehashThreshold))
 	        {
-	            cgb(h,ccg(h,nCount));
+	            RehashSecondMap(h,PickSecondMapSize(h,nCount));
 	        }
 	    }
 	}
 
-	unsafe static internal System.Boolean ccf(ATL.gw * h)
+	unsafe static internal System.Boolean IsSecondMapLocked(ATL.gw * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void cch(ATL.gw * h,ATL.gw.CNode * pNode)
+	unsafe static internal void FreeSecondMapNode(ATL.gw * h,ATL.gw.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
-	    cff((ATL.gw.CPair *)pNode);
+	    DestructSecondMapPair((ATL.gw.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
 	    nCount = h->_nCount;
 	    if ((nCount < h->_nLoRehashThreshold && h->_nElementsPick == 0))
 	    {
-	        cgb(h,ccg(h,nCount));
+	        RehashSecondMap(h,PickSecondMapSize(h,nCount));
 	    }
 	    if ((h->_nCount == 0))
 	    {
-	        cci(h);
+	        FreeSecondMapPlexes(h);
 	    }
 	}
 
-	unsafe static internal void cci(ATL.gw * h)
+	unsafe static internal void FreeSecondMapPlexes(ATL.gw * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -510,31 +510,31 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gw.CNode * cck(ATL.gw * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gw.CNode * CreateSecondMapNode(ATL.gw * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !ccb(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitSecondMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cgc(h,key,iBin,nHash);
+	    return NewSecondMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean ccm(ATL.gy * h)
+	unsafe static internal System.Boolean IsThirdMapEmpty(ATL.gy * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void cco(ATL.gy * h)
+	unsafe static internal void EnableThirdMapAutoRehash(ATL.gy * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void ccp(ATL.gy * h)
+	unsafe static internal void DisableThirdMapAutoRehash(ATL.gy * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void ccq(ATL.gy * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetThirdMapOptimalLoad(ATL.gy * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -551,39 +551,39 @@ partial class Module1
 	        nCount = h->_nCount;
 	        if ((nCount > h->_nHiRehashThreshold || nCount < h->_nLoRehashThreshold))
 	        {
-	            cge(h,ccs(h,nCount));
+	            RehashThirdMap(h,PickThirdMapSize(h,nCount));
 	        }
 	    }
 	}
 
-	unsafe static internal System.Boolean ccr(ATL.gy * h)
+	unsafe static internal System.Boolean IsThirdMapLocked(ATL.gy * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void cct(ATL.gy * h,ATL.gy.CNode * pNode)
+	unsafe static internal void FreeThirdMapNode(ATL.gy * h,ATL.gy.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
-	    cfg((ATL.gy.CPair *)pNode);
+	    DestructThirdMapPair((ATL.gy.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
 	    nCount = h->_nCount;
 	    if ((nCount < h->_nLoRehashThreshold && h->_nElementsPick == 0))
 	    {
-	        cge(h,ccs(h,nCount));
+	        RehashThirdMap(h,PickThirdMapSize(h,nCount));
 	    }
 	    if ((h->_nCount == 0))
 	    {
-	        ccu(h);
+	        FreeThirdMapPlexes(h);
 	    }
 	}
 
-	unsafe static internal void ccu(ATL.gy * h)
+	unsafe static internal void FreeThirdMapPlexes(ATL.gy * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -602,63 +602,63 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gy.CNode * ccw(ATL.gy * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gy.CNode * CreateThirdMapNode(ATL.gy * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !ccn(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitThirdMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cgf(h,key,iBin,nHash);
+	    return NewThirdMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal void cda(ATL.gz * h,ATL.gz.CNode * pNode)
+	unsafe static internal void FreePointerListNode(ATL.gz * h,ATL.gz.CNode * pNode)
 	{
 	    pNode->_pNext = h->_pFree;
 	    h->_pFree = pNode;
 	    h->_nElements = (h->_nElements - 1);
 	    if ((h->_nElements == 0))
 	    {
-	        ccy(h);
+	        RemoveAllFromPointerList(h);
 	    }
 	}
 
-	unsafe static internal ATL.gz.CNode * cdb(ATL.gz.CNode * buf,UInt32 dwLen)
+	unsafe static internal ATL.gz.CNode * PlacePointerListNode(ATL.gz.CNode * buf,UInt32 dwLen)
 	{
 	    return buf;
 	}
 
-	unsafe static internal ATL.gk.CNode * cdc(ATL.gk.CNode * buf,UInt32 dwLen)
+	unsafe static internal ATL.gk.CNode * PlaceStringListNode(ATL.gk.CNode * buf,UInt32 dwLen)
 	{
 	    return buf;
 	}
 
-	unsafe static internal void cde(ATL.gs * h,ATL.gs.CNode * pNode)
+	unsafe static internal void FreeRulePointerListNode(ATL.gs * h,ATL.gs.CNode * pNode)
 	{
 	    pNode->_pNext = h->_pFree;
 	    h->_pFree = pNode;
 	    h->_nElements = (h->_nElements - 1);
 	    if ((h->_nElements == 0))
 	    {
-	        bzv(h);
+	        RemoveAllFromRulePointerList(h);
 	    }
 	}
 
-	unsafe static internal System.Boolean cdf(ATL.gt * h)
+	unsafe static internal System.Boolean IsFourthMapEmpty(ATL.gt * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void cdh(ATL.gt * h)
+	unsafe static internal void EnableFourthMapAutoRehash(ATL.gt * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void cdi(ATL.gt * h)
+	unsafe static internal void DisableFourthMapAutoRehash(ATL.gt * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void cdj(ATL.gt * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFourthMapOptimalLoad(ATL.gt * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -675,39 +675,39 @@ partial class Module1
 	        nCount = h->_nCount;
 	        if ((nCount > h->_nHiRehashThreshold || nCount < h->_nLoRehashThreshold))
 	        {
-	            cgj(h,cdl(h,nCount));
+	            RehashFourthMap(h,PickFourthMapSize(h,nCount));
 	        }
 	    }
 	}
 
-	unsafe static internal System.Boolean cdk(ATL.gt * h)
+	unsafe static internal System.Boolean IsFourthMapLocked(ATL.gt * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void cdm(ATL.gt * h,ATL.gt.CNode * pNode)
+	unsafe static internal void FreeFourthMapNode(ATL.gt * h,ATL.gt.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
-	    cfh((ATL.gt.CPair *)pNode);
+	    DestructFourthMapPair((ATL.gt.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
 	    nCount = h->_nCount;
 	    if ((nCount < h->_nLoRehashThreshold && h->_nElementsPick == 0))
 	    {
-	        cgj(h,cdl(h,nCount));
+	        RehashFourthMap(h,PickFourthMapSize(h,nCount));
 	    }
 	    if ((h->_nCount == 0))
 	    {
-	        cdn(h);
+	        FreeFourthMapPlexes(h);
 	    }
 	}
 
-	unsafe static internal void cdn(ATL.gt * h)
+	unsafe static internal void FreeFourthMapPlexes(ATL.gt * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -726,38 +726,38 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gt.CNode * cdp(ATL.gt * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gt.CNode * CreateFourthMapNode(ATL.gt * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !cdg(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitFourthMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cgk(h,key,iBin,nHash);
+	    return NewFourthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal void cds(ATL.gr * h,ATL.gr.CNode * pNode)
+	unsafe static internal void FreeRuleListNode(ATL.gr * h,ATL.gr.CNode * pNode)
 	{
-	    bww(&pNode->element);
+	    DestructRule(&pNode->element);
 	    pNode->_pNext = h->_pFree;
 	    h->_pFree = pNode;
 	    h->_nElements = (h->_nElements - 1);
 	    if ((h->_nElements == 0))
 	    {
-	        caj(h);
+	        RemoveAllFromRuleList(h);
 	    }
 	}
 
-	unsafe static internal void cdu(ATL.gv * h)
+	unsafe static internal void EnableFifthMapAutoRehash(ATL.gv * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void cdv(ATL.gv * h)
+	unsafe static internal void DisableFifthMapAutoRehash(ATL.gv * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void cdw(ATL.gv * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFifthMapOptimalLoad(ATL.gv * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -774,39 +774,39 @@ partial class Module1
 	        nCount = h->_nCount;
 	        if ((nCount > h->_nHiRehashThreshold || nCount < h->_nLoRehashThreshold))
 	        {
-	            cgn(h,cdy(h,nCount));
+	            RehashFifthMap(h,PickFifthMapSize(h,nCount));
 	        }
 	    }
 	}
 
-	unsafe static internal System.Boolean cdx(ATL.gv * h)
+	unsafe static internal System.Boolean IsFifthMapLocked(ATL.gv * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void cdz(ATL.gv * h,ATL.gv.CNode * pNode)
+	unsafe static internal void FreeFifthMapNode(ATL.gv * h,ATL.gv.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
-	        brt(-2147467259);
+	        AtlThrow(-2147467259);
 	    }
-	    cfi((ATL.gv.CPair *)pNode);
+	    DestructFifthMapPair((ATL.gv.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
 	    nCount = h->_nCount;
 	    if ((nCount < h->_nLoRehashThreshold && h->_nElementsPick == 0))
 	    {
-	        cgn(h,cdy(h,nCount));
+	        RehashFifthMap(h,PickFifthMapSize(h,nCount));
 	    }
 	    if ((h->_nCount == 0))
 	    {
-	        cea(h);
+	        FreeFifthMapPlexes(h);
 	    }
 	}
 
-	unsafe static internal void cea(ATL.gv * h)
+	unsafe static internal void FreeFifthMapPlexes(ATL.gv * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -825,16 +825,16 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gv.CNode * cec(ATL.gv * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gv.CNode * CreateFifthMapNode(ATL.gv * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !cdt(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitFifthMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cgo(h,key,iBin,nHash);
+	    return NewFifthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean cef(ATL.ha * h,UInt32 nNewSize)
+	unsafe static internal System.Boolean GrowStringArrayBuffer(ATL.ha * h,UInt32 nNewSize)
 	{
 	    ATL.be * pNewData;
 	    UInt32 nGrowBy;
@@ -888,7 +888,7 @@ partial class Module1
 	            {
 	                return false;
 	            }
-	            cfk(pNewData,h->_pData,h->_nSize);
+	            RelocateStringArrayElements(pNewData,h->_pData,h->_nSize);
 	            free(h->_pData);
 	            h->_pData = pNewData;
 	            h->_nMaxSize = nNewMaxSize;
@@ -897,21 +897,21 @@ partial class Module1
 	    return true;
 	}
 
-	unsafe static internal System.Boolean ceh(ATL.gx * h)
+	unsafe static internal System.Boolean IsSixthMapEmpty(ATL.gx * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.gx.CNode * cej(ATL.gx * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.gx.CNode * CreateSixthMapNode(ATL.gx * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
-	    if ((h->_pHashTable == null && !cgq(h,h->_nBins,true)))
+	    if ((h->_pHashTable == null && !InitSixthMapHashTable(h,h->_nBins,true)))
 	    {
-	        brt(-2147024882);
+	        AtlThrow(-2147024882);
 	    }
-	    return cgr(h,key,iBin,nHash);
+	    return NewSixthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal __POSITION * cen(ATL.hb * h)
+	unsafe static internal __POSITION * GetInt64ListTailPosition(ATL.hb * h)
 	{
 	    return (__POSITION *)h->_pTail;
 	}

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    internal static unsafe long* ceo(ATL.hb* h, __POSITION** pos)
+    internal static unsafe long* GetInt64ListNextConst(ATL.hb* h, __POSITION** pos)
     {
         // pos must point at a valid node. After the last node it becomes null, which ends the
         // walk.
@@ -12,9 +12,9 @@ internal partial class Module1
         return &ptr->element;
     }
 
-    internal static unsafe void* ceq(ATL.gq.CNode* h, uint p)
+    internal static unsafe void* DeleteFirstMapNode(ATL.gq.CNode* h, uint p)
     {
-        cfe((ATL.gq.CPair*)h);
+        DestructFirstMapPair((ATL.gq.CPair*)h);
         // Bit 0 of p asks for the node's memory to be released as well; the pointer is returned
         // either way.
         if ((p & 1) != 0)
@@ -24,9 +24,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* cer(ATL.gw.CNode* h, uint p)
+    internal static unsafe void* DeleteSecondMapNode(ATL.gw.CNode* h, uint p)
     {
-        cff((ATL.gw.CPair*)h);
+        DestructSecondMapPair((ATL.gw.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -34,9 +34,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* ces(ATL.gy.CNode* h, uint p)
+    internal static unsafe void* DeleteThirdMapNode(ATL.gy.CNode* h, uint p)
     {
-        cfg((ATL.gy.CPair*)h);
+        DestructThirdMapPair((ATL.gy.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -44,7 +44,7 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* cet(ATL.gz.CNode* h, uint p)
+    internal static unsafe void* DeletePointerListNode(ATL.gz.CNode* h, uint p)
     {
         // No pair cleanup here, since the node holds only a plain pointer.
         if ((p & 1) != 0)
@@ -54,7 +54,7 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* ceu(ATL.gs.CNode* h, uint p)
+    internal static unsafe void* DeleteRulePointerListNode(ATL.gs.CNode* h, uint p)
     {
         if ((p & 1) != 0)
         {
@@ -63,9 +63,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* cev(ATL.gt.CNode* h, uint p)
+    internal static unsafe void* DeleteFourthMapNode(ATL.gt.CNode* h, uint p)
     {
-        cfh((ATL.gt.CPair*)h);
+        DestructFourthMapPair((ATL.gt.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -73,9 +73,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* cew(ATL.gr.CNode* h, uint p)
+    internal static unsafe void* DeleteRuleListNode(ATL.gr.CNode* h, uint p)
     {
-        bww(&h->data);
+        DestructRule(&h->data);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -83,9 +83,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* cex(ATL.gv.CNode* h, uint p)
+    internal static unsafe void* DeleteFifthMapNode(ATL.gv.CNode* h, uint p)
     {
-        cfi((ATL.gv.CPair*)h);
+        DestructFifthMapPair((ATL.gv.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -93,42 +93,42 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void cez(ATL.gq.CNode* h)
+    internal static unsafe void DestructFirstMapNode(ATL.gq.CNode* h)
     {
-        cfe((ATL.gq.CPair*)h);
+        DestructFirstMapPair((ATL.gq.CPair*)h);
     }
 
-    internal static unsafe void cfa(ATL.gw.CNode* h)
+    internal static unsafe void DestructSecondMapNode(ATL.gw.CNode* h)
     {
-        cff((ATL.gw.CPair*)h);
+        DestructSecondMapPair((ATL.gw.CPair*)h);
     }
 
-    internal static unsafe void cfb(ATL.gy.CNode* h)
+    internal static unsafe void DestructThirdMapNode(ATL.gy.CNode* h)
     {
-        cfg((ATL.gy.CPair*)h);
+        DestructThirdMapPair((ATL.gy.CPair*)h);
     }
 
-    internal static unsafe void cfc(ATL.gt.CNode* h)
+    internal static unsafe void DestructFourthMapNode(ATL.gt.CNode* h)
     {
-        cfh((ATL.gt.CPair*)h);
+        DestructFourthMapPair((ATL.gt.CPair*)h);
     }
 
-    internal static unsafe void cfd(ATL.gv.CNode* h)
+    internal static unsafe void DestructFifthMapNode(ATL.gv.CNode* h)
     {
-        cfi((ATL.gv.CPair*)h);
+        DestructFifthMapPair((ATL.gv.CPair*)h);
     }
 
-    internal static unsafe uint cfj(char* str)
+    internal static unsafe uint HashStringNoCase(char* str)
     {
         uint sum;
         char* p;
         char ch;
         sum = 0;
         p = str;
-        // A null string is reported as 0x80004005 through brt rather than hashed.
+        // A null string is reported as 0x80004005 through AtlThrow rather than hashed.
         if (str == null)
         {
-            brt(unchecked((int)0x80004005));
+            AtlThrow(unchecked((int)0x80004005));
         }
         ch = *str;
         if (ch != 0)
@@ -145,7 +145,7 @@ internal partial class Module1
         return sum;
     }
 
-    internal static unsafe void cfk(ATL.be* pDest, ATL.be* pSrc, uint nElements)
+    internal static unsafe void RelocateStringArrayElements(ATL.be* pDest, ATL.be* pSrc, uint nElements)
     {
         uint n;
         // Each element is 4 bytes, and the same byte count serves as both destination size and
@@ -161,86 +161,86 @@ internal partial class Module1
             case 80:
                 break;
             case 12:
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
                 break;
             case 22:
             case 34:
-                brt(unchecked((int)0x80070057));
+                AtlThrow(unchecked((int)0x80070057));
                 break;
             default:
-                brt(unchecked((int)0x80004005));
+                AtlThrow(unchecked((int)0x80004005));
                 break;
         }
     }
 
-    internal static unsafe uint cfl(ATL.gq.CNode* h)
+    internal static unsafe uint GetFirstMapNodeHash(ATL.gq.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe uint cfm(ATL.gw.CNode* h)
+    internal static unsafe uint GetSecondMapNodeHash(ATL.gw.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe uint cfn(ATL.gy.CNode* h)
+    internal static unsafe uint GetThirdMapNodeHash(ATL.gy.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.gz.CNode* cfo(ATL.gz.CNode* h, void* element)
+    internal static unsafe ATL.gz.CNode* ConstructPointerListNode(ATL.gz.CNode* h, void* element)
     {
         h->data = element;
         return h;
     }
 
-    internal static unsafe void cfp(ATL.gz.CNode* h)
+    internal static unsafe void DestructPointerListNode(ATL.gz.CNode* h)
     {
     }
 
-    internal static unsafe ATL.gs.CNode* cfq(ATL.gs.CNode* h, BackupRule** element)
+    internal static unsafe ATL.gs.CNode* ConstructRulePointerListNode(ATL.gs.CNode* h, BackupRule** element)
     {
         h->data = *element;
         return h;
     }
 
-    internal static unsafe void cfr(ATL.gs.CNode* h)
+    internal static unsafe void DestructRulePointerListNode(ATL.gs.CNode* h)
     {
     }
 
-    internal static unsafe uint cfs(ATL.gt.CNode* h)
+    internal static unsafe uint GetFourthMapNodeHash(ATL.gt.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.gr.CNode* cft(ATL.gr.CNode* h, BackupRule* element)
+    internal static unsafe ATL.gr.CNode* ConstructRuleListNode(ATL.gr.CNode* h, BackupRule* element)
     {
-        bsw(&h->data, element);
+        CopyConstructRule(&h->data, element);
         return h;
     }
 
-    internal static unsafe void cfu(ATL.gr.CNode* h)
+    internal static unsafe void DestructRuleListNode(ATL.gr.CNode* h)
     {
-        bww(&h->data);
+        DestructRule(&h->data);
     }
 
-    internal static unsafe uint cfv(ATL.gv.CNode* h)
-    {
-        return h->m_nHashVal;
-    }
-
-    internal static unsafe uint cfw(ATL.gx.CNode* h)
+    internal static unsafe uint GetFifthMapNodeHash(ATL.gv.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.hb.CNode* cfx(ATL.hb.CNode* h, long element)
+    internal static unsafe uint GetSixthMapNodeHash(ATL.gx.CNode* h)
+    {
+        return h->m_nHashVal;
+    }
+
+    internal static unsafe ATL.hb.CNode* ConstructInt64ListNode(ATL.hb.CNode* h, long element)
     {
         h->element = element;
         return h;
     }
 
-    internal static unsafe void cga(ATL.gq* h)
+    internal static unsafe void UpdateFirstMapRehashThresholds(ATL.gq* h)
     {
         uint prime;
         float optimalSize;
@@ -257,7 +257,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgd(ATL.gw* h)
+    internal static unsafe void UpdateSecondMapRehashThresholds(ATL.gw* h)
     {
         uint prime;
         float optimalSize;
@@ -271,7 +271,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgg(ATL.gy* h)
+    internal static unsafe void UpdateThirdMapRehashThresholds(ATL.gy* h)
     {
         uint prime;
         float optimalSize;
@@ -285,17 +285,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgh(ATL.gz* h)
+    internal static unsafe void GrowPointerListFreeNodes(ATL.gz* h)
     {
         int node;
         ATL.gz.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
-            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 12);
+            ATL.CAtlPlex* _new = CreatePlex(&h->m_pBlocks, h->m_nBlockSize, 12);
             if (_new == null)
             {
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
             }
             m_nBlockSize = h->m_nBlockSize;
             // Nodes are 12 bytes and start 4 bytes into the block, so the last node sits at
@@ -312,17 +312,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgi(ATL.gs* h)
+    internal static unsafe void GrowRulePointerListFreeNodes(ATL.gs* h)
     {
         int node;
         ATL.gs.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
-            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 12);
+            ATL.CAtlPlex* _new = CreatePlex(&h->m_pBlocks, h->m_nBlockSize, 12);
             if (_new == null)
             {
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
             }
             m_nBlockSize = h->m_nBlockSize;
             node3 = (ATL.gs.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
@@ -335,7 +335,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgl(ATL.gt* h)
+    internal static unsafe void UpdateFourthMapRehashThresholds(ATL.gt* h)
     {
         uint prime;
         float optimalSize;
@@ -349,17 +349,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgm(ATL.gr* h)
+    internal static unsafe void GrowRuleListFreeNodes(ATL.gr* h)
     {
         int node;
         ATL.gr.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
-            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 56);
+            ATL.CAtlPlex* _new = CreatePlex(&h->m_pBlocks, h->m_nBlockSize, 56);
             if (_new == null)
             {
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
             }
             m_nBlockSize = h->m_nBlockSize;
             // Same layout with 56-byte nodes: the last node starts at blockSize*56 - 52, which is
@@ -374,7 +374,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgp(ATL.gv* h)
+    internal static unsafe void UpdateFifthMapRehashThresholds(ATL.gv* h)
     {
         uint prime;
         float optimalSize;
@@ -388,17 +388,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgt(ATL.hb* h)
+    internal static unsafe void GrowInt64ListFreeNodes(ATL.hb* h)
     {
         int node;
         ATL.hb.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
-            ATL.CAtlPlex* _new = bvv(&h->m_pBlocks, h->m_nBlockSize, 16);
+            ATL.CAtlPlex* _new = CreatePlex(&h->m_pBlocks, h->m_nBlockSize, 16);
             if (_new == null)
             {
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
             }
             m_nBlockSize = h->m_nBlockSize;
             // Same layout with 16-byte nodes: blockSize*16 - 12 equals 4 + (blockSize-1)*16.
@@ -412,20 +412,20 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cgu(ATL.hb* h, ATL.hb.CNode* pNode)
+    internal static unsafe void FreeInt64ListNode(ATL.hb* h, ATL.hb.CNode* pNode)
     {
         pNode->pNext = (ATL.hb.CNode*)h->m_pFreeList;
         h->m_pFreeList = pNode;
-        // The node has already been pushed onto the free list, so it is not touched again once cem
-        // runs for an empty list.
+        // The node has already been pushed onto the free list, so it is not touched again once
+        // RemoveAllFromInt64List runs for an empty list.
         h->m_nCount = h->m_nCount - 1;
         if (h->m_nCount == 0)
         {
-            cem(h);
+            RemoveAllFromInt64List(h);
         }
     }
 
-    internal static unsafe void* cgv(ATL.hb.CNode* h, uint p)
+    internal static unsafe void* DeleteInt64ListNode(ATL.hb.CNode* h, uint p)
     {
         if ((p & 1) != 0)
         {
@@ -434,11 +434,11 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void chc(ATL.hb.CNode* h)
+    internal static unsafe void DestructInt64ListNode(ATL.hb.CNode* h)
     {
     }
 
-    internal static unsafe ATL.gx* chk(ATL.gx* h, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    internal static unsafe ATL.gx* ConstructSixthMap(ATL.gx* h, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
     {
         uint optimalSize;
         float optimalSize2;
@@ -465,14 +465,14 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool chn(ATL.gx* h)
+    internal static unsafe bool IsSixthMapLocked(ATL.gx* h)
     {
         // Any nonzero lock count reads as locked.
         int num = (h->m_nLockCount == 0) ? 0 : 1;
         return (byte)num != 0;
     }
 
-    internal static unsafe void chp(ATL.gx* h)
+    internal static unsafe void UpdateSixthMapRehashThresholds(ATL.gx* h)
     {
         uint prime;
         float optimalSize;
@@ -486,17 +486,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void chq(ATL.gx* h)
+    internal static unsafe void EnableSixthMapAutoRehash(ATL.gx* h)
     {
         h->m_nLockCount = h->m_nLockCount - 1;
     }
 
-    internal static unsafe void chr(ATL.gx* h)
+    internal static unsafe void DisableSixthMapAutoRehash(ATL.gx* h)
     {
         h->m_nLockCount = h->m_nLockCount + 1;
     }
 
-    internal static unsafe void chs(ATL.gx* h, float fOptimalLoad, float fLoThreshold, float fHiThreshold, [MarshalAs(UnmanagedType.U1)] bool bRehashNow)
+    internal static unsafe void SetSixthMapOptimalLoad(ATL.gx* h, float fOptimalLoad, float fLoThreshold, float fHiThreshold, [MarshalAs(UnmanagedType.U1)] bool bRehashNow)
     {
         uint dwHiPoint;
         uint dwLoPoint;
@@ -522,21 +522,21 @@ internal partial class Module1
             // never triggers a shrink.
             if (nElements > dwHiPoint || nElements < (uint)h->m_dwLoPoint)
             {
-                chm(h, cho(h, nElements));
+                RehashSixthMap(h, PickSixthMapSize(h, nElements));
             }
         }
     }
 
-    internal static unsafe void cht(ATL.gx* h, ATL.gx.CNode* pNode)
+    internal static unsafe void FreeSixthMapNode(ATL.gx* h, ATL.gx.CNode* pNode)
     {
         uint nElements;
         if (pNode == null)
         {
-            brt(unchecked((int)0x80004005));
+            AtlThrow(unchecked((int)0x80004005));
         }
         // The pair is destroyed before its node goes back on the free list, so the free list only
         // ever holds destroyed nodes.
-        chd((ATL.gx.CPair*)pNode);
+        DestructSixthMapPair((ATL.gx.CPair*)pNode);
         pNode->pNext = h->m_pFreeList;
         h->m_pFreeList = pNode;
         h->m_nElements = h->m_nElements - 1;
@@ -548,18 +548,18 @@ internal partial class Module1
             int num = (h->m_nLockCount == 0) ? 0 : 1;
             if ((byte)num == 0)
             {
-                chm(h, cho(h, nElements));
+                RehashSixthMap(h, PickSixthMapSize(h, nElements));
             }
         }
         // Once the last element is gone, every block is released. The rehash check above runs
         // first, while elements may still be counted.
         if (h->m_nElements == 0)
         {
-            chu(h);
+            FreeSixthMapPlexes(h);
         }
     }
 
-    internal static unsafe void chu(ATL.gx* h)
+    internal static unsafe void FreeSixthMapPlexes(ATL.gx* h)
     {
         ATL.CAtlPlex* pBlocks;
         ATL.CAtlPlex* next;
@@ -579,9 +579,9 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void* chv(ATL.gx.CNode* h, uint p)
+    internal static unsafe void* DeleteSixthMapNode(ATL.gx.CNode* h, uint p)
     {
-        chd((ATL.gx.CPair*)h);
+        DestructSixthMapPair((ATL.gx.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -589,54 +589,54 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void chw(ATL.gx.CNode* h)
+    internal static unsafe void DestructSixthMapNode(ATL.gx.CNode* h)
     {
-        chd((ATL.gx.CPair*)h);
+        DestructSixthMapPair((ATL.gx.CPair*)h);
     }
 
-    internal static unsafe void chx(void* _S1, uint _S1max, void* _S2, uint _N)
+    internal static unsafe void MemmoveChecked(void* _S1, uint _S1max, void* _S2, uint _N)
     {
-        // Same errno-to-HRESULT mapping as cfk, but with a separate destination size and copy
-        // length.
+        // Same errno-to-HRESULT mapping as RelocateStringArrayElements, but with a separate
+        // destination size and copy length.
         switch (memmove_s(_S1, _S1max, _S2, _N))
         {
             case 0:
             case 80:
                 break;
             case 12:
-                brt(unchecked((int)0x8007000E));
+                AtlThrow(unchecked((int)0x8007000E));
                 break;
             case 22:
             case 34:
-                brt(unchecked((int)0x80070057));
+                AtlThrow(unchecked((int)0x80070057));
                 break;
             default:
-                brt(unchecked((int)0x80004005));
+                AtlThrow(unchecked((int)0x80004005));
                 break;
         }
     }
 
     [return: MarshalAs(UnmanagedType.U2)]
-    internal static char chy([MarshalAs(UnmanagedType.U2)] char x)
+    internal static char ToUpperChar([MarshalAs(UnmanagedType.U2)] char x)
     {
         return (char)towupper(x);
     }
 
-    internal static void chz()
+    internal static void InitTypeLibraryId()
     {
         afv = LIBID_TorvaRa;
     }
 
-    internal static unsafe void cih(ATL.hm* h)
+    internal static unsafe void DestroyServiceModule(ATL.hm* h)
     {
-        ciw((ATL.hn*)h);
+        DestroyExeModule((ATL.hn*)h);
     }
 
-    internal static unsafe int cim(CTorvaRa* h, int nShowCmd)
+    internal static unsafe int PreMessageLoop(CTorvaRa* h, int nShowCmd)
     {
         int inserted;
-        inserted = ciu((ATL.hm*)h, nShowCmd);
-        // cil runs only after ciu succeeds; a failure code is passed back unchanged.
+        inserted = BasePreMessageLoop((ATL.hm*)h, nShowCmd);
+        // cil runs only after BasePreMessageLoop succeeds; a failure code is passed back unchanged.
         if (inserted >= 0)
         {
             cil(h);
@@ -654,7 +654,7 @@ internal partial class Module1
         return ServiceHelper.ModifyPrivilege(szPrivilege, fEnable);
     }
 
-    internal static unsafe int civ(ATL.hm* h)
+    internal static unsafe int UnlockServiceModule(ATL.hm* h)
     {
         int num;
         if (h->m_bDelayShutdown != 0)
@@ -664,15 +664,15 @@ internal partial class Module1
             num = InterlockedDecrement(&h->m_nLockCnt);
             return num;
         }
-        return ciy((ATL.hn*)h);
+        return UnlockExeModule((ATL.hn*)h);
     }
 
-    internal static unsafe int cix(ATL.hn* h)
+    internal static unsafe int LockExeModule(ATL.hn* h)
     {
         return (int)CoAddRefServerProcess();
     }
 
-    internal static unsafe int ciy(ATL.hn* h)
+    internal static unsafe int UnlockExeModule(ATL.hn* h)
     {
         int num;
         num = (int)CoReleaseServerProcess();
@@ -699,34 +699,34 @@ internal partial class Module1
         clw((ATL.CAtlModule*)h);
     }
 
-    internal static unsafe void cjh(ATL.hm* h, uint dwState)
+    internal static unsafe void SetServiceModuleStatus(ATL.hm* h, uint dwState)
     {
         h->m_status.dwCurrentState = dwState;
         SetServiceStatus(h->m_hServiceStatus, &h->m_status);
     }
 
-    internal static unsafe int cjm(ATL.hm* h, int nShowCmd)
+    internal static unsafe int RunServiceModule(ATL.hm* h, int nShowCmd)
     {
         int inserted;
-        inserted = ciu(h, nShowCmd);
+        inserted = BasePreMessageLoop(h, nShowCmd);
         if (inserted >= 0)
         {
             cil((CTorvaRa*)h);
         }
-        // Only S_OK from ciu starts cjt. A positive success such as S_FALSE goes straight to cin,
-        // and a failure returns before cin.
+        // Only S_OK from BasePreMessageLoop starts RunMessageLoop. A positive success such as
+        // S_FALSE goes straight to PostMessageLoop, and a failure returns before PostMessageLoop.
         if (inserted == 0)
         {
-            cjt((ATL.hn*)h);
+            RunMessageLoop((ATL.hn*)h);
         }
         else if (inserted < 0)
         {
             return inserted;
         }
-        return cin((CTorvaRa*)h);
+        return PostMessageLoop((CTorvaRa*)h);
     }
 
-    internal static unsafe int cjn(ATL.hm* h)
+    internal static unsafe int IsServiceInstalled(ATL.hm* h)
     {
         SC_HANDLE__* hSCManager;
         SC_HANDLE__* hService;
@@ -748,12 +748,12 @@ internal partial class Module1
         return result;
     }
 
-    internal static unsafe void cjo(uint dwArgc, char** lpszArgv)
+    internal static unsafe void StaticServiceMain(uint dwArgc, char** lpszArgv)
     {
-        cjr((ATL.hm*)agc, dwArgc, lpszArgv);
+        ServiceMain((ATL.hm*)agc, dwArgc, lpszArgv);
     }
 
-    internal static unsafe uint cjp(void* pv)
+    internal static unsafe uint MonitorShutdownProc(void* pv)
     {
         ATL.hn* ptr = (ATL.hn*)pv;
         // Waits with INFINITE. The event handle is closed before WM_QUIT is posted, so it must not
@@ -764,25 +764,25 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe void cjs(ATL.hn* h)
+    internal static unsafe void MonitorShutdown(ATL.hn* h)
     {
         WaitForSingleObject(h->m_hEventShutdown, unchecked((uint)(-1)));
         CloseHandle(h->m_hEventShutdown);
         PostThreadMessageW(h->m_dwMainThreadID, 18, 0, 0);
     }
 
-    internal static unsafe int cjv()
+    internal static unsafe int InitializeCom()
     {
         // Flag 0 is COINIT_MULTITHREADED.
         return CoInitializeEx(null, 0);
     }
 
-    internal static void cjw()
+    internal static void UninitializeCom()
     {
         CoUninitialize();
     }
 
-    internal static unsafe void cjy(ATL.hm* h)
+    internal static unsafe void OnServiceStop(ATL.hm* h)
     {
         // 3 is SERVICE_STOP_PENDING. It is reported before WM_QUIT is posted to the service
         // thread.
@@ -791,23 +791,23 @@ internal partial class Module1
         PostThreadMessageW(h->m_dwThreadID, 18, 0, 0);
     }
 
-    internal static unsafe void cjz(ATL.hm* h)
+    internal static unsafe void OnServicePause(ATL.hm* h)
     {
     }
 
-    internal static unsafe void cka(ATL.hm* h)
+    internal static unsafe void OnServiceContinue(ATL.hm* h)
     {
     }
 
-    internal static unsafe void ckb(ATL.hm* h)
+    internal static unsafe void OnServiceInterrogate(ATL.hm* h)
     {
     }
 
-    internal static unsafe void ckc(ATL.hm* h)
+    internal static unsafe void OnServiceShutdown(ATL.hm* h)
     {
     }
 
-    internal static unsafe int ckf(ATL.CAtlModule* h)
+    internal static unsafe int GetModuleLockCount(ATL.CAtlModule* h)
     {
         return h->m_nLockCnt;
     }
@@ -822,7 +822,7 @@ internal partial class Module1
         return GetMessageW(lpMsg, hWnd, wMsgFilterMin, wMsgFilterMax);
     }
 
-    internal static unsafe int cki(ATL._ATL_OBJMAP_ENTRY30* h)
+    internal static unsafe int RevokeClassObject(ATL._ATL_OBJMAP_ENTRY30* h)
     {
         uint dw;
         dw = h->dw;
@@ -835,7 +835,7 @@ internal partial class Module1
         return CoRevokeClassObject(dw);
     }
 
-    internal static unsafe int ckl(ATL._ATL_COM_MODULE70* pComModule, uint dwClsContext, uint dwFlags)
+    internal static unsafe int RegisterClassObjects(ATL._ATL_COM_MODULE70* pComModule, uint dwClsContext, uint dwFlags)
     {
         int hr;
         if (pComModule == null)
@@ -852,7 +852,7 @@ internal partial class Module1
             entry = *i;
             if (entry != null)
             {
-                hr = ckk(entry, dwClsContext, dwFlags);
+                hr = RegisterClassObject(entry, dwClsContext, dwFlags);
             }
         }
         return hr;
@@ -872,9 +872,9 @@ internal partial class Module1
         clw(h);
     }
 
-    internal static unsafe int cks(ATL.CAtlComModule* h, int bRegTypeLib, _GUID* pCLSID)
+    internal static unsafe int RegisterComServer(ATL.CAtlComModule* h, int bRegTypeLib, _GUID* pCLSID)
     {
-        return ckr((ATL._ATL_COM_MODULE70*)h, bRegTypeLib, pCLSID);
+        return ComModuleRegisterServer((ATL._ATL_COM_MODULE70*)h, bRegTypeLib, pCLSID);
     }
 
     internal static unsafe int IsEqualGUID(_GUID* rguid1, _GUID* rguid2)
@@ -892,24 +892,24 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe ATL.hv* ckt(ATL.hv* h)
+    internal static unsafe ATL.hv* ConstructCatRegisterPtr(ATL.hv* h)
     {
         h->m_pUnk = null;
         return h;
     }
 
-    internal static unsafe ATL.hw* cku(ATL.hw* h)
+    internal static unsafe ATL.hw* ConstructComPtr(ATL.hw* h)
     {
         h->m_p = null;
         return h;
     }
 
-    internal static unsafe ICatRegister** ckx(ATL.hv* h)
+    internal static unsafe ICatRegister** GetCatRegisterPtrAddress(ATL.hv* h)
     {
         return (ICatRegister**)h;
     }
 
-    internal static unsafe ATL.hx* cky(ATL.hv* h)
+    internal static unsafe ATL.hx* GetCatRegisterPtr(ATL.hv* h)
     {
         return h->m_pUnk;
     }
@@ -919,7 +919,7 @@ internal partial class Module1
         return lp;
     }
 
-    internal static unsafe ATL.CRegKey* bsd(ATL.CRegKey* h, HKEY__* hKey)
+    internal static unsafe ATL.CRegKey* ConstructRegKeyWithHandle(ATL.CRegKey* h, HKEY__* hKey)
     {
         h->m_hKey = hKey;
         h->m_pKeyNames = null;

@@ -11,23 +11,23 @@ internal partial class Module1
 {
     internal static int CheckCrtError(int nError)
     {
-        // Codes 0 and 80 come back unchanged with no brt call. Codes 12, 22 and 34 are reported
-        // through brt and also returned.
+        // Codes 0 and 80 come back unchanged with no AtlThrow call. Codes 12, 22 and 34 are reported
+        // through AtlThrow and also returned.
         switch (nError)
         {
             case 0:
             case 80:
                 return nError;
             case 12:
-                brt(-2147024882);
-                brt(-2147024809);
+                AtlThrow(-2147024882);
+                AtlThrow(-2147024809);
                 return nError;
             case 22:
             case 34:
-                brt(-2147024809);
+                AtlThrow(-2147024809);
                 return nError;
             default:
-                brt(-2147467259);
+                AtlThrow(-2147467259);
                 return 0;
         }
     }
@@ -44,15 +44,15 @@ internal partial class Module1
             case 80:
                 return error;
             case 12:
-                brt(-2147024882);
-                brt(-2147024809);
+                AtlThrow(-2147024882);
+                AtlThrow(-2147024809);
                 return error;
             case 22:
             case 34:
-                brt(-2147024809);
+                AtlThrow(-2147024809);
                 return error;
             default:
-                brt(-2147467259);
+                AtlThrow(-2147467259);
                 return 0;
         }
     }
@@ -260,10 +260,10 @@ internal partial class Module1
         // consulted only on a case-insensitive match.
         WorkflowResult workFlowResult = WorkflowResult.AccessDenied;
         char* ptr = *(char**)destination;
-        // A null destination pointer goes to brt before the comparison reads it.
+        // A null destination pointer goes to AtlThrow before the comparison reads it.
         if (ptr == null)
         {
-            brt(-2147467259);
+            AtlThrow(-2147467259);
         }
         if (_wcsicmp(*(char**)((byte*)rule + 24), ptr) == 0)
         {
@@ -313,7 +313,7 @@ internal partial class Module1
     {
         if (psz == null)
         {
-            brt(-2147467259);
+            AtlThrow(-2147467259);
         }
         return _wcsicmp(*(char**)str, psz);
     }
@@ -420,14 +420,14 @@ internal partial class Module1
 
     /// <summary>
     /// The first field of a node is its next link and the element string starts at offset 8. A null
-    /// position is passed to brt before it is dereferenced.
+    /// position is passed to AtlThrow before it is dereferenced.
     /// </summary>
     internal unsafe static be* GetStringListNext(gk* list, __POSITION** pos)
     {
         gk.CNode* node = (gk.CNode*)*pos;
         if (node == null)
         {
-            brt(-2147467259);
+            AtlThrow(-2147467259);
         }
         *pos = *(__POSITION**)node;
         return (be*)((byte*)node + 8);
@@ -435,13 +435,13 @@ internal partial class Module1
 
     internal unsafe static void DestroyStringList(gk* list)
     {
-        bvl(list);
+        RemoveAllFromStringList(list);
     }
 
     internal static int AddOrThrow(int tLeft, int tRight)
     {
         int result = 0;
-        // The sum must fit in an int. For example, 2147483600 + 100 goes to brt instead of
+        // The sum must fit in an int. For example, 2147483600 + 100 goes to AtlThrow instead of
         // wrapping.
         if (int.MaxValue - tLeft >= tRight)
         {
@@ -449,7 +449,7 @@ internal partial class Module1
         }
         else
         {
-            brt(-2147024362);
+            AtlThrow(-2147024362);
         }
         return result;
     }
@@ -481,7 +481,7 @@ internal partial class Module1
 
     internal unsafe static gk.CNode* ConstructStringListNode(gk.CNode* node, char* element)
     {
-        bbf((be*)((byte*)node + 8), element);
+        ConstructStringFromPsz((be*)((byte*)node + 8), element);
         return node;
     }
 
@@ -496,7 +496,7 @@ internal partial class Module1
             CAtlPlex* block = CreatePlex((CAtlPlex**)((byte*)list + 12), *(uint*)((byte*)list + 20), 12U);
             if (block == null)
             {
-                brt(-2147024882);
+                AtlThrow(-2147024882);
             }
             uint blockSize = *(uint*)((byte*)list + 20);
             // Each node takes 12 bytes and the block starts with a 4-byte chain link. The last
@@ -679,8 +679,8 @@ internal partial class Module1
 
     internal unsafe static void* DeleteRule(BackupRule* rule, uint flags)
     {
-        bww(rule);
-        // Bit 0 of flags decides whether the rule's own memory is released. The cleanup in bww
+        DestructRule(rule);
+        // Bit 0 of flags decides whether the rule's own memory is released. The cleanup in DestructRule
         // always runs first.
         if ((flags & 1U) != 0)
         {
@@ -713,9 +713,9 @@ internal partial class Module1
 
     internal unsafe static void ReleaseRules(BackupRules* rules)
     {
-        cas((gv*)((byte*)rules + 188));
-        cas((gv*)((byte*)rules + 236));
-        cas((gv*)((byte*)rules + 284));
+        RemoveAllFromFifthMap((gv*)((byte*)rules + 188));
+        RemoveAllFromFifthMap((gv*)((byte*)rules + 236));
+        RemoveAllFromFifthMap((gv*)((byte*)rules + 284));
         // The three containers are cleared before the event is signalled, so a waiter never sees
         // them half torn down.
         SetEvent(*(void**)rules);
@@ -787,7 +787,7 @@ internal partial class Module1
     {
         if (psz == null)
         {
-            brt(-2147467259);
+            AtlThrow(-2147467259);
         }
         return _wcsicmp(*(char**)str, psz);
     }
@@ -889,7 +889,7 @@ internal partial class Module1
     internal unsafe static gq.CPair* GetNextFirstMapPair(gq* map, __POSITION** pos)
     {
         gq.CNode* node = (gq.CNode*)*pos;
-        *pos = cbz(map, node);
+        *pos = FindNextFirstMapNode(map, node);
         return (gq.CPair*)node;
     }
 
@@ -919,7 +919,7 @@ internal partial class Module1
     internal unsafe static gw.CPair* GetNextSecondMapPair(gw* map, __POSITION** pos)
     {
         gw.CNode* node = (gw.CNode*)*pos;
-        *pos = ccl(map, node);
+        *pos = FindNextSecondMapNode(map, node);
         return (gw.CPair*)node;
     }
 
@@ -949,7 +949,7 @@ internal partial class Module1
     internal unsafe static gy.CPair* GetNextThirdMapPair(gy* map, __POSITION** pos)
     {
         gy.CNode* node = (gy.CNode*)*pos;
-        *pos = ccx(map, node);
+        *pos = FindNextThirdMapNode(map, node);
         return (gy.CPair*)node;
     }
 
@@ -974,7 +974,7 @@ internal partial class Module1
         gz.CNode* node = (gz.CNode*)*pos;
         if (node == null)
         {
-            brt(-2147467259);
+            AtlThrow(-2147467259);
         }
         *pos = *(__POSITION**)node;
         return (void**)((byte*)node + 8);
