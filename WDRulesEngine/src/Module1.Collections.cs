@@ -2,16 +2,16 @@ using System;
 
 partial class Module1
 {
-	unsafe static internal __POSITION * FindInPointerList(ATL.gz * h,void * element,__POSITION * posStartAfter)
+	unsafe static internal __POSITION * FindInPointerList(ATL.PointerList * h,void * element,__POSITION * posStartAfter)
 	{
-	    ATL.gz.CNode * p;
+	    ATL.PointerList.CNode * p;
 	    if ((posStartAfter == null))
 	    {
 	        p = h->_pHead;
 	    }
 	    else
 	    {
-	        p = ((ATL.gz.CNode *)posStartAfter)->_pNext;
+	        p = ((ATL.PointerList.CNode *)posStartAfter)->_pNext;
 	    }
 	    while ((p != null))
 	    {
@@ -24,20 +24,20 @@ partial class Module1
 	    return null;
 	}
 
-	unsafe static internal void DestroyPointerList(ATL.gz * h)
+	unsafe static internal void DestroyPointerList(ATL.PointerList * h)
 	{
 	    RemoveAllFromPointerList(h);
 	}
 
-	unsafe static internal System.Boolean IsStringListEmpty(ATL.gk * h)
+	unsafe static internal System.Boolean IsStringListEmpty(ATL.StringList * h)
 	{
 	    return ((h->_nElements == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.be * GetStringListNextConst(ATL.gk * h,__POSITION * * pos)
+	unsafe static internal ATL.CAtlString * GetStringListNextConst(ATL.StringList * h,__POSITION * * pos)
 	{
-	    ATL.gk.CNode * p;
-	    p = (ATL.gk.CNode *)(*pos);
+	    ATL.StringList.CNode * p;
+	    p = (ATL.StringList.CNode *)(*pos);
 	    if ((p == null))
 	    {
 	        AtlThrow(-2147467259);
@@ -46,16 +46,16 @@ partial class Module1
 	    return &p->element;
 	}
 
-	unsafe static internal __POSITION * FindInStringList(ATL.gk * h,System.Char * element,__POSITION * posStartAfter)
+	unsafe static internal __POSITION * FindInStringList(ATL.StringList * h,System.Char * element,__POSITION * posStartAfter)
 	{
-	    ATL.gk.CNode * p;
+	    ATL.StringList.CNode * p;
 	    if ((posStartAfter == null))
 	    {
 	        p = h->_pHead;
 	    }
 	    else
 	    {
-	        p = ((ATL.gk.CNode *)posStartAfter)->_pNext;
+	        p = ((ATL.StringList.CNode *)posStartAfter)->_pNext;
 	    }
 	    while ((p != null))
 	    {
@@ -68,7 +68,7 @@ partial class Module1
 	    return null;
 	}
 
-	unsafe static internal ATL.gs * ConstructRulePointerList(ATL.gs * h,UInt32 nBlockSize)
+	unsafe static internal ATL.RulePointerList * ConstructRulePointerList(ATL.RulePointerList * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -79,15 +79,15 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal __POSITION * GetRulePointerListHeadPosition(ATL.gs * h)
+	unsafe static internal __POSITION * GetRulePointerListHeadPosition(ATL.RulePointerList * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal BackupRule * * GetRulePointerListNext(ATL.gs * h,__POSITION * * pos)
+	unsafe static internal BackupRule * * GetRulePointerListNext(ATL.RulePointerList * h,__POSITION * * pos)
 	{
-	    ATL.gs.CNode * p;
-	    p = (ATL.gs.CNode *)(*pos);
+	    ATL.RulePointerList.CNode * p;
+	    p = (ATL.RulePointerList.CNode *)(*pos);
 	    if ((p == null))
 	    {
 	        AtlThrow(-2147467259);
@@ -96,12 +96,12 @@ partial class Module1
 	    return &p->element;
 	}
 
-	unsafe static internal void DestroyRulePointerList(ATL.gs * h)
+	unsafe static internal void DestroyRulePointerList(ATL.RulePointerList * h)
 	{
 	    RemoveAllFromRulePointerList(h);
 	}
 
-	unsafe static internal ATL.gt * ConstructFourthMap(ATL.gt * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
+	unsafe static internal ATL.FourthMap * ConstructFourthMap(ATL.FourthMap * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
 	{
 	    h->_pHashTable = null;
 	    h->_nCount = 0;
@@ -122,15 +122,15 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal ATL.gt.CPair * GetNextFourthMapPair(ATL.gt * h,__POSITION * * pos)
+	unsafe static internal ATL.FourthMap.CPair * GetNextFourthMapPair(ATL.FourthMap * h,__POSITION * * pos)
 	{
-	    ATL.gt.CNode * pNode;
-	    pNode = (ATL.gt.CNode *)(*pos);
+	    ATL.FourthMap.CNode * pNode;
+	    pNode = (ATL.FourthMap.CNode *)(*pos);
 	    (*pos) = FindNextFourthMapNode(h,pNode);
-	    return (ATL.gt.CPair *)pNode;
+	    return (ATL.FourthMap.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.gr * ConstructRuleList(ATL.gr * h,UInt32 nBlockSize)
+	unsafe static internal ATL.RuleList * ConstructRuleList(ATL.RuleList * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -141,20 +141,20 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal System.Boolean IsRuleListEmpty(ATL.gr * h)
+	unsafe static internal System.Boolean IsRuleListEmpty(ATL.RuleList * h)
 	{
 	    return ((h->_nElements == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal __POSITION * GetRuleListHeadPosition(ATL.gr * h)
+	unsafe static internal __POSITION * GetRuleListHeadPosition(ATL.RuleList * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal BackupRule * GetRuleListNext(ATL.gr * h,__POSITION * * pos)
+	unsafe static internal BackupRule * GetRuleListNext(ATL.RuleList * h,__POSITION * * pos)
 	{
-	    ATL.gr.CNode * p;
-	    p = (ATL.gr.CNode *)(*pos);
+	    ATL.RuleList.CNode * p;
+	    p = (ATL.RuleList.CNode *)(*pos);
 	    if ((p == null))
 	    {
 	        AtlThrow(-2147467259);
@@ -163,10 +163,10 @@ partial class Module1
 	    return &p->element;
 	}
 
-	unsafe static internal BackupRule * GetRuleListNextConst(ATL.gr * h,__POSITION * * pos)
+	unsafe static internal BackupRule * GetRuleListNextConst(ATL.RuleList * h,__POSITION * * pos)
 	{
-	    ATL.gr.CNode * p;
-	    p = (ATL.gr.CNode *)(*pos);
+	    ATL.RuleList.CNode * p;
+	    p = (ATL.RuleList.CNode *)(*pos);
 	    if ((p == null))
 	    {
 	        AtlThrow(-2147467259);
@@ -175,12 +175,12 @@ partial class Module1
 	    return &p->element;
 	}
 
-	unsafe static internal void DestroyRuleList(ATL.gr * h)
+	unsafe static internal void DestroyRuleList(ATL.RuleList * h)
 	{
 	    RemoveAllFromRuleList(h);
 	}
 
-	unsafe static internal ATL.gv * ConstructFifthMap(ATL.gv * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
+	unsafe static internal ATL.FifthMap * ConstructFifthMap(ATL.FifthMap * h,UInt32 nBins,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,UInt32 nBlockSize)
 	{
 	    h->_pHashTable = null;
 	    h->_nCount = 0;
@@ -201,20 +201,20 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal System.Boolean IsFifthMapEmpty(ATL.gv * h)
+	unsafe static internal System.Boolean IsFifthMapEmpty(ATL.FifthMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.gv.CPair * GetNextFifthMapPair(ATL.gv * h,__POSITION * * pos)
+	unsafe static internal ATL.FifthMap.CPair * GetNextFifthMapPair(ATL.FifthMap * h,__POSITION * * pos)
 	{
-	    ATL.gv.CNode * pNode;
-	    pNode = (ATL.gv.CNode *)(*pos);
+	    ATL.FifthMap.CNode * pNode;
+	    pNode = (ATL.FifthMap.CNode *)(*pos);
 	    (*pos) = FindNextFifthMapNode(h,pNode);
-	    return (ATL.gv.CPair *)pNode;
+	    return (ATL.FifthMap.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.ha * ConstructStringArray(ATL.ha * h)
+	unsafe static internal ATL.StringArray * ConstructStringArray(ATL.StringArray * h)
 	{
 	    h->_pData = null;
 	    h->_nSize = 0;
@@ -223,15 +223,15 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal UInt32 GetStringArrayCount(ATL.ha * h)
+	unsafe static internal UInt32 GetStringArrayCount(ATL.StringArray * h)
 	{
 	    return h->_nSize;
 	}
 
-	unsafe static internal UInt32 AddToStringArray(ATL.ha * h,System.Char * element)
+	unsafe static internal UInt32 AddToStringArray(ATL.StringArray * h,System.Char * element)
 	{
 	    UInt32 iElement;
-	    ATL.be * pElement;
+	    ATL.CAtlString * pElement;
 	    System.Boolean constructed;
 	    iElement = h->_nSize;
 	    if ((iElement >= h->_nMaxSize))
@@ -261,7 +261,7 @@ partial class Module1
 	    return iElement;
 	}
 
-	unsafe static internal ATL.be * GetStringArrayAt(ATL.ha * h,UInt32 iElement)
+	unsafe static internal ATL.CAtlString * GetStringArrayAt(ATL.StringArray * h,UInt32 iElement)
 	{
 	    if ((iElement >= h->_nSize))
 	    {
@@ -270,7 +270,7 @@ partial class Module1
 	    return h->_pData + iElement;
 	}
 
-	unsafe static internal void DestroyStringArray(ATL.ha * h)
+	unsafe static internal void DestroyStringArray(ATL.StringArray * h)
 	{
 	    if ((h->_pData != null))
 	    {
@@ -279,15 +279,15 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gx.CPair * GetNextSixthMapPair(ATL.gx * h,__POSITION * * pos)
+	unsafe static internal ATL.SixthMap.CPair * GetNextSixthMapPair(ATL.SixthMap * h,__POSITION * * pos)
 	{
-	    ATL.gx.CNode * pNode;
-	    pNode = (ATL.gx.CNode *)(*pos);
+	    ATL.SixthMap.CNode * pNode;
+	    pNode = (ATL.SixthMap.CNode *)(*pos);
 	    (*pos) = FindNextSixthMapNode(h,pNode);
-	    return (ATL.gx.CPair *)pNode;
+	    return (ATL.SixthMap.CPair *)pNode;
 	}
 
-	unsafe static internal ATL.hb * ConstructInt64List(ATL.hb * h,UInt32 nBlockSize)
+	unsafe static internal ATL.Int64List * ConstructInt64List(ATL.Int64List * h,UInt32 nBlockSize)
 	{
 	    h->_pHead = null;
 	    h->_pTail = null;
@@ -298,20 +298,20 @@ partial class Module1
 	    return h;
 	}
 
-	unsafe static internal UInt32 GetInt64ListCount(ATL.hb * h)
+	unsafe static internal UInt32 GetInt64ListCount(ATL.Int64List * h)
 	{
 	    return h->_nElements;
 	}
 
-	unsafe static internal __POSITION * GetInt64ListHeadPosition(ATL.hb * h)
+	unsafe static internal __POSITION * GetInt64ListHeadPosition(ATL.Int64List * h)
 	{
 	    return (__POSITION *)h->_pHead;
 	}
 
-	unsafe static internal System.Int64 * GetInt64ListNext(ATL.hb * h,__POSITION * * pos)
+	unsafe static internal System.Int64 * GetInt64ListNext(ATL.Int64List * h,__POSITION * * pos)
 	{
-	    ATL.hb.CNode * p;
-	    p = (ATL.hb.CNode *)(*pos);
+	    ATL.Int64List.CNode * p;
+	    p = (ATL.Int64List.CNode *)(*pos);
 	    if ((p == null))
 	    {
 	        AtlThrow(-2147467259);
@@ -320,7 +320,7 @@ partial class Module1
 	    return &p->element;
 	}
 
-	unsafe static internal void DestroyInt64List(ATL.hb * h)
+	unsafe static internal void DestroyInt64List(ATL.Int64List * h)
 	{
 	    RemoveAllFromInt64List(h);
 	}
@@ -335,22 +335,22 @@ partial class Module1
 	    return ((_wcsicmp(str1,str2) == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal System.Boolean IsFirstMapEmpty(ATL.gq * h)
+	unsafe static internal System.Boolean IsFirstMapEmpty(ATL.FirstMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void EnableFirstMapAutoRehash(ATL.gq * h)
+	unsafe static internal void EnableFirstMapAutoRehash(ATL.FirstMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void DisableFirstMapAutoRehash(ATL.gq * h)
+	unsafe static internal void DisableFirstMapAutoRehash(ATL.FirstMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void SetFirstMapOptimalLoad(ATL.gq * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFirstMapOptimalLoad(ATL.FirstMap * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -372,19 +372,19 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsFirstMapLocked(ATL.gq * h)
+	unsafe static internal System.Boolean IsFirstMapLocked(ATL.FirstMap * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void FreeFirstMapNode(ATL.gq * h,ATL.gq.CNode * pNode)
+	unsafe static internal void FreeFirstMapNode(ATL.FirstMap * h,ATL.FirstMap.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
 	        AtlThrow(-2147467259);
 	    }
-	    DestructFirstMapPair((ATL.gq.CPair *)pNode);
+	    DestructFirstMapPair((ATL.FirstMap.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
@@ -399,7 +399,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void FreeFirstMapPlexes(ATL.gq * h)
+	unsafe static internal void FreeFirstMapPlexes(ATL.FirstMap * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -418,7 +418,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gq.CNode * CreateFirstMapNode(ATL.gq * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.FirstMap.CNode * CreateFirstMapNode(ATL.FirstMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitFirstMapHashTable(h,h->_nBins,true)))
 	    {
@@ -427,22 +427,22 @@ partial class Module1
 	    return NewFirstMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean IsSecondMapEmpty(ATL.gw * h)
+	unsafe static internal System.Boolean IsSecondMapEmpty(ATL.SecondMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void EnableSecondMapAutoRehash(ATL.gw * h)
+	unsafe static internal void EnableSecondMapAutoRehash(ATL.SecondMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void DisableSecondMapAutoRehash(ATL.gw * h)
+	unsafe static internal void DisableSecondMapAutoRehash(ATL.SecondMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void SetSecondMapOptimalLoad(ATL.gw * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetSecondMapOptimalLoad(ATL.SecondMap * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -464,19 +464,19 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsSecondMapLocked(ATL.gw * h)
+	unsafe static internal System.Boolean IsSecondMapLocked(ATL.SecondMap * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void FreeSecondMapNode(ATL.gw * h,ATL.gw.CNode * pNode)
+	unsafe static internal void FreeSecondMapNode(ATL.SecondMap * h,ATL.SecondMap.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
 	        AtlThrow(-2147467259);
 	    }
-	    DestructSecondMapPair((ATL.gw.CPair *)pNode);
+	    DestructSecondMapPair((ATL.SecondMap.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
@@ -491,7 +491,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void FreeSecondMapPlexes(ATL.gw * h)
+	unsafe static internal void FreeSecondMapPlexes(ATL.SecondMap * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -510,7 +510,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gw.CNode * CreateSecondMapNode(ATL.gw * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.SecondMap.CNode * CreateSecondMapNode(ATL.SecondMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitSecondMapHashTable(h,h->_nBins,true)))
 	    {
@@ -519,22 +519,22 @@ partial class Module1
 	    return NewSecondMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean IsThirdMapEmpty(ATL.gy * h)
+	unsafe static internal System.Boolean IsThirdMapEmpty(ATL.ThirdMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void EnableThirdMapAutoRehash(ATL.gy * h)
+	unsafe static internal void EnableThirdMapAutoRehash(ATL.ThirdMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void DisableThirdMapAutoRehash(ATL.gy * h)
+	unsafe static internal void DisableThirdMapAutoRehash(ATL.ThirdMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void SetThirdMapOptimalLoad(ATL.gy * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetThirdMapOptimalLoad(ATL.ThirdMap * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -556,19 +556,19 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsThirdMapLocked(ATL.gy * h)
+	unsafe static internal System.Boolean IsThirdMapLocked(ATL.ThirdMap * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void FreeThirdMapNode(ATL.gy * h,ATL.gy.CNode * pNode)
+	unsafe static internal void FreeThirdMapNode(ATL.ThirdMap * h,ATL.ThirdMap.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
 	        AtlThrow(-2147467259);
 	    }
-	    DestructThirdMapPair((ATL.gy.CPair *)pNode);
+	    DestructThirdMapPair((ATL.ThirdMap.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
@@ -583,7 +583,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void FreeThirdMapPlexes(ATL.gy * h)
+	unsafe static internal void FreeThirdMapPlexes(ATL.ThirdMap * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -602,7 +602,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gy.CNode * CreateThirdMapNode(ATL.gy * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.ThirdMap.CNode * CreateThirdMapNode(ATL.ThirdMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitThirdMapHashTable(h,h->_nBins,true)))
 	    {
@@ -611,7 +611,7 @@ partial class Module1
 	    return NewThirdMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal void FreePointerListNode(ATL.gz * h,ATL.gz.CNode * pNode)
+	unsafe static internal void FreePointerListNode(ATL.PointerList * h,ATL.PointerList.CNode * pNode)
 	{
 	    pNode->_pNext = h->_pFree;
 	    h->_pFree = pNode;
@@ -622,17 +622,17 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gz.CNode * PlacePointerListNode(ATL.gz.CNode * buf,UInt32 dwLen)
+	unsafe static internal ATL.PointerList.CNode * PlacePointerListNode(ATL.PointerList.CNode * buf,UInt32 dwLen)
 	{
 	    return buf;
 	}
 
-	unsafe static internal ATL.gk.CNode * PlaceStringListNode(ATL.gk.CNode * buf,UInt32 dwLen)
+	unsafe static internal ATL.StringList.CNode * PlaceStringListNode(ATL.StringList.CNode * buf,UInt32 dwLen)
 	{
 	    return buf;
 	}
 
-	unsafe static internal void FreeRulePointerListNode(ATL.gs * h,ATL.gs.CNode * pNode)
+	unsafe static internal void FreeRulePointerListNode(ATL.RulePointerList * h,ATL.RulePointerList.CNode * pNode)
 	{
 	    pNode->_pNext = h->_pFree;
 	    h->_pFree = pNode;
@@ -643,22 +643,22 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsFourthMapEmpty(ATL.gt * h)
+	unsafe static internal System.Boolean IsFourthMapEmpty(ATL.FourthMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal void EnableFourthMapAutoRehash(ATL.gt * h)
+	unsafe static internal void EnableFourthMapAutoRehash(ATL.FourthMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void DisableFourthMapAutoRehash(ATL.gt * h)
+	unsafe static internal void DisableFourthMapAutoRehash(ATL.FourthMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void SetFourthMapOptimalLoad(ATL.gt * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFourthMapOptimalLoad(ATL.FourthMap * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -680,19 +680,19 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsFourthMapLocked(ATL.gt * h)
+	unsafe static internal System.Boolean IsFourthMapLocked(ATL.FourthMap * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void FreeFourthMapNode(ATL.gt * h,ATL.gt.CNode * pNode)
+	unsafe static internal void FreeFourthMapNode(ATL.FourthMap * h,ATL.FourthMap.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
 	        AtlThrow(-2147467259);
 	    }
-	    DestructFourthMapPair((ATL.gt.CPair *)pNode);
+	    DestructFourthMapPair((ATL.FourthMap.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
@@ -707,7 +707,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void FreeFourthMapPlexes(ATL.gt * h)
+	unsafe static internal void FreeFourthMapPlexes(ATL.FourthMap * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -726,7 +726,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gt.CNode * CreateFourthMapNode(ATL.gt * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.FourthMap.CNode * CreateFourthMapNode(ATL.FourthMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitFourthMapHashTable(h,h->_nBins,true)))
 	    {
@@ -735,7 +735,7 @@ partial class Module1
 	    return NewFourthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal void FreeRuleListNode(ATL.gr * h,ATL.gr.CNode * pNode)
+	unsafe static internal void FreeRuleListNode(ATL.RuleList * h,ATL.RuleList.CNode * pNode)
 	{
 	    DestructRule(&pNode->element);
 	    pNode->_pNext = h->_pFree;
@@ -747,17 +747,17 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void EnableFifthMapAutoRehash(ATL.gv * h)
+	unsafe static internal void EnableFifthMapAutoRehash(ATL.FifthMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick - 1);
 	}
 
-	unsafe static internal void DisableFifthMapAutoRehash(ATL.gv * h)
+	unsafe static internal void DisableFifthMapAutoRehash(ATL.FifthMap * h)
 	{
 	    h->_nElementsPick = (h->_nElementsPick + 1);
 	}
 
-	unsafe static internal void SetFifthMapOptimalLoad(ATL.gv * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
+	unsafe static internal void SetFifthMapOptimalLoad(ATL.FifthMap * h,System.Single fOptimalLoad,System.Single fLoThreshold,System.Single fHiThreshold,System.Boolean bRehashNow)
 	{
 	    UInt32 nCount;
 	    h->_fOptimalLoad = fOptimalLoad;
@@ -779,19 +779,19 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal System.Boolean IsFifthMapLocked(ATL.gv * h)
+	unsafe static internal System.Boolean IsFifthMapLocked(ATL.FifthMap * h)
 	{
 	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
 	}
 
-	unsafe static internal void FreeFifthMapNode(ATL.gv * h,ATL.gv.CNode * pNode)
+	unsafe static internal void FreeFifthMapNode(ATL.FifthMap * h,ATL.FifthMap.CNode * pNode)
 	{
 	    UInt32 nCount;
 	    if ((pNode == null))
 	    {
 	        AtlThrow(-2147467259);
 	    }
-	    DestructFifthMapPair((ATL.gv.CPair *)pNode);
+	    DestructFifthMapPair((ATL.FifthMap.CPair *)pNode);
 	    pNode->pNextFree = h->_pFreeList;
 	    h->_pFreeList = pNode;
 	    h->_nCount = (h->_nCount - 1);
@@ -806,7 +806,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal void FreeFifthMapPlexes(ATL.gv * h)
+	unsafe static internal void FreeFifthMapPlexes(ATL.FifthMap * h)
 	{
 	    ATL.CAtlPlex * p;
 	    ATL.CAtlPlex * pNext;
@@ -825,7 +825,7 @@ partial class Module1
 	    }
 	}
 
-	unsafe static internal ATL.gv.CNode * CreateFifthMapNode(ATL.gv * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.FifthMap.CNode * CreateFifthMapNode(ATL.FifthMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitFifthMapHashTable(h,h->_nBins,true)))
 	    {
@@ -834,9 +834,9 @@ partial class Module1
 	    return NewFifthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal System.Boolean GrowStringArrayBuffer(ATL.ha * h,UInt32 nNewSize)
+	unsafe static internal System.Boolean GrowStringArrayBuffer(ATL.StringArray * h,UInt32 nNewSize)
 	{
-	    ATL.be * pNewData;
+	    ATL.CAtlString * pNewData;
 	    UInt32 nGrowBy;
 	    UInt32 nNewMaxSize;
 	    void * pNewPtr;
@@ -856,7 +856,7 @@ partial class Module1
 	                nNewMaxSize = nNewSize;
 	            }
 	            pNewPtr = calloc(nNewMaxSize,4);
-	            h->_pData = (ATL.be *)pNewPtr;
+	            h->_pData = (ATL.CAtlString *)pNewPtr;
 	            if ((pNewPtr == null))
 	            {
 	                return false;
@@ -883,7 +883,7 @@ partial class Module1
 	            {
 	                nNewMaxSize = nNewSize;
 	            }
-	            pNewData = ((ATL.be *)calloc(nNewMaxSize,4));
+	            pNewData = ((ATL.CAtlString *)calloc(nNewMaxSize,4));
 	            if ((pNewData == null))
 	            {
 	                return false;
@@ -897,12 +897,12 @@ partial class Module1
 	    return true;
 	}
 
-	unsafe static internal System.Boolean IsSixthMapEmpty(ATL.gx * h)
+	unsafe static internal System.Boolean IsSixthMapEmpty(ATL.SixthMap * h)
 	{
 	    return ((h->_nCount == 0) ? 1: 0) != 0;
 	}
 
-	unsafe static internal ATL.gx.CNode * CreateSixthMapNode(ATL.gx * h,System.Char * key,UInt32 iBin,UInt32 nHash)
+	unsafe static internal ATL.SixthMap.CNode * CreateSixthMapNode(ATL.SixthMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)
 	{
 	    if ((h->_pHashTable == null && !InitSixthMapHashTable(h,h->_nBins,true)))
 	    {
@@ -911,7 +911,7 @@ partial class Module1
 	    return NewSixthMapNode(h,key,iBin,nHash);
 	}
 
-	unsafe static internal __POSITION * GetInt64ListTailPosition(ATL.hb * h)
+	unsafe static internal __POSITION * GetInt64ListTailPosition(ATL.Int64List * h)
 	{
 	    return (__POSITION *)h->_pTail;
 	}

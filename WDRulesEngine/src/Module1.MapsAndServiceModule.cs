@@ -3,18 +3,18 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    internal static unsafe long* GetInt64ListNextConst(ATL.hb* h, __POSITION** pos)
+    internal static unsafe long* GetInt64ListNextConst(ATL.Int64List* h, __POSITION** pos)
     {
         // pos must point at a valid node. After the last node it becomes null, which ends the
         // walk.
-        ATL.hb.CNode* ptr = (ATL.hb.CNode*)*pos;
+        ATL.Int64List.CNode* ptr = (ATL.Int64List.CNode*)*pos;
         *pos = (__POSITION*)ptr->pNext;
         return &ptr->element;
     }
 
-    internal static unsafe void* DeleteFirstMapNode(ATL.gq.CNode* h, uint p)
+    internal static unsafe void* DeleteFirstMapNode(ATL.FirstMap.CNode* h, uint p)
     {
-        DestructFirstMapPair((ATL.gq.CPair*)h);
+        DestructFirstMapPair((ATL.FirstMap.CPair*)h);
         // Bit 0 of p asks for the node's memory to be released as well; the pointer is returned
         // either way.
         if ((p & 1) != 0)
@@ -24,9 +24,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteSecondMapNode(ATL.gw.CNode* h, uint p)
+    internal static unsafe void* DeleteSecondMapNode(ATL.SecondMap.CNode* h, uint p)
     {
-        DestructSecondMapPair((ATL.gw.CPair*)h);
+        DestructSecondMapPair((ATL.SecondMap.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -34,9 +34,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteThirdMapNode(ATL.gy.CNode* h, uint p)
+    internal static unsafe void* DeleteThirdMapNode(ATL.ThirdMap.CNode* h, uint p)
     {
-        DestructThirdMapPair((ATL.gy.CPair*)h);
+        DestructThirdMapPair((ATL.ThirdMap.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -44,7 +44,7 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeletePointerListNode(ATL.gz.CNode* h, uint p)
+    internal static unsafe void* DeletePointerListNode(ATL.PointerList.CNode* h, uint p)
     {
         // No pair cleanup here, since the node holds only a plain pointer.
         if ((p & 1) != 0)
@@ -54,7 +54,7 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteRulePointerListNode(ATL.gs.CNode* h, uint p)
+    internal static unsafe void* DeleteRulePointerListNode(ATL.RulePointerList.CNode* h, uint p)
     {
         if ((p & 1) != 0)
         {
@@ -63,9 +63,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteFourthMapNode(ATL.gt.CNode* h, uint p)
+    internal static unsafe void* DeleteFourthMapNode(ATL.FourthMap.CNode* h, uint p)
     {
-        DestructFourthMapPair((ATL.gt.CPair*)h);
+        DestructFourthMapPair((ATL.FourthMap.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -73,7 +73,7 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteRuleListNode(ATL.gr.CNode* h, uint p)
+    internal static unsafe void* DeleteRuleListNode(ATL.RuleList.CNode* h, uint p)
     {
         DestructRule(&h->data);
         if ((p & 1) != 0)
@@ -83,9 +83,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void* DeleteFifthMapNode(ATL.gv.CNode* h, uint p)
+    internal static unsafe void* DeleteFifthMapNode(ATL.FifthMap.CNode* h, uint p)
     {
-        DestructFifthMapPair((ATL.gv.CPair*)h);
+        DestructFifthMapPair((ATL.FifthMap.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -93,29 +93,29 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void DestructFirstMapNode(ATL.gq.CNode* h)
+    internal static unsafe void DestructFirstMapNode(ATL.FirstMap.CNode* h)
     {
-        DestructFirstMapPair((ATL.gq.CPair*)h);
+        DestructFirstMapPair((ATL.FirstMap.CPair*)h);
     }
 
-    internal static unsafe void DestructSecondMapNode(ATL.gw.CNode* h)
+    internal static unsafe void DestructSecondMapNode(ATL.SecondMap.CNode* h)
     {
-        DestructSecondMapPair((ATL.gw.CPair*)h);
+        DestructSecondMapPair((ATL.SecondMap.CPair*)h);
     }
 
-    internal static unsafe void DestructThirdMapNode(ATL.gy.CNode* h)
+    internal static unsafe void DestructThirdMapNode(ATL.ThirdMap.CNode* h)
     {
-        DestructThirdMapPair((ATL.gy.CPair*)h);
+        DestructThirdMapPair((ATL.ThirdMap.CPair*)h);
     }
 
-    internal static unsafe void DestructFourthMapNode(ATL.gt.CNode* h)
+    internal static unsafe void DestructFourthMapNode(ATL.FourthMap.CNode* h)
     {
-        DestructFourthMapPair((ATL.gt.CPair*)h);
+        DestructFourthMapPair((ATL.FourthMap.CPair*)h);
     }
 
-    internal static unsafe void DestructFifthMapNode(ATL.gv.CNode* h)
+    internal static unsafe void DestructFifthMapNode(ATL.FifthMap.CNode* h)
     {
-        DestructFifthMapPair((ATL.gv.CPair*)h);
+        DestructFifthMapPair((ATL.FifthMap.CPair*)h);
     }
 
     internal static unsafe uint HashStringNoCase(char* str)
@@ -145,7 +145,7 @@ internal partial class Module1
         return sum;
     }
 
-    internal static unsafe void RelocateStringArrayElements(ATL.be* pDest, ATL.be* pSrc, uint nElements)
+    internal static unsafe void RelocateStringArrayElements(ATL.CAtlString* pDest, ATL.CAtlString* pSrc, uint nElements)
     {
         uint n;
         // Each element is 4 bytes, and the same byte count serves as both destination size and
@@ -173,74 +173,74 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe uint GetFirstMapNodeHash(ATL.gq.CNode* h)
+    internal static unsafe uint GetFirstMapNodeHash(ATL.FirstMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe uint GetSecondMapNodeHash(ATL.gw.CNode* h)
+    internal static unsafe uint GetSecondMapNodeHash(ATL.SecondMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe uint GetThirdMapNodeHash(ATL.gy.CNode* h)
+    internal static unsafe uint GetThirdMapNodeHash(ATL.ThirdMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.gz.CNode* ConstructPointerListNode(ATL.gz.CNode* h, void* element)
+    internal static unsafe ATL.PointerList.CNode* ConstructPointerListNode(ATL.PointerList.CNode* h, void* element)
     {
         h->data = element;
         return h;
     }
 
-    internal static unsafe void DestructPointerListNode(ATL.gz.CNode* h)
+    internal static unsafe void DestructPointerListNode(ATL.PointerList.CNode* h)
     {
     }
 
-    internal static unsafe ATL.gs.CNode* ConstructRulePointerListNode(ATL.gs.CNode* h, BackupRule** element)
+    internal static unsafe ATL.RulePointerList.CNode* ConstructRulePointerListNode(ATL.RulePointerList.CNode* h, BackupRule** element)
     {
         h->data = *element;
         return h;
     }
 
-    internal static unsafe void DestructRulePointerListNode(ATL.gs.CNode* h)
+    internal static unsafe void DestructRulePointerListNode(ATL.RulePointerList.CNode* h)
     {
     }
 
-    internal static unsafe uint GetFourthMapNodeHash(ATL.gt.CNode* h)
+    internal static unsafe uint GetFourthMapNodeHash(ATL.FourthMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.gr.CNode* ConstructRuleListNode(ATL.gr.CNode* h, BackupRule* element)
+    internal static unsafe ATL.RuleList.CNode* ConstructRuleListNode(ATL.RuleList.CNode* h, BackupRule* element)
     {
         CopyConstructRule(&h->data, element);
         return h;
     }
 
-    internal static unsafe void DestructRuleListNode(ATL.gr.CNode* h)
+    internal static unsafe void DestructRuleListNode(ATL.RuleList.CNode* h)
     {
         DestructRule(&h->data);
     }
 
-    internal static unsafe uint GetFifthMapNodeHash(ATL.gv.CNode* h)
+    internal static unsafe uint GetFifthMapNodeHash(ATL.FifthMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe uint GetSixthMapNodeHash(ATL.gx.CNode* h)
+    internal static unsafe uint GetSixthMapNodeHash(ATL.SixthMap.CNode* h)
     {
         return h->m_nHashVal;
     }
 
-    internal static unsafe ATL.hb.CNode* ConstructInt64ListNode(ATL.hb.CNode* h, long element)
+    internal static unsafe ATL.Int64List.CNode* ConstructInt64ListNode(ATL.Int64List.CNode* h, long element)
     {
         h->element = element;
         return h;
     }
 
-    internal static unsafe void UpdateFirstMapRehashThresholds(ATL.gq* h)
+    internal static unsafe void UpdateFirstMapRehashThresholds(ATL.FirstMap* h)
     {
         uint prime;
         float optimalSize;
@@ -257,7 +257,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void UpdateSecondMapRehashThresholds(ATL.gw* h)
+    internal static unsafe void UpdateSecondMapRehashThresholds(ATL.SecondMap* h)
     {
         uint prime;
         float optimalSize;
@@ -271,7 +271,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void UpdateThirdMapRehashThresholds(ATL.gy* h)
+    internal static unsafe void UpdateThirdMapRehashThresholds(ATL.ThirdMap* h)
     {
         uint prime;
         float optimalSize;
@@ -285,10 +285,10 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void GrowPointerListFreeNodes(ATL.gz* h)
+    internal static unsafe void GrowPointerListFreeNodes(ATL.PointerList* h)
     {
         int node;
-        ATL.gz.CNode* node3;
+        ATL.PointerList.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
@@ -300,22 +300,22 @@ internal partial class Module1
             m_nBlockSize = h->m_nBlockSize;
             // Nodes are 12 bytes and start 4 bytes into the block, so the last node sits at
             // blockSize*12 - 8. With a block size of 10 that is offset 112, which is 4 + 9*12.
-            node3 = (ATL.gz.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
+            node3 = (ATL.PointerList.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
             // Walks from the highest node down, pushing each one onto the free list. The
             // lowest-addressed node ends up at the head and is handed out first.
             for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
             {
                 node3->pNext = h->m_pFreeList;
                 h->m_pFreeList = node3;
-                node3 = (ATL.gz.CNode*)(((byte*)node3) - 12);
+                node3 = (ATL.PointerList.CNode*)(((byte*)node3) - 12);
             }
         }
     }
 
-    internal static unsafe void GrowRulePointerListFreeNodes(ATL.gs* h)
+    internal static unsafe void GrowRulePointerListFreeNodes(ATL.RulePointerList* h)
     {
         int node;
-        ATL.gs.CNode* node3;
+        ATL.RulePointerList.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
@@ -325,17 +325,17 @@ internal partial class Module1
                 AtlThrow(unchecked((int)0x8007000E));
             }
             m_nBlockSize = h->m_nBlockSize;
-            node3 = (ATL.gs.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
+            node3 = (ATL.RulePointerList.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 12) - 8));
             for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
             {
                 node3->pNext = h->m_pFreeList;
                 h->m_pFreeList = node3;
-                node3 = (ATL.gs.CNode*)(((byte*)node3) - 12);
+                node3 = (ATL.RulePointerList.CNode*)(((byte*)node3) - 12);
             }
         }
     }
 
-    internal static unsafe void UpdateFourthMapRehashThresholds(ATL.gt* h)
+    internal static unsafe void UpdateFourthMapRehashThresholds(ATL.FourthMap* h)
     {
         uint prime;
         float optimalSize;
@@ -349,10 +349,10 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void GrowRuleListFreeNodes(ATL.gr* h)
+    internal static unsafe void GrowRuleListFreeNodes(ATL.RuleList* h)
     {
         int node;
-        ATL.gr.CNode* node3;
+        ATL.RuleList.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
@@ -364,17 +364,17 @@ internal partial class Module1
             m_nBlockSize = h->m_nBlockSize;
             // Same layout with 56-byte nodes: the last node starts at blockSize*56 - 52, which is
             // 4 + (blockSize-1)*56.
-            node3 = (ATL.gr.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 56) - 52));
+            node3 = (ATL.RuleList.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 56) - 52));
             for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
             {
-                node3->pNext = (ATL.gr.CNode*)h->m_pFreeList;
+                node3->pNext = (ATL.RuleList.CNode*)h->m_pFreeList;
                 h->m_pFreeList = node3;
-                node3 = (ATL.gr.CNode*)(((byte*)node3) - 56);
+                node3 = (ATL.RuleList.CNode*)(((byte*)node3) - 56);
             }
         }
     }
 
-    internal static unsafe void UpdateFifthMapRehashThresholds(ATL.gv* h)
+    internal static unsafe void UpdateFifthMapRehashThresholds(ATL.FifthMap* h)
     {
         uint prime;
         float optimalSize;
@@ -388,10 +388,10 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void GrowInt64ListFreeNodes(ATL.hb* h)
+    internal static unsafe void GrowInt64ListFreeNodes(ATL.Int64List* h)
     {
         int node;
-        ATL.hb.CNode* node3;
+        ATL.Int64List.CNode* node3;
         uint m_nBlockSize;
         if (h->m_pFreeList == null)
         {
@@ -402,19 +402,19 @@ internal partial class Module1
             }
             m_nBlockSize = h->m_nBlockSize;
             // Same layout with 16-byte nodes: blockSize*16 - 12 equals 4 + (blockSize-1)*16.
-            node3 = (ATL.hb.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 16) - 12));
+            node3 = (ATL.Int64List.CNode*)(((byte*)_new) + (int)((m_nBlockSize * 16) - 12));
             for (node = (int)m_nBlockSize - 1; node >= 0; node = node - 1)
             {
-                node3->pNext = (ATL.hb.CNode*)h->m_pFreeList;
+                node3->pNext = (ATL.Int64List.CNode*)h->m_pFreeList;
                 h->m_pFreeList = node3;
-                node3 = (ATL.hb.CNode*)(((byte*)node3) - 16);
+                node3 = (ATL.Int64List.CNode*)(((byte*)node3) - 16);
             }
         }
     }
 
-    internal static unsafe void FreeInt64ListNode(ATL.hb* h, ATL.hb.CNode* pNode)
+    internal static unsafe void FreeInt64ListNode(ATL.Int64List* h, ATL.Int64List.CNode* pNode)
     {
-        pNode->pNext = (ATL.hb.CNode*)h->m_pFreeList;
+        pNode->pNext = (ATL.Int64List.CNode*)h->m_pFreeList;
         h->m_pFreeList = pNode;
         // The node has already been pushed onto the free list, so it is not touched again once
         // RemoveAllFromInt64List runs for an empty list.
@@ -425,7 +425,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void* DeleteInt64ListNode(ATL.hb.CNode* h, uint p)
+    internal static unsafe void* DeleteInt64ListNode(ATL.Int64List.CNode* h, uint p)
     {
         if ((p & 1) != 0)
         {
@@ -434,11 +434,11 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void DestructInt64ListNode(ATL.hb.CNode* h)
+    internal static unsafe void DestructInt64ListNode(ATL.Int64List.CNode* h)
     {
     }
 
-    internal static unsafe ATL.gx* ConstructSixthMap(ATL.gx* h, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    internal static unsafe ATL.SixthMap* ConstructSixthMap(ATL.SixthMap* h, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
     {
         uint optimalSize;
         float optimalSize2;
@@ -465,14 +465,14 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSixthMapLocked(ATL.gx* h)
+    internal static unsafe bool IsSixthMapLocked(ATL.SixthMap* h)
     {
         // Any nonzero lock count reads as locked.
         int num = (h->m_nLockCount == 0) ? 0 : 1;
         return (byte)num != 0;
     }
 
-    internal static unsafe void UpdateSixthMapRehashThresholds(ATL.gx* h)
+    internal static unsafe void UpdateSixthMapRehashThresholds(ATL.SixthMap* h)
     {
         uint prime;
         float optimalSize;
@@ -486,17 +486,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void EnableSixthMapAutoRehash(ATL.gx* h)
+    internal static unsafe void EnableSixthMapAutoRehash(ATL.SixthMap* h)
     {
         h->m_nLockCount = h->m_nLockCount - 1;
     }
 
-    internal static unsafe void DisableSixthMapAutoRehash(ATL.gx* h)
+    internal static unsafe void DisableSixthMapAutoRehash(ATL.SixthMap* h)
     {
         h->m_nLockCount = h->m_nLockCount + 1;
     }
 
-    internal static unsafe void SetSixthMapOptimalLoad(ATL.gx* h, float fOptimalLoad, float fLoThreshold, float fHiThreshold, [MarshalAs(UnmanagedType.U1)] bool bRehashNow)
+    internal static unsafe void SetSixthMapOptimalLoad(ATL.SixthMap* h, float fOptimalLoad, float fLoThreshold, float fHiThreshold, [MarshalAs(UnmanagedType.U1)] bool bRehashNow)
     {
         uint dwHiPoint;
         uint dwLoPoint;
@@ -527,7 +527,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void FreeSixthMapNode(ATL.gx* h, ATL.gx.CNode* pNode)
+    internal static unsafe void FreeSixthMapNode(ATL.SixthMap* h, ATL.SixthMap.CNode* pNode)
     {
         uint nElements;
         if (pNode == null)
@@ -536,7 +536,7 @@ internal partial class Module1
         }
         // The pair is destroyed before its node goes back on the free list, so the free list only
         // ever holds destroyed nodes.
-        DestructSixthMapPair((ATL.gx.CPair*)pNode);
+        DestructSixthMapPair((ATL.SixthMap.CPair*)pNode);
         pNode->pNext = h->m_pFreeList;
         h->m_pFreeList = pNode;
         h->m_nElements = h->m_nElements - 1;
@@ -559,7 +559,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void FreeSixthMapPlexes(ATL.gx* h)
+    internal static unsafe void FreeSixthMapPlexes(ATL.SixthMap* h)
     {
         ATL.CAtlPlex* pBlocks;
         ATL.CAtlPlex* next;
@@ -579,9 +579,9 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void* DeleteSixthMapNode(ATL.gx.CNode* h, uint p)
+    internal static unsafe void* DeleteSixthMapNode(ATL.SixthMap.CNode* h, uint p)
     {
-        DestructSixthMapPair((ATL.gx.CPair*)h);
+        DestructSixthMapPair((ATL.SixthMap.CPair*)h);
         if ((p & 1) != 0)
         {
             delete(h);
@@ -589,9 +589,9 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe void DestructSixthMapNode(ATL.gx.CNode* h)
+    internal static unsafe void DestructSixthMapNode(ATL.SixthMap.CNode* h)
     {
-        DestructSixthMapPair((ATL.gx.CPair*)h);
+        DestructSixthMapPair((ATL.SixthMap.CPair*)h);
     }
 
     internal static unsafe void MemmoveChecked(void* _S1, uint _S1max, void* _S2, uint _N)
@@ -627,21 +627,21 @@ internal partial class Module1
         afv = LIBID_TorvaRa;
     }
 
-    internal static unsafe void DestroyServiceModule(ATL.hm* h)
+    internal static unsafe void DestroyServiceModule(ATL.ServiceModule* h)
     {
-        DestroyExeModule((ATL.hn*)h);
+        DestroyExeModule((ATL.ExeModule*)h);
     }
 
     internal static unsafe int PreMessageLoop(CTorvaRa* h, int nShowCmd)
     {
-        int inserted;
-        inserted = BasePreMessageLoop((ATL.hm*)h, nShowCmd);
+        int hr;
+        hr = BasePreMessageLoop((ATL.ServiceModule*)h, nShowCmd);
         // cil runs only after BasePreMessageLoop succeeds; a failure code is passed back unchanged.
-        if (inserted >= 0)
+        if (hr >= 0)
         {
             cil(h);
         }
-        return inserted;
+        return hr;
     }
 
     internal static void SetUnhandledExceptionDelegate()
@@ -654,7 +654,7 @@ internal partial class Module1
         return ServiceHelper.ModifyPrivilege(szPrivilege, fEnable);
     }
 
-    internal static unsafe int UnlockServiceModule(ATL.hm* h)
+    internal static unsafe int UnlockServiceModule(ATL.ServiceModule* h)
     {
         int num;
         if (h->m_bDelayShutdown != 0)
@@ -664,15 +664,15 @@ internal partial class Module1
             num = InterlockedDecrement(&h->m_nLockCnt);
             return num;
         }
-        return UnlockExeModule((ATL.hn*)h);
+        return UnlockExeModule((ATL.ExeModule*)h);
     }
 
-    internal static unsafe int LockExeModule(ATL.hn* h)
+    internal static unsafe int LockExeModule(ATL.ExeModule* h)
     {
         return (int)CoAddRefServerProcess();
     }
 
-    internal static unsafe int UnlockExeModule(ATL.hn* h)
+    internal static unsafe int UnlockExeModule(ATL.ExeModule* h)
     {
         int num;
         num = (int)CoReleaseServerProcess();
@@ -699,34 +699,34 @@ internal partial class Module1
         clw((ATL.CAtlModule*)h);
     }
 
-    internal static unsafe void SetServiceModuleStatus(ATL.hm* h, uint dwState)
+    internal static unsafe void SetServiceModuleStatus(ATL.ServiceModule* h, uint dwState)
     {
         h->m_status.dwCurrentState = dwState;
         SetServiceStatus(h->m_hServiceStatus, &h->m_status);
     }
 
-    internal static unsafe int RunServiceModule(ATL.hm* h, int nShowCmd)
+    internal static unsafe int RunServiceModule(ATL.ServiceModule* h, int nShowCmd)
     {
-        int inserted;
-        inserted = BasePreMessageLoop(h, nShowCmd);
-        if (inserted >= 0)
+        int hr;
+        hr = BasePreMessageLoop(h, nShowCmd);
+        if (hr >= 0)
         {
             cil((CTorvaRa*)h);
         }
         // Only S_OK from BasePreMessageLoop starts RunMessageLoop. A positive success such as
         // S_FALSE goes straight to PostMessageLoop, and a failure returns before PostMessageLoop.
-        if (inserted == 0)
+        if (hr == 0)
         {
-            RunMessageLoop((ATL.hn*)h);
+            RunMessageLoop((ATL.ExeModule*)h);
         }
-        else if (inserted < 0)
+        else if (hr < 0)
         {
-            return inserted;
+            return hr;
         }
         return PostMessageLoop((CTorvaRa*)h);
     }
 
-    internal static unsafe int IsServiceInstalled(ATL.hm* h)
+    internal static unsafe int IsServiceInstalled(ATL.ServiceModule* h)
     {
         SC_HANDLE__* hSCManager;
         SC_HANDLE__* hService;
@@ -750,12 +750,12 @@ internal partial class Module1
 
     internal static unsafe void StaticServiceMain(uint dwArgc, char** lpszArgv)
     {
-        ServiceMain((ATL.hm*)agc, dwArgc, lpszArgv);
+        ServiceMain((ATL.ServiceModule*)agc, dwArgc, lpszArgv);
     }
 
     internal static unsafe uint MonitorShutdownProc(void* pv)
     {
-        ATL.hn* ptr = (ATL.hn*)pv;
+        ATL.ExeModule* ptr = (ATL.ExeModule*)pv;
         // Waits with INFINITE. The event handle is closed before WM_QUIT is posted, so it must not
         // be used after this returns.
         WaitForSingleObject(ptr->m_hEventShutdown, unchecked((uint)(-1)));
@@ -764,7 +764,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe void MonitorShutdown(ATL.hn* h)
+    internal static unsafe void MonitorShutdown(ATL.ExeModule* h)
     {
         WaitForSingleObject(h->m_hEventShutdown, unchecked((uint)(-1)));
         CloseHandle(h->m_hEventShutdown);
@@ -782,7 +782,7 @@ internal partial class Module1
         CoUninitialize();
     }
 
-    internal static unsafe void OnServiceStop(ATL.hm* h)
+    internal static unsafe void OnServiceStop(ATL.ServiceModule* h)
     {
         // 3 is SERVICE_STOP_PENDING. It is reported before WM_QUIT is posted to the service
         // thread.
@@ -791,19 +791,19 @@ internal partial class Module1
         PostThreadMessageW(h->m_dwThreadID, 18, 0, 0);
     }
 
-    internal static unsafe void OnServicePause(ATL.hm* h)
+    internal static unsafe void OnServicePause(ATL.ServiceModule* h)
     {
     }
 
-    internal static unsafe void OnServiceContinue(ATL.hm* h)
+    internal static unsafe void OnServiceContinue(ATL.ServiceModule* h)
     {
     }
 
-    internal static unsafe void OnServiceInterrogate(ATL.hm* h)
+    internal static unsafe void OnServiceInterrogate(ATL.ServiceModule* h)
     {
     }
 
-    internal static unsafe void OnServiceShutdown(ATL.hm* h)
+    internal static unsafe void OnServiceShutdown(ATL.ServiceModule* h)
     {
     }
 
@@ -892,7 +892,7 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe ATL.hv* ConstructCatRegisterPtr(ATL.hv* h)
+    internal static unsafe ATL.CatRegisterPtr* ConstructCatRegisterPtr(ATL.CatRegisterPtr* h)
     {
         h->m_pUnk = null;
         return h;
@@ -904,12 +904,12 @@ internal partial class Module1
         return h;
     }
 
-    internal static unsafe ICatRegister** GetCatRegisterPtrAddress(ATL.hv* h)
+    internal static unsafe ICatRegister** GetCatRegisterPtrAddress(ATL.CatRegisterPtr* h)
     {
         return (ICatRegister**)h;
     }
 
-    internal static unsafe ATL.hx* GetCatRegisterPtr(ATL.hv* h)
+    internal static unsafe ATL.hx* GetCatRegisterPtr(ATL.CatRegisterPtr* h)
     {
         return h->m_pUnk;
     }

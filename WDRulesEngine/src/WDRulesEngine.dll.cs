@@ -254,7 +254,7 @@ internal partial class Module1
         return true;
     }
 
-    internal unsafe static WorkflowResult ApplyRuleToDestination(BackupRule* rule, be* sourcePath, be* sourceFile, FileAttributes Attributes, be* destination)
+    internal unsafe static WorkflowResult ApplyRuleToDestination(BackupRule* rule, CAtlString* sourcePath, CAtlString* sourceFile, FileAttributes Attributes, CAtlString* destination)
     {
         // A destination that does not match the rule's destination yields AccessDenied. bub is
         // consulted only on a case-insensitive match.
@@ -273,7 +273,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsFileBlacklisted(BackupRule* rule, be* sourcePath, be* sourceFile, FileAttributes Attributes)
+    internal unsafe static bool IsFileBlacklisted(BackupRule* rule, CAtlString* sourcePath, CAtlString* sourceFile, FileAttributes Attributes)
     {
         char* ptr = *(char**)sourceFile;
         char* ptr2 = *(char**)sourcePath;
@@ -294,7 +294,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal unsafe static be* CopyConstructString(be* str, be* strSrc)
+    internal unsafe static CAtlString* CopyConstructString(CAtlString* str, CAtlString* strSrc)
     {
         // The character pointer sits 16 bytes past its CStringData header, so the header is found
         // by stepping back and the result is stepped forward again.
@@ -303,13 +303,13 @@ internal partial class Module1
         return str;
     }
 
-    internal unsafe static be* AssignString(be* str, be* strSrc)
+    internal unsafe static CAtlString* AssignString(CAtlString* str, CAtlString* strSrc)
     {
-        bjk((bk*)str, (bk*)strSrc);
+        bjk((CSimpleString*)str, (CSimpleString*)strSrc);
         return str;
     }
 
-    internal unsafe static int CompareNoCase(be* str, char* psz)
+    internal unsafe static int CompareNoCase(CAtlString* str, char* psz)
     {
         if (psz == null)
         {
@@ -318,12 +318,12 @@ internal partial class Module1
         return _wcsicmp(*(char**)str, psz);
     }
 
-    internal unsafe static int CollateNoCase(be* str, char* psz)
+    internal unsafe static int CollateNoCase(CAtlString* str, char* psz)
     {
         return _wcsicoll(*(char**)str, psz);
     }
 
-    internal unsafe static int ReverseFind(be* str, [MarshalAs(UnmanagedType.U2)] char ch)
+    internal unsafe static int ReverseFind(CAtlString* str, [MarshalAs(UnmanagedType.U2)] char ch)
     {
         char* text = *(char**)str;
         char* found = wcsrchr(text, ch);
@@ -342,7 +342,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal unsafe static bk* CopyConstructSimpleString(bk* str, bk* strSrc)
+    internal unsafe static CSimpleString* CopyConstructSimpleString(CSimpleString* str, CSimpleString* strSrc)
     {
         CStringData* data = bva((CStringData*)(*(byte**)strSrc - 16));
         *(byte**)str = (byte*)data + 16;
@@ -387,9 +387,9 @@ internal partial class Module1
         return (int)wcscspn(pszBlock, pszSet);
     }
 
-    internal unsafe static be* ConstructString(be* str, char* pch, int nLength, IAtlStringMgr* pStringMgr)
+    internal unsafe static CAtlString* ConstructString(CAtlString* str, char* pch, int nLength, IAtlStringMgr* pStringMgr)
     {
-        bmn((bk*)str, pch, nLength, pStringMgr);
+        bmn((CSimpleString*)str, pch, nLength, pStringMgr);
         return str;
     }
 
@@ -397,7 +397,7 @@ internal partial class Module1
     /// Every count and pointer starts at zero. Only the block size at offset 20 is set, and it is
     /// later used to size each new node block.
     /// </summary>
-    internal unsafe static gk* ConstructStringList(gk* list, uint nBlockSize)
+    internal unsafe static StringList* ConstructStringList(StringList* list, uint nBlockSize)
     {
         *(int*)list = 0;
         *(int*)((byte*)list + 4) = 0;
@@ -408,12 +408,12 @@ internal partial class Module1
         return list;
     }
 
-    internal unsafe static uint GetStringListCount(gk* list)
+    internal unsafe static uint GetStringListCount(StringList* list)
     {
         return *(uint*)((byte*)list + 8);
     }
 
-    internal unsafe static __POSITION* GetStringListHeadPosition(gk* list)
+    internal unsafe static __POSITION* GetStringListHeadPosition(StringList* list)
     {
         return *(__POSITION**)list;
     }
@@ -422,18 +422,18 @@ internal partial class Module1
     /// The first field of a node is its next link and the element string starts at offset 8. A null
     /// position is passed to AtlThrow before it is dereferenced.
     /// </summary>
-    internal unsafe static be* GetStringListNext(gk* list, __POSITION** pos)
+    internal unsafe static CAtlString* GetStringListNext(StringList* list, __POSITION** pos)
     {
-        gk.CNode* node = (gk.CNode*)*pos;
+        StringList.CNode* node = (StringList.CNode*)*pos;
         if (node == null)
         {
             AtlThrow(-2147467259);
         }
         *pos = *(__POSITION**)node;
-        return (be*)((byte*)node + 8);
+        return (CAtlString*)((byte*)node + 8);
     }
 
-    internal unsafe static void DestroyStringList(gk* list)
+    internal unsafe static void DestroyStringList(StringList* list)
     {
         RemoveAllFromStringList(list);
     }
@@ -479,9 +479,9 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static gk.CNode* ConstructStringListNode(gk.CNode* node, char* element)
+    internal unsafe static StringList.CNode* ConstructStringListNode(StringList.CNode* node, char* element)
     {
-        ConstructStringFromPsz((be*)((byte*)node + 8), element);
+        ConstructStringFromPsz((CAtlString*)((byte*)node + 8), element);
         return node;
     }
 
@@ -489,7 +489,7 @@ internal partial class Module1
     /// Nodes are carved out only when the free list at offset 16 is empty, so an existing free node
     /// is always reused before a new block is allocated.
     /// </summary>
-    internal unsafe static void GrowStringListFreeNodes(gk* list)
+    internal unsafe static void GrowStringListFreeNodes(StringList* list)
     {
         if (*(int*)((byte*)list + 16) == 0)
         {
@@ -502,14 +502,14 @@ internal partial class Module1
             // Each node takes 12 bytes and the block starts with a 4-byte chain link. The last
             // node therefore sits at 4 + (blockSize - 1) * 12. For blockSize 10 that is offset 112
             // in a 124-byte block.
-            gk.CNode* node = (gk.CNode*)((byte*)block + (int)(blockSize * 12U) - 8);
+            StringList.CNode* node = (StringList.CNode*)((byte*)block + (int)(blockSize * 12U) - 8);
             // Walking backwards and pushing each node onto the head leaves the lowest-addressed
             // node first on the free list.
             for (int index = (int)blockSize - 1; index >= 0; index--)
             {
-                *(gk.CNode**)node = *(gk.CNode**)((byte*)list + 16);
-                *(gk.CNode**)((byte*)list + 16) = node;
-                node = (gk.CNode*)((byte*)node - 12);
+                *(StringList.CNode**)node = *(StringList.CNode**)((byte*)list + 16);
+                *(StringList.CNode**)((byte*)list + 16) = node;
+                node = (StringList.CNode*)((byte*)node - 12);
             }
         }
     }
@@ -696,11 +696,11 @@ internal partial class Module1
     internal unsafe static BackupRule* CopyConstructRule(BackupRule* rule, BackupRule* source)
     {
         *(long*)rule = *(long*)source;
-        bjk((bk*)((byte*)rule + 8), (bk*)((byte*)source + 8));
-        bjk((bk*)((byte*)rule + 12), (bk*)((byte*)source + 12));
-        bjk((bk*)((byte*)rule + 16), (bk*)((byte*)source + 16));
-        bjk((bk*)((byte*)rule + 20), (bk*)((byte*)source + 20));
-        bjk((bk*)((byte*)rule + 24), (bk*)((byte*)source + 24));
+        bjk((CSimpleString*)((byte*)rule + 8), (CSimpleString*)((byte*)source + 8));
+        bjk((CSimpleString*)((byte*)rule + 12), (CSimpleString*)((byte*)source + 12));
+        bjk((CSimpleString*)((byte*)rule + 16), (CSimpleString*)((byte*)source + 16));
+        bjk((CSimpleString*)((byte*)rule + 20), (CSimpleString*)((byte*)source + 20));
+        bjk((CSimpleString*)((byte*)rule + 24), (CSimpleString*)((byte*)source + 24));
         *((byte*)rule + 28) = *((byte*)source + 28);
         *((byte*)rule + 29) = *((byte*)source + 29);
         *((byte*)rule + 30) = *((byte*)source + 30);
@@ -713,9 +713,9 @@ internal partial class Module1
 
     internal unsafe static void ReleaseRules(BackupRules* rules)
     {
-        RemoveAllFromFifthMap((gv*)((byte*)rules + 188));
-        RemoveAllFromFifthMap((gv*)((byte*)rules + 236));
-        RemoveAllFromFifthMap((gv*)((byte*)rules + 284));
+        RemoveAllFromFifthMap((FifthMap*)((byte*)rules + 188));
+        RemoveAllFromFifthMap((FifthMap*)((byte*)rules + 236));
+        RemoveAllFromFifthMap((FifthMap*)((byte*)rules + 284));
         // The three containers are cleared before the event is signalled, so a waiter never sees
         // them half torn down.
         SetEvent(*(void**)rules);
@@ -728,7 +728,7 @@ internal partial class Module1
         return *(int*)((byte*)rules + 192) != 0;
     }
 
-    internal unsafe static WorkflowResult DeleteDestinationRules(BackupRules* rules, be* destination)
+    internal unsafe static WorkflowResult DeleteDestinationRules(BackupRules* rules, CAtlString* destination)
     {
         WorkflowResult workFlowResult = WorkflowResult.Failed;
         BackupRulesDB backupRulesDB = BackupRulesDB.Lock();
@@ -747,7 +747,7 @@ internal partial class Module1
         return workFlowResult;
     }
 
-    internal unsafe static WorkflowResult StopAllBackupsToDestination(BackupRules* rules, be* destination)
+    internal unsafe static WorkflowResult StopAllBackupsToDestination(BackupRules* rules, CAtlString* destination)
     {
         BackupRulesDB backupRulesDB = BackupRulesDB.Lock();
         try
@@ -766,7 +766,7 @@ internal partial class Module1
         return WorkflowResult.Success;
     }
 
-    internal unsafe static be* ConstructStringFromPsz(be* str, char* pszSrc)
+    internal unsafe static CAtlString* ConstructStringFromPsz(CAtlString* str, char* pszSrc)
     {
         // A null source gives length 0, so an empty string is built.
         int length = 0;
@@ -779,11 +779,11 @@ internal partial class Module1
             }
             length = (int)(end - pszSrc);
         }
-        buh((bk*)str, pszSrc, length);
+        buh((CSimpleString*)str, pszSrc, length);
         return str;
     }
 
-    internal unsafe static int CompareStringNoCase(be* str, char* psz)
+    internal unsafe static int CompareStringNoCase(CAtlString* str, char* psz)
     {
         if (psz == null)
         {
@@ -819,7 +819,7 @@ internal partial class Module1
         return (string)gchandle.Target;
     }
 
-    internal unsafe static bk* ConstructSimpleStringFromPsz(bk* str, char* pszSrc)
+    internal unsafe static CSimpleString* ConstructSimpleStringFromPsz(CSimpleString* str, char* pszSrc)
     {
         int length = 0;
         if (pszSrc != null)
@@ -840,7 +840,7 @@ internal partial class Module1
         return _wcsicmp(pszA, pszB);
     }
 
-    internal unsafe static void SetSimpleString(bk* str, char* pszSrc)
+    internal unsafe static void SetSimpleString(CSimpleString* str, char* pszSrc)
     {
         int length = 0;
         if (pszSrc != null)
@@ -859,7 +859,7 @@ internal partial class Module1
     /// hashing for this map is not shown; the code stores the bin count and the thresholds, and the
     /// counts and pointers start at zero.
     /// </summary>
-    internal unsafe static gq* ConstructFirstMap(gq* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    internal unsafe static FirstMap* ConstructFirstMap(FirstMap* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
     {
         *(int*)map = 0;
         *(int*)((byte*)map + 4) = 0;
@@ -886,14 +886,14 @@ internal partial class Module1
         return map;
     }
 
-    internal unsafe static gq.CPair* GetNextFirstMapPair(gq* map, __POSITION** pos)
+    internal unsafe static FirstMap.CPair* GetNextFirstMapPair(FirstMap* map, __POSITION** pos)
     {
-        gq.CNode* node = (gq.CNode*)*pos;
+        FirstMap.CNode* node = (FirstMap.CNode*)*pos;
         *pos = FindNextFirstMapNode(map, node);
-        return (gq.CPair*)node;
+        return (FirstMap.CPair*)node;
     }
 
-    internal unsafe static gw* ConstructSecondMap(gw* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    internal unsafe static SecondMap* ConstructSecondMap(SecondMap* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
     {
         *(int*)map = 0;
         *(int*)((byte*)map + 4) = 0;
@@ -916,14 +916,14 @@ internal partial class Module1
         return map;
     }
 
-    internal unsafe static gw.CPair* GetNextSecondMapPair(gw* map, __POSITION** pos)
+    internal unsafe static SecondMap.CPair* GetNextSecondMapPair(SecondMap* map, __POSITION** pos)
     {
-        gw.CNode* node = (gw.CNode*)*pos;
+        SecondMap.CNode* node = (SecondMap.CNode*)*pos;
         *pos = FindNextSecondMapNode(map, node);
-        return (gw.CPair*)node;
+        return (SecondMap.CPair*)node;
     }
 
-    internal unsafe static gy* ConstructThirdMap(gy* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
+    internal unsafe static ThirdMap* ConstructThirdMap(ThirdMap* map, uint nBins, float fOptimalLoad, float fLoThreshold, float fHiThreshold, uint nBlockSize)
     {
         *(int*)map = 0;
         *(int*)((byte*)map + 4) = 0;
@@ -946,14 +946,14 @@ internal partial class Module1
         return map;
     }
 
-    internal unsafe static gy.CPair* GetNextThirdMapPair(gy* map, __POSITION** pos)
+    internal unsafe static ThirdMap.CPair* GetNextThirdMapPair(ThirdMap* map, __POSITION** pos)
     {
-        gy.CNode* node = (gy.CNode*)*pos;
+        ThirdMap.CNode* node = (ThirdMap.CNode*)*pos;
         *pos = FindNextThirdMapNode(map, node);
-        return (gy.CPair*)node;
+        return (ThirdMap.CPair*)node;
     }
 
-    internal unsafe static gz* ConstructPointerList(gz* list, uint nBlockSize)
+    internal unsafe static PointerList* ConstructPointerList(PointerList* list, uint nBlockSize)
     {
         *(int*)list = 0;
         *(int*)((byte*)list + 4) = 0;
@@ -964,14 +964,14 @@ internal partial class Module1
         return list;
     }
 
-    internal unsafe static __POSITION* GetPointerListHeadPosition(gz* list)
+    internal unsafe static __POSITION* GetPointerListHeadPosition(PointerList* list)
     {
         return *(__POSITION**)list;
     }
 
-    internal unsafe static void** GetPointerListNext(gz* list, __POSITION** pos)
+    internal unsafe static void** GetPointerListNext(PointerList* list, __POSITION** pos)
     {
-        gz.CNode* node = (gz.CNode*)*pos;
+        PointerList.CNode* node = (PointerList.CNode*)*pos;
         if (node == null)
         {
             AtlThrow(-2147467259);
