@@ -31,7 +31,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsStringListEmpty(ATL.StringList * h)
 	{
-	    return ((h->_nElements == 0) ? 1: 0) != 0;
+	    return h->_nElements == 0;
 	}
 
 	unsafe static internal ATL.CAtlString * GetStringListNextConst(ATL.StringList * h,__POSITION * * pos)
@@ -143,7 +143,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsRuleListEmpty(ATL.RuleList * h)
 	{
-	    return ((h->_nElements == 0) ? 1: 0) != 0;
+	    return h->_nElements == 0;
 	}
 
 	unsafe static internal __POSITION * GetRuleListHeadPosition(ATL.RuleList * h)
@@ -203,7 +203,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsFifthMapEmpty(ATL.FifthMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal ATL.FifthMap.CPair * GetNextFifthMapPair(ATL.FifthMap * h,__POSITION * * pos)
@@ -327,17 +327,17 @@ partial class Module1
 
 	unsafe static internal System.Boolean ArePointersEqual(void * * element1,void * * element2)
 	{
-	    return ((*element1 == *element2) ? 1: 0) != 0;
+	    return *element1 == *element2;
 	}
 
 	unsafe static internal System.Boolean AreStringsEqualNoCase(System.Char * str1,System.Char * str2)
 	{
-	    return ((_wcsicmp(str1,str2) == 0) ? 1: 0) != 0;
+	    return _wcsicmp(str1,str2) == 0;
 	}
 
 	unsafe static internal System.Boolean IsFirstMapEmpty(ATL.FirstMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal void EnableFirstMapAutoRehash(ATL.FirstMap * h)
@@ -374,7 +374,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsFirstMapLocked(ATL.FirstMap * h)
 	{
-	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
+	    return h->_nElementsPick != 0;
 	}
 
 	unsafe static internal void FreeFirstMapNode(ATL.FirstMap * h,ATL.FirstMap.CNode * pNode)
@@ -429,7 +429,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsSecondMapEmpty(ATL.SecondMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal void EnableSecondMapAutoRehash(ATL.SecondMap * h)
@@ -466,7 +466,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsSecondMapLocked(ATL.SecondMap * h)
 	{
-	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
+	    return h->_nElementsPick != 0;
 	}
 
 	unsafe static internal void FreeSecondMapNode(ATL.SecondMap * h,ATL.SecondMap.CNode * pNode)
@@ -521,7 +521,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsThirdMapEmpty(ATL.ThirdMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal void EnableThirdMapAutoRehash(ATL.ThirdMap * h)
@@ -558,7 +558,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsThirdMapLocked(ATL.ThirdMap * h)
 	{
-	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
+	    return h->_nElementsPick != 0;
 	}
 
 	unsafe static internal void FreeThirdMapNode(ATL.ThirdMap * h,ATL.ThirdMap.CNode * pNode)
@@ -645,7 +645,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsFourthMapEmpty(ATL.FourthMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal void EnableFourthMapAutoRehash(ATL.FourthMap * h)
@@ -682,7 +682,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsFourthMapLocked(ATL.FourthMap * h)
 	{
-	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
+	    return h->_nElementsPick != 0;
 	}
 
 	unsafe static internal void FreeFourthMapNode(ATL.FourthMap * h,ATL.FourthMap.CNode * pNode)
@@ -781,7 +781,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsFifthMapLocked(ATL.FifthMap * h)
 	{
-	    return ((h->_nElementsPick == 0) ? 0: 1) != 0;
+	    return h->_nElementsPick != 0;
 	}
 
 	unsafe static internal void FreeFifthMapNode(ATL.FifthMap * h,ATL.FifthMap.CNode * pNode)
@@ -899,7 +899,7 @@ partial class Module1
 
 	unsafe static internal System.Boolean IsSixthMapEmpty(ATL.SixthMap * h)
 	{
-	    return ((h->_nCount == 0) ? 1: 0) != 0;
+	    return h->_nCount == 0;
 	}
 
 	unsafe static internal ATL.SixthMap.CNode * CreateSixthMapNode(ATL.SixthMap * h,System.Char * key,UInt32 iBin,UInt32 nHash)

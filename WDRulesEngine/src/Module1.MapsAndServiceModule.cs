@@ -468,8 +468,7 @@ internal partial class Module1
     internal static unsafe bool IsSixthMapLocked(ATL.SixthMap* h)
     {
         // Any nonzero lock count reads as locked.
-        int num = (h->m_nLockCount == 0) ? 0 : 1;
-        return (byte)num != 0;
+        return h->m_nLockCount != 0;
     }
 
     internal static unsafe void UpdateSixthMapRehashThresholds(ATL.SixthMap* h)
@@ -545,8 +544,7 @@ internal partial class Module1
         // count.
         if (nElements < (uint)h->m_dwLoPoint)
         {
-            int num = (h->m_nLockCount == 0) ? 0 : 1;
-            if ((byte)num == 0)
+            if (h->m_nLockCount == 0)
             {
                 RehashSixthMap(h, PickSixthMapSize(h, nElements));
             }
