@@ -35,7 +35,7 @@ namespace WD_SmartWare_Upgrader.Controls
         public GradientCombo(): base()
         {
             InitializeComponent();
-            _font = FontMgr.RetrieveFont("Entry-Field");
+            _font = FontMgr.RetrieveFont(FontMgr.FontEntryField);
      
             // Activate double buffering
             SetStyle(ControlStyles.UserPaint, true);

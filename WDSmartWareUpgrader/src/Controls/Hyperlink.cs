@@ -35,7 +35,7 @@ namespace WD_SmartWare_Upgrader.Controls
 
          private void InitializeComponent()
          {
-             this.Font = FontMgr.RetrieveFont("Text-Hyperlink");
+             this.Font = FontMgr.RetrieveFont(FontMgr.FontHyperlink);
              this.Padding = new Padding(2);
              this.LinkColor = Color.FromArgb(255, 9, 143, 187);
          }

@@ -40,7 +40,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
        
-            this.Font = FontMgr.RetrieveFont("Text-Body");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontBody);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
         }
@@ -109,7 +109,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
 
-            this.Font = FontMgr.RetrieveFont("Text-Body");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontBody);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
            
@@ -146,7 +146,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
 
-            this.Font = FontMgr.RetrieveFont("Text-Warning");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontWarning);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.WarningColor;
         }
@@ -179,7 +179,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
          
-            this.Font = FontMgr.RetrieveFont("Text-Notification");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontNotification);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
         }
@@ -240,7 +240,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
 
-            this.Font = FontMgr.RetrieveFont("Text-Small");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontSmallText);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
 
@@ -273,7 +273,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
          
-            this.Font = FontMgr.RetrieveFont("Header-Small");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontHeaderSmall);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
         }
@@ -304,7 +304,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
 
-            this.Font = FontMgr.RetrieveFont("Header-Standard");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontHeaderStandard);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
         }
@@ -340,7 +340,7 @@ namespace WD_SmartWare_Upgrader.Controls
         private void InitializeComponent()
         {
 
-            this.Font = FontMgr.RetrieveFont("Header-Standard");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontHeaderStandard);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.WindowHeaderColor;
         }

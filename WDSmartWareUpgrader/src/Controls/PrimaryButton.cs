@@ -18,7 +18,7 @@ namespace WD_SmartWare_Upgrader.Controls
         public PrimaryButton()
         {
             //  Apply default properties
-            this.Font = FontMgr.RetrieveFont("Button-Standard");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontButtonStandard);
 
             //  Set up normal colors...
             _normalColors = new ColorScheme();

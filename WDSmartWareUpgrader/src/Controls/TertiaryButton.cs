@@ -17,7 +17,7 @@ namespace WD_SmartWare_Upgrader.Controls
         public TertiaryButton()
         {
             //  Apply default properties
-            this.Font = FontMgr.RetrieveFont("Button-Standard");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontButtonStandard);
 
             //  Set up normal colors...
             _normalColors = new ColorScheme();

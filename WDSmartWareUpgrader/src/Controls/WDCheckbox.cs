@@ -42,7 +42,7 @@ namespace WD_SmartWare_Upgrader.Controls
                 this.BackColor = Color.Transparent;
                 this.ForeColor = Colors.TextColor;
 
-                _font = FontMgr.RetrieveFont("Text-Checkbox");
+                _font = FontMgr.RetrieveFont(FontMgr.FontCheckbox);
 
                 this.Padding = new Padding(0, 0, 0, 0);
                 this.CheckAlign = ContentAlignment.TopLeft;
@@ -55,7 +55,7 @@ namespace WD_SmartWare_Upgrader.Controls
 
         #region [ Public Properties ]
         /// <summary>
-        /// Assignments are ignored; the font always comes from FontMgr under "Text-Checkbox".
+        /// Assignments are ignored; the font always comes from FontMgr under FontCheckbox.
         /// </summary>
         public Font Font 
         {

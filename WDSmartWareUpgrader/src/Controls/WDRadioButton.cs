@@ -32,14 +32,14 @@ namespace WD_SmartWare_Upgrader.Controls
             SetStyle(ControlStyles.Opaque, false);
             this.BackColor = Color.Transparent;
             this.ForeColor = Colors.TextColor;
-            _font = FontMgr.RetrieveFont("Text-Checkbox");
+            _font = FontMgr.RetrieveFont(FontMgr.FontCheckbox);
         }
 
         #endregion
 
         #region [ Public Properties ]
         /// <summary>
-        /// Assignments are ignored; the font always comes from FontMgr under "Text-Checkbox".
+        /// Assignments are ignored; the font always comes from FontMgr under FontCheckbox.
         /// </summary>
         public Font Font
         {

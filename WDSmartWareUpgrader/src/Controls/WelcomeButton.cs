@@ -11,7 +11,7 @@ namespace WD_SmartWare_Upgrader.Controls
         public WelcomeButton():base()
         {
             //  Small override to make the lead-in buttons stand out.
-            this.Font = FontMgr.RetrieveFont("Button-Large");
+            this.Font = FontMgr.RetrieveFont(FontMgr.FontButtonLarge);
         }
     }
 }

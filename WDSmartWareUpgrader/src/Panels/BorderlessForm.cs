@@ -23,9 +23,9 @@ namespace WD_SmartWare_Upgrader.Panels
         {
             InitializeComponent();
 
-            // The title font comes from FontMgr under "Text-TitleBar" and is not exposed for
+            // The title font comes from FontMgr under FontTitleBar and is not exposed for
             // change.
-            _font = FontMgr.RetrieveFont("Text-TitleBar");
+            _font = FontMgr.RetrieveFont(FontMgr.FontTitleBar);
         }
         #endregion
 

@@ -165,7 +165,7 @@ namespace WD_SmartWare_Upgrader.Panels
                     // Draw the title
                     try
                     {
-                        titleFont = FontMgr.RetrieveFont("Text-TitleBar");
+                        titleFont = FontMgr.RetrieveFont(FontMgr.FontTitleBar);
                         g.DrawString(MainTitle, titleFont, titleBrush, titleRect, sf);
                     }
                     finally { titleBrush.Dispose(); }
